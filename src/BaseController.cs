@@ -1,0 +1,175 @@
+using UnityEngine;
+using PathologicalGames;
+
+public class BaseController : MonoBehaviour 
+{
+	[HideInInspector]
+	public CarProperties carProps;
+	[HideInInspector]
+	public CarEventHandler carEvent;
+
+	protected Transform trans;
+	protected RCCCarControllerV2 carController;
+
+	[HideInInspector]
+	public Transform carTargeted;
+
+	protected AudioClip explosionSound;
+	protected AudioClip getItemSound;
+    protected AudioClip voice;
+
+	[HideInInspector]
+	public float damageReduction = 0;
+	[HideInInspector]
+	public short guard = 0;
+	[HideInInspector]
+	public uint id;
+    [HideInInspector]
+    public int idCar;
+
+	protected short currentHP = 69;
+	[HideInInspector]
+	public short maxHP = 69;
+
+	#region Properties
+
+	public RCCCarControllerV2 CarController 
+	{
+		get{ return carController; }
+	}
+
+	public short GetCurrentHP
+    {
+        get { return currentHP; }
+    }
+	#endregion
+
+	protected virtual void Awake () 
+	{
+		trans = transform;
+        carProps = GetComponent<CarProperties>();
+        carEvent = GetComponent<CarEventHandler>();
+		
+		carController = GetComponent<RCCCarControllerV2>();
+
+		if (explosionSound == null) {
+			explosionSound = Resources.Load<AudioClip> (SFXPath.GetRandomClipPath (SFX_General.Explode));
+		}
+		if (getItemSound == null) {
+			getItemSound = Resources.Load<AudioClip> ("Audio/CarSFX/Getting Items/Get_Items_01");
+		}
+
+		carEvent.OnCarDamageEvent += OnCarDamageByBullet;
+		carEvent.OnTakeDamageAOEEvent += OnTakeDamageAOE;
+		carEvent.OnShieldDamageEvent += OnShieldDamageByBullet;
+		carEvent.OnTakeDamageFrostEvent += OnTakeDamageFrost;
+		carEvent.OnEndFrostEvent += OnEndFrost;
+		carEvent.OnGetItemEvent += OnGetItem;
+		carEvent.OnDieEvent += OnDie;
+		carProps.radarCol.GetComponent<RadarDetect> ().OnLockedTargetEvent += OnLockedTarget;
+	}
+
+	void OnDestroy()
+	{
+		carEvent.OnCarDamageEvent -= OnCarDamageByBullet;
+		carEvent.OnShieldDamageEvent -= OnShieldDamageByBullet;
+		carEvent.OnTakeDamageAOEEvent -= OnTakeDamageAOE;
+		carEvent.OnTakeDamageFrostEvent -= OnTakeDamageFrost;
+		carEvent.OnEndFrostEvent -= OnEndFrost;
+		carEvent.OnGetItemEvent -= OnGetItem;
+		carEvent.OnDieEvent -= OnDie;
+		carProps.radarCol.GetComponent<RadarDetect> ().OnLockedTargetEvent -= OnLockedTarget;
+	}
+
+	public virtual void FireMainGun()
+	{
+		
+	}
+
+	public virtual void CancelFireMainGun(){
+		
+	}
+
+	public virtual void FireSpecialGun()
+	{
+
+	}
+
+	public virtual bool FireWeaponItem (int idxWeaponItem)
+	{
+		return true;
+	}
+
+	public virtual int AddGunItemPrefab (string _gunName, uint _ownerId, ushort amount)
+	{
+		return carProps.gunner.AddGunByItemName (_gunName, _ownerId, amount);
+	}
+
+    public virtual void OnTakeForceImpact (BaseProjectile force)
+	{
+        if (!carProps.immuneShock)
+        {
+			carController.rigid.AddExplosionForce (force.powerImpact, transform.position, force.radiusImpact, force.upwardsModifier, ForceMode.Impulse);
+        }
+	}
+
+	public virtual void 	OnTakeForceImpact (short damage, float powerImpact, float radiusImpact, float upwardsModifier, uint ownerId)
+	{
+		if (!carProps.immuneShock)
+		{
+			carController.rigid.AddExplosionForce (powerImpact, transform.position, radiusImpact, upwardsModifier, ForceMode.Impulse);
+			carEvent.OnTakeForceDamage (damage, powerImpact, radiusImpact, upwardsModifier, ownerId);
+		}
+	}
+
+	public void SetGunID (uint _id)
+	{
+		id = _id;
+		for (int i = 0; i < carProps.gunner.mainGuns.Count; i++)
+		{
+			carProps.gunner.mainGuns[i].OwnerId = id;
+		}
+		carProps.gunner.specialSkill.AssignSpecSkID_Offline(id);
+	}
+
+	public virtual void OnCarDamageByBullet(BaseProjectile projectile, bool isAOEDamage = false)
+	{
+	}
+
+	public virtual void OnShieldDamageByBullet(BaseProjectile projectile)
+	{
+	}
+
+	protected virtual void OnTakeDamageAOE(BaseProjectile projectile)
+	{
+	}
+
+	protected virtual void OnGetItem(BaseItem item)
+	{
+	}
+
+	protected virtual void OnDie()
+	{
+	}
+
+	protected virtual void OnLockedTarget(bool isLock, Transform targetObj)
+	{
+
+	}
+
+    public virtual void OnTakeDamageFrost(short _damage)
+	{
+
+    }
+
+    public virtual void OnEndFrost(float timeImmune)
+    {
+		carProps.immuneFrost = true;
+		Invoke ("InvokeTriggerFrost", timeImmune);
+    }
+
+    void InvokeTriggerFrost()
+    {
+		carProps.immuneFrost = false;
+    }
+}

@@ -1,0 +1,39 @@
+/*
+ * Holds four control points and evaluates a cubic Bezier through Bezier, using the points exactly
+ * as stored.
+ */
+using UnityEngine;
+
+public class BezierCurve : MonoBehaviour
+{
+
+	public Vector3[] points;
+
+	public Vector3 GetPoint (float t)
+	{
+		return Bezier.GetPoint(points[0], points[1], points[2], points[3],t);
+	}
+
+	public Vector3 GetVelocity (float t)
+	{
+        return Bezier.GetFirstDerivative (points[0], points[1], points[2], points[3], t) - transform.position;
+	}
+
+	public Vector3 GetDirection (float t)
+	{
+		return GetVelocity(t).normalized;
+	}
+
+	public void Reset ()
+	{
+        // Unity calls Reset when the component is added in the editor, which gives a straight
+        // default curve along x.
+        points = new Vector3[]
+        {
+            new Vector3(1f, 0f, 0f),
+            new Vector3(2f, 0f, 0f),
+            new Vector3(3f, 0f, 0f),
+            new Vector3(4f, 0f, 0f)
+        };
+    }
+}

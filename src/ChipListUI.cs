@@ -1,0 +1,538 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using RALNEREX.SFS2X.Network;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class ChipListUI : MonoBehaviour
+{
+	public static Action OnEquipChip;
+
+	public static ChipUI selectedChipUI;
+
+	[Header("Data")]
+	public Color[] ChipNameRarityColors;
+
+	public Sprite[] WeaponChipIcons;
+
+	public Sprite[] BodyChipIcons;
+
+	public Sprite[] SpecialChipIcons;
+
+	[Header("Chip List")]
+	public GameObject prefabObj;
+
+	public ChipDetailUI detailUI;
+
+	public List<ChipUI> ListChipItem;
+
+	[Header("Chip Menu UI")]
+	public UpgradeUI upgradeUI;
+
+	public SlotChipUI[] EquipSlots;
+
+	public ToggleGroup toggleChipSelect;
+
+	public ToggleGroup toggleTabEquipment;
+
+	public Transform contentChipsParent;
+
+	[Header("Chip Menu Buttons")]
+	public Button ButtonRemove;
+
+	public Button ButtonUpgrade;
+
+	public Button ButtonEquip;
+
+	public Button ButtonApply;
+
+	public Button ButtonUpgradePopup;
+
+	[Header("Car Info")]
+	public Image carAvatar;
+
+	public Text carName;
+
+	public int tempCarID;
+
+	public Text lbScrapValue;
+
+	private string TabName;
+
+	private int TabType;
+
+	public List<ChipUI> ListEquippedChip = new List<ChipUI>();
+
+	private CarChipDetail carChipDetail;
+
+	private List<int> listArmorChipID = new List<int>();
+
+	private List<int> listWeaponChipID = new List<int>();
+
+	private List<int> listSpecialChipID = new List<int>();
+
+	private List<ChipUI> listBodyChips = new List<ChipUI>();
+
+	private List<ChipUI> listWeaponChips = new List<ChipUI>();
+
+	private List<ChipUI> listSpecialChips = new List<ChipUI>();
+
+	private void OnEnable()
+	{
+		UpdateScrap();
+		OnClickedToggleEquipment();
+		if (selectedChipUI != null && selectedChipUI.gameObject.activeSelf)
+		{
+			selectedChipUI.ToggleButton.isOn = false;
+		}
+	}
+
+	private void Start()
+	{
+		ChipUI.OnChipItemSelected -= OnChipSelect;
+		ChipUI.OnChipItemSelected += OnChipSelect;
+	}
+
+	private void OnDestroy()
+	{
+		ChipUI.OnChipItemSelected -= OnChipSelect;
+	}
+
+	public void InitData()
+	{
+		LoadCarInfo();
+		LoadCarChip();
+		if (TotalBonusUI.OnChipChanged != null)
+		{
+			TotalBonusUI.OnChipChanged();
+		}
+		HideChipsByType();
+		DisableAllButtons();
+		ButtonApply.interactable = false;
+	}
+
+	public void UpdateScrap()
+	{
+		lbScrapValue.text = Singleton<SGPlayersManager>.Instance.PlayerMe.Property.Scrap + string.Empty;
+	}
+
+	public void LoadChipData()
+	{
+		if (Singleton<SGPlayersManager>.Instance.PlayerMe == null)
+		{
+			return;
+		}
+		for (int i = 0; i < ListChipItem.Count; i++)
+		{
+			ListChipItem[i].gameObject.SetActive(false);
+		}
+		if (Singleton<SGPlayersManager>.Instance.PlayerMe.InventoryChip.listChips.Count <= 0)
+		{
+			return;
+		}
+		InventoryChipModel inventoryChip = Singleton<SGPlayersManager>.Instance.PlayerMe.InventoryChip;
+		foreach (KeyValuePair<int, int> listChip in inventoryChip.listChips)
+		{
+			ChipUI orCreateNewChipItem = GetOrCreateNewChipItem();
+			orCreateNewChipItem.ChipData = new ConfigChipRecord().GetChipRecordByID(listChip.Key);
+			orCreateNewChipItem.ChipLevel = listChip.Value;
+			orCreateNewChipItem.TextChipName.color = ChipNameRarityColors[orCreateNewChipItem.ChipRarity];
+			orCreateNewChipItem.transform.SetParent(contentChipsParent);
+			orCreateNewChipItem.transform.localScale = Vector3.one;
+			if (!ListChipItem.Contains(orCreateNewChipItem))
+			{
+				ListChipItem.Add(orCreateNewChipItem);
+			}
+		}
+	}
+
+	public List<ChipUI> LoadChipFromDictionary(Dictionary<int, int> listChip)
+	{
+		List<ChipUI> list = new List<ChipUI>();
+		foreach (KeyValuePair<int, int> item in listChip)
+		{
+			for (int i = 0; i < ListChipItem.Count; i++)
+			{
+				if (ListChipItem[i].ChipID == item.Key && !list.Contains(ListChipItem[i]))
+				{
+					list.Add(ListChipItem[i]);
+				}
+			}
+		}
+		return list;
+	}
+
+	public void LoadCarChip()
+	{
+		ListEquippedChip.Clear();
+		LoadChipData();
+		for (int i = 1; i < EquipSlots.Length; i++)
+		{
+			EquipSlots[i].RemoveAllSlot();
+		}
+		if (!Singleton<SGPlayersManager>.Instance.PlayerMe.CarChip.listCarChip.ContainsKey(tempCarID))
+		{
+			return;
+		}
+		CarChipDetail carChipDetail = Singleton<SGPlayersManager>.Instance.PlayerMe.CarChip.listCarChip[tempCarID];
+		ListEquippedChip = LoadChipFromDictionary(carChipDetail.GetEquippedChips());
+		for (int j = 0; j < ListEquippedChip.Count; j++)
+		{
+			for (int k = 1; k < EquipSlots.Length; k++)
+			{
+				EquipSlots[k].EquipChipToEmptySlot(ListEquippedChip[j]);
+			}
+			ListEquippedChip[j].gameObject.SetActive(false);
+		}
+		SaveCarChipToList();
+	}
+
+	public List<ChipUI> tempCarChip()
+	{
+		return ListEquippedChip;
+	}
+
+	public void SaveCarChipToList()
+	{
+		listArmorChipID.Clear();
+		listWeaponChipID.Clear();
+		listSpecialChipID.Clear();
+		for (int i = 0; i < ListEquippedChip.Count; i++)
+		{
+			int id = ListEquippedChip[i].ChipData.id;
+			if (ListEquippedChip[i].ChipData.type == 1)
+			{
+				listArmorChipID.Add(id);
+			}
+			if (ListEquippedChip[i].ChipData.type == 2)
+			{
+				listWeaponChipID.Add(id);
+			}
+			if (ListEquippedChip[i].ChipData.type == 3)
+			{
+				listSpecialChipID.Add(id);
+			}
+		}
+	}
+
+	private void LoadCarInfo()
+	{
+		List<ConfigCharacterRecord> allChars = SGConfigManager.configCharacter.GetAllChars();
+		carAvatar.sprite = SpriteRepository.GetCharacterSprite(allChars[tempCarID].characterIcon + "_ranking");
+		carName.text = allChars[tempCarID].characterName;
+	}
+
+	public void DisableAllButtons()
+	{
+		toggleChipSelect.SetAllTogglesOff();
+		ButtonEquip.interactable = false;
+		ButtonUpgrade.interactable = false;
+		ButtonRemove.gameObject.SetActive(false);
+		detailUI.ShowChipDetail(string.Empty, string.Empty, false);
+		for (int i = 1; i < EquipSlots.Length; i++)
+		{
+			for (int j = 0; j < EquipSlots[i].ToggleSlots.Length; j++)
+			{
+				EquipSlots[i].ToggleSlots[j].isOn = false;
+			}
+		}
+	}
+
+	public void OnChipSelect(ChipUI chip)
+	{
+		selectedChipUI = chip;
+		bool flag = chip.ChipRequireLevel <= Singleton<SGPlayersManager>.Instance.PlayerMe.Property.Level;
+		ButtonEquip.interactable = flag && EquipSlots[chip.ChipType].hasEmptySlot();
+		ButtonUpgrade.interactable = chip.ChipLevel < 3;
+		ButtonRemove.gameObject.SetActive(false);
+		if (EquipSlots[TabType].isChipEquipped(chip))
+		{
+			ButtonRemove.gameObject.SetActive(true);
+		}
+	}
+
+	public ChipUI GetOrCreateNewChipItem()
+	{
+		for (int i = 0; i < ListChipItem.Count; i++)
+		{
+			if (!ListChipItem[i].gameObject.activeSelf)
+			{
+				ListChipItem[i].gameObject.SetActive(true);
+				return ListChipItem[i];
+			}
+		}
+		GameObject gameObject = UnityEngine.Object.Instantiate(prefabObj);
+		gameObject.SetActive(true);
+		return gameObject.GetComponent<ChipUI>();
+	}
+
+	public Sprite[] GetIconListByType(int chip_type)
+	{
+		switch (chip_type)
+		{
+		case 2:
+			return WeaponChipIcons;
+		case 3:
+			return SpecialChipIcons;
+		default:
+			return BodyChipIcons;
+		}
+	}
+
+	public Sprite GetIconByTypeAndRarity(int chip_type, int rarity)
+	{
+		return GetIconListByType(chip_type)[rarity];
+	}
+
+	public void OnClickedToggleEquipment()
+	{
+		TabName = Enumerable.FirstOrDefault(toggleTabEquipment.ActiveToggles()).name;
+		switch (TabName)
+		{
+		case "Body":
+			TabType = 1;
+			break;
+		case "Weapon":
+			TabType = 2;
+			break;
+		case "Special":
+			TabType = 3;
+			break;
+		}
+		HideChipsByType();
+		DisableAllButtons();
+	}
+
+	public void OnClickedViewNextCarInfo(int _num)
+	{
+		if (ButtonApply.interactable)
+		{
+			UIManager.ShowMessage("Do you want to save ?", "Confirm", MessageBox.Buttons.YesNo, (MessageBox.Callback)delegate(MessageBox.DialogResult call)
+			{
+				if (call == MessageBox.DialogResult.Yes)
+				{
+					OnClickedActionButton("Apply");
+				}
+				LoadNextCarInfo(_num);
+				return true;
+			});
+		}
+		else
+		{
+			LoadNextCarInfo(_num);
+		}
+	}
+
+	public void LoadNextCarInfo(int _num)
+	{
+		tempCarID += _num;
+		if (tempCarID > 9)
+		{
+			tempCarID = 0;
+		}
+		else if (tempCarID < 0)
+		{
+			tempCarID = 9;
+		}
+		InitData();
+	}
+
+	public void OnClickedActionButton(string buttonName)
+	{
+		switch (buttonName)
+		{
+		case "Apply":
+			OnEquipChipRequest(tempCarID, listArmorChipID, listWeaponChipID, listSpecialChipID);
+			break;
+		case "Equip":
+			selectedChipUI.gameObject.SetActive(false);
+			EquipSlots[TabType].EquipChipToEmptySlot(selectedChipUI);
+			if (!ListEquippedChip.Contains(selectedChipUI))
+			{
+				ListEquippedChip.Add(selectedChipUI);
+			}
+			SaveCarChipToList();
+			ButtonEquip.interactable = false;
+			ButtonRemove.gameObject.SetActive(false);
+			ButtonUpgrade.interactable = false;
+			break;
+		case "Remove":
+			OnRemoveChip();
+			break;
+		case "Upgrade":
+			OnShowInforUpgradeChip(selectedChipUI);
+			ButtonUpgradePopup.interactable = true;
+			ButtonUpgradePopup.transform.GetChild(0).GetComponent<Text>().text = "UPGRADE";
+			break;
+		case "ConfirmUpgrade":
+			OnUpgradeRequest(selectedChipUI.ChipData.id);
+			break;
+		}
+	}
+
+	private void OnRemoveChip()
+	{
+		ChipUI selectedChip = EquipSlots[TabType].GetSelectedChip();
+		for (int i = 0; i < ListEquippedChip.Count; i++)
+		{
+			if (ListEquippedChip[i].ChipID == selectedChip.ChipID)
+			{
+				ListEquippedChip.RemoveAt(i);
+				break;
+			}
+		}
+		EquipSlots[TabType].RemoveChip();
+		SaveCarChipToList();
+		HideChipsByType();
+		ButtonEquip.interactable = false;
+		ButtonUpgrade.interactable = false;
+		ButtonRemove.gameObject.SetActive(false);
+		if (ListChipItem.Count > 0)
+		{
+			ListChipItem[0].ToggleButton.group.SetAllTogglesOff();
+		}
+	}
+
+	private void ShowAllChips()
+	{
+		for (int i = 0; i < contentChipsParent.childCount; i++)
+		{
+			contentChipsParent.GetChild(i).gameObject.SetActive(true);
+		}
+	}
+
+	private void HideChipsByType()
+	{
+		for (int i = 0; i < ListChipItem.Count; i++)
+		{
+			ListChipItem[i].gameObject.SetActive(ListChipItem[i].ChipType == TabType && !EquipSlots[TabType].isChipEquipped(ListChipItem[i]) && !ListChipItem[i].IsConvert);
+		}
+	}
+
+	private void OnEquipChipRequest(int _carID, List<int> _listBodyChips, List<int> _listWeaponChips, List<int> _listSpecificChips)
+	{
+		OverloadSFS.Instance.Request(new EquipChipRequest(_carID, _listBodyChips, _listWeaponChips, _listSpecificChips), delegate(EquipChipResponse res, SGSFRequestUnit.State state, SGSFRequestUnit unit)
+		{
+			if (state == SGSFRequestUnit.State.Completed)
+			{
+				if (res.ErrorCode == SGSFErrorCode.NONE)
+				{
+					DisableAllButtons();
+					ButtonApply.interactable = false;
+					if (TotalBonusUI.OnChipChanged != null)
+					{
+						TotalBonusUI.OnChipChanged();
+					}
+				}
+				else
+				{
+					UIManager.ShowMessage("Network error! Error code: " + res.ErrorCode);
+					OnRemoveChip();
+				}
+			}
+		}, null, 15);
+	}
+
+	private void OnUpgradeRequest(int chipID)
+	{
+		OverloadSFS.Instance.Request(new UpgradeChipRequest(chipID), delegate(UpgradeChipResponse res, SGSFRequestUnit.State state, SGSFRequestUnit unit)
+		{
+			if (state == SGSFRequestUnit.State.Completed)
+			{
+				if (res.ErrorCode == SGSFErrorCode.NONE)
+				{
+					selectedChipUI.ChipLevel = res.chipLevel;
+					lbScrapValue.text = res.userScrap + string.Empty;
+					ManualSingletonMono<GarageSceneController>.Instance.playerPropComp.lbCoin.text = res.userCoin + string.Empty;
+					OnShowInforUpgradeChip(selectedChipUI);
+					detailUI.ShowChipDetail(selectedChipUI.ChipName, selectedChipUI.GetAttributeDetail(), true);
+					if (TotalBonusUI.OnChipChanged != null)
+					{
+						TotalBonusUI.OnChipChanged();
+					}
+					if (selectedChipUI.ChipLevel == 3)
+					{
+						ButtonUpgrade.interactable = false;
+						ButtonUpgradePopup.interactable = false;
+						ButtonUpgradePopup.transform.GetChild(0).GetComponent<Text>().text = "MAX";
+					}
+					for (int i = 0; i < ListChipItem.Count; i++)
+					{
+						if (ListChipItem[i].ChipID == selectedChipUI.ChipID)
+						{
+							ListChipItem[i].ChipLevel = selectedChipUI.ChipLevel;
+							break;
+						}
+					}
+				}
+				else if (res.ErrorCode == SGSFErrorCode.NOT_ENOUGH_SCRAP)
+				{
+					UIManager.ShowMessage("Not Enough Scrap");
+				}
+				else
+				{
+					UIManager.ShowMessage("Network error! Error code: " + res.ErrorCode);
+				}
+			}
+		}, null, 15);
+	}
+
+	private void OnShowInforUpgradeChip(ChipUI tempChipUI)
+	{
+		upgradeUI.chipIcon.sprite = tempChipUI.ImgChipIconHiligh.sprite;
+		upgradeUI.chipName.text = tempChipUI.ChipName;
+		upgradeUI.chipName.color = ChipNameRarityColors[tempChipUI.ChipRarity];
+		upgradeUI.ChipLevel = tempChipUI.ChipLevel;
+		upgradeUI.chipInfor.text = tempChipUI.GetAttributeUpgradeDetail();
+		upgradeUI.GetValueChipByRarity(tempChipUI);
+	}
+
+	private string GetAttributeDetail(ChipUI chipUI)
+	{
+		string result = string.Empty;
+		int num = 0;
+		string[] array = chipUI.ChipData.idAttribute.Split(';');
+		string[] array2 = chipUI.ChipData.GetChipValueByLevel(chipUI.ChipLevel).Split(';');
+		if (chipUI.ChipLevel < 3)
+		{
+			num = chipUI.ChipLevel;
+			num++;
+		}
+		string[] array3 = chipUI.ChipData.GetChipValueByLevel(num).Split(';');
+		for (int i = 0; i < array.Length; i++)
+		{
+			ConfigChipAttributeRecord chipAttributeByID = GetChipAttributeByID(int.Parse(array[i]));
+			float result2;
+			float num2 = float.Parse(array3[i]);
+			if (float.TryParse(array2[i], out result2))
+			{
+				if (chipUI.ChipLevel < 3)
+				{
+					if (result2 > 0f)
+					{
+						result = result + "<color=#00FF01FF>" + string.Format(chipAttributeByID.pros, result2) + " =></color><color=#DFE104FF> (" + num2 + ")</color>\n";
+					}
+					else
+					{
+						result = result + "<color=#FF0000FF>" + string.Format(chipAttributeByID.cons, result2) + "=></color><color=#DFE104FF> (" + num2 + ")</color>\n";
+					}
+				}
+				else if (result2 > 0f)
+				{
+					result = result + "<color=#00FF01FF>" + string.Format(chipAttributeByID.pros, result2) + "</color>\n";
+				}
+				else
+				{
+					result = result + "<color=#FF0000FF>" + string.Format(chipAttributeByID.cons, result2) + "</color>\n";
+				}
+			}
+		}
+		return result;
+	}
+
+	private ConfigChipAttributeRecord GetChipAttributeByID(int id)
+	{
+		return SGConfigManager.configChipAttribute.GetChipByID(id);
+	}
+}

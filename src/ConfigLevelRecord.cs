@@ -1,0 +1,6 @@
+public class ConfigLevelRecord
+{
+    public int lv;
+    public int expRequired;
+    public int totalSkillPoint;
+}

@@ -1,0 +1,140 @@
+using UnityEngine;
+using PathologicalGames;
+using System.Collections.Generic;
+using MovementEffects;
+
+public class IceProjectile : BaseProjectile {
+
+	[SerializeField]
+	private TrailRenderer trailRenderer;
+	[SerializeField]
+	private ParticleSystem trail;
+	[HideInInspector]
+	public string projectileName;
+
+	private bool isDestroyed;
+	private PlayerControllerNetwork refPlayerOnline;
+	private BaseController refPlayer;
+
+	[SerializeField]
+	private float chaseRotation = 10f;
+
+	[HideInInspector]
+	public float stunDuration = 3f;
+	
+	//for max 6 targets
+	private RaycastHit[] hit = new RaycastHit[6];
+
+	private List<SlowEffect> slowEffects = new List<SlowEffect>();
+
+	public override void DoAfterFire(){
+		rigid.velocity = Vector3.zero;
+		base.DoAfterFire();
+
+		if(target == null){
+			rigid.AddForce(transform.forward * speed);
+		}else {
+			if(target.root.GetComponent<BaseController>() != null){
+				refPlayer = target.root.GetComponent<BaseController>();
+			}else if(target.root.GetComponent<PlayerControllerNetwork>() != null){
+				refPlayerOnline = target.root.GetComponent<PlayerControllerNetwork>();
+			}
+		}
+		isDestroyed = false;
+
+		if(PlayerControllerNetwork.playerMeObject == null && statusEffect.Count <= 0){
+			FreezeEffect f = Instantiate(Resources.Load ("Ability/StatusEffect/Freeze")) as FreezeEffect;
+			f.duration = stunDuration;
+			statusEffect.Add(f);
+		}
+	}
+
+	protected override void DoBulletUpdate()
+	{
+		base.DoBulletUpdate();
+		if(isFollowTarget && target != null && !isDestroyed){
+			if((refPlayer != null && !refPlayer.carProps.IsDie) ||
+			   (refPlayerOnline != null && !refPlayerOnline.carProps.IsDie)){
+
+				transform.Translate(Vector3.forward * Time.deltaTime * (speed/6f));
+				Vector3 ennPos = target.root.GetComponent<CarProperties>().refColliders.bounds.center;
+				Quaternion look = Quaternion.LookRotation(ennPos - transform.position);
+				transform.rotation = Quaternion.Slerp(transform.rotation, look, Time.deltaTime * chaseRotation);
+				
+			}else{
+				rigid.AddForce(transform.forward * speed);
+			}
+		}
+	}
+
+	protected override void OnDoCollisionEnter(Collision other){
+		base.OnDoCollisionEnter(other);
+		isDestroyed = true;
+
+		SpawnPool sp = PoolManager.Pools[DefinedPoolName.COLLIDE_HIT];
+		Transform t = sp.Spawn(collideBulletFx.name);
+		if(other.transform.root.CompareTag("Ground") || other.transform.root.CompareTag("Map")){
+			t.position = transform.position;
+		}else{
+			t.position = other.transform.root.position;
+		}
+
+		PlayerControllerNetwork p = other.transform.root.GetComponent<PlayerControllerNetwork>();
+
+		if(p != null && p.isLocalPlayer && !isAllyProjectile()){
+			if(!p.carProps.shield.activeSelf){
+				p.GetComponent<PlayerSkillCommands>().CallCmdFreeze(p.unetId, stunDuration);
+			}
+		}
+
+		int num = 0;
+
+		Physics.SphereCastNonAlloc(trans.position, radiusImpact, trans.up, hit, 100f, 1 << 15);
+		
+		for(int i=0;i<hit.Length;i++){
+			if(hit[i].transform == null) continue;
+			else{
+				RaycastHit square = hit[i];
+				if(square.transform.CompareTag("Ally")){
+					continue;
+				}
+				if(square.transform.GetComponent<BaseController>() != null ){
+					if(square.transform.GetComponent<BaseController>().id == ownerId){
+						continue;
+					}
+
+					if(square.transform.CompareTag("Enemy") && square.transform.gameObject != other.transform.gameObject){
+						if(num >= slowEffects.Count){
+							slowEffects.Add(Instantiate(Resources.Load ("Ability/StatusEffect/SlowIceCream")) as SlowEffect);
+						}
+					
+						square.transform.GetComponent<CarProperties>().statusEffectManager.AddEffect( slowEffects[num] ,square.transform.gameObject);
+						num++;
+					}
+				}else{
+					if(square.transform.root.GetComponent<PlayerControllerNetwork>() != null && p != null){
+						PlayerControllerNetwork player = square.transform.root.GetComponent<PlayerControllerNetwork>();
+						if(player.unetId != p.unetId && ownerId != player.unetId){
+							if(player.isLocalPlayer){
+								if(num >= slowEffects.Count){
+									slowEffects.Add(Instantiate(Resources.Load ("Ability/StatusEffect/SlowIceCream")) as SlowEffect);
+								}
+
+								player.carProps.statusEffectManager.AddEffect(slowEffects[num], player.transform.gameObject);
+							}
+							num++;
+						}
+					}
+				}
+			}
+		}
+
+		coll.enabled = false;
+		if(trailRenderer != null) trailRenderer.gameObject.SetActive(false);
+		if(trail != null)trail.Stop();
+		
+		SpawnPool p2 = PoolManager.Pools[DefinedPoolName.PROJECTILES];
+		p2.Despawn(transform);
+	}
+
+}

@@ -1,0 +1,62 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class ShopCubeUI : MonoBehaviour {
+	public Text TextClasscicCubePrice1;
+	public Text TextClasscicCubePrice5;
+	public Text TextPremiumCubePrice1;
+	public Text TextPremiumCubePrice5;
+
+	private ConfigShopRecord shop;
+	void Start()
+	{
+		ConfigShopRecord shopRecord = SGConfigManager.configShop as ConfigShopRecord;
+		shop = shopRecord.GetConfigByID(1);
+		TextClasscicCubePrice1.text = "" + shop.costBuyLootCommon;
+		int discount = shop.costBuyLootCommonMax / 10;
+		TextClasscicCubePrice5.text = "" + (shop.costBuyLootCommonMax - discount);
+		TextPremiumCubePrice1.text = "" + shop.costBuyLootRare;
+		discount = shop.costBuyLootRareMax / 10;
+		TextPremiumCubePrice5.text = "" + (shop.costBuyLootRareMax - discount);
+    }
+
+	public void BuyClassicCube(bool isMax)
+	{
+		int amount = 1;
+        if (isMax)
+			amount = shop.buyLootCommonMax;
+        BuyLootBox(LootBoxType.COMMON, amount);
+	}
+	public void BuyPremiumCube(bool isMax)
+	{
+        int amount = 1;
+        if (isMax)
+            amount = shop.buyLootCommonMax;
+        BuyLootBox(LootBoxType.RARE, amount);
+    }
+
+	void BuyLootBox(LootBoxType lootBoxType, int amount)
+	{
+		if (lootBoxType == 0)
+			return;
+		OverloadSFS.Instance.Request<BuyLootBoxResponse>(new BuyLootBoxRequest(lootBoxType, amount), (res, state, unit) => {
+			if (state == SGSFRequestUnit.State.Completed)
+			{
+				if (res.ErrorCode == SGSFErrorCode.NONE)
+				{
+					ManualSingletonMono<GarageSceneController>.Instance.SetActiveGarageUI(false);
+					if (OpenCubeUI.OpenCube != null)
+						OpenCubeUI.OpenCube(lootBoxType);
+				}
+				else if (res.ErrorCode == SGSFErrorCode.NOT_ENOUGH_GEM)
+				{
+					UIManager.ShowMessage("Not enough gem!");
+				}
+				else
+				{
+					UIManager.ShowMessage("Network error! Error code: " + res.ErrorCode);
+				}
+			}
+		});
+	}
+}

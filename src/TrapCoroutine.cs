@@ -1,0 +1,8 @@
+using UnityEngine;
+using MovementEffects;
+
+public class TrapCoroutine
+{
+    public int index;
+    public Coroutine coroutine;
+}

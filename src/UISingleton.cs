@@ -1,0 +1,39 @@
+/*
+ * Gives each UI manager type one shared instance that survives scene loads, searching the scene
+ * when none is registered yet.
+ */
+using UnityEngine;
+using UnityEngine.UI;
+
+//Template class for UI singletons
+public class UISingleton<T> : MonoBehaviour where T : MonoBehaviour
+{
+	static T instance;
+    public static T Instance
+	{
+		get
+		{
+			if(!IsInstanceValid())
+			{
+				instance = FindObjectOfType<T>();
+			}
+			return instance;
+		}
+	}
+	
+	public static bool IsInstanceValid()
+	{
+		return instance != null;
+	}
+	
+	void Awake()
+	{
+        DontDestroyOnLoad(this);
+		// The first object to wake up is registered; later copies are still kept across loads but
+		// never replace it.
+		if(instance == null)
+		{
+			instance = this as T;
+		}
+	}
+}
