@@ -3,7 +3,6 @@
  * inspector. Awake overwrites the spriteRenderer and col fields with components from the same
  * object.
  */
-using Photon;
 using UnityEngine;
 
 public class BaseItem : MonoBehaviour

@@ -322,7 +322,7 @@ public class CaptureThePoint : NetworkBehaviour
     private void InvokeCapturePoint()
     {
         teamCaptured = teamCapturing;
-        syncTeamCaptured = (sbyte)teamCaptured;
+        NetworksyncTeamCaptured = (sbyte)teamCaptured;
         teamCapturing = Team.None;
 
         CallRpcCapturePoint((byte)teamCaptured);
@@ -343,7 +343,7 @@ public class CaptureThePoint : NetworkBehaviour
     {
         yield return new WaitForSeconds(timeDelay);
         teamCaptured = Team.None;
-        syncTeamCaptured = (sbyte)teamCaptured;
+        NetworksyncTeamCaptured = (sbyte)teamCaptured;
         teamCapturing = (Team)(_teamRecapture == 0 ? 0 : 1);
         stopCapturedCoroutine = null;
 
@@ -368,11 +368,11 @@ public class CaptureThePoint : NetworkBehaviour
             yield return delay;
             if (_team == 0)
             {
-                pointTeamA++;
+                NetworkpointTeamA++;
             }
             else if (_team == 1)
             {
-                pointTeamB++;
+                NetworkpointTeamB++;
             }
 
             if (pointTeamA >= GameLogic.LimitCapturePoint || pointTeamB >= GameLogic.LimitCapturePoint)
@@ -488,4 +488,310 @@ public class CaptureThePoint : NetworkBehaviour
                 .SetTeamSide(teamCaptured);
         }
     }
+
+    #region UNET ----------------------------------------------------------
+
+    private static int kRpcRpcStartCapturePoint;
+    private static int kRpcRpcStopCapturePoint;
+    private static int kRpcRpcTogglePauseCapturePoint;
+    private static int kRpcRpcNeutralCapturePoint;
+    private static int kRpcRpcCapturePoint;
+    private static int kRpcRpcShowResult;
+
+    protected static void InvokeRpcRpcStartCapturePoint(NetworkBehaviour obj, NetworkReader reader)
+    {
+        if (!NetworkClient.active)
+        {
+            Debug.LogError("RPC RpcStartCapturePoint called on server.");
+            return;
+        }
+        ((CaptureThePoint)(object)obj).RpcStartCapturePoint((byte)reader.ReadPackedUInt32());
+    }
+
+    protected static void InvokeRpcRpcStopCapturePoint(NetworkBehaviour obj, NetworkReader reader)
+    {
+        if (!NetworkClient.active)
+        {
+            Debug.LogError("RPC RpcStopCapturePoint called on server.");
+            return;
+        }
+        ((CaptureThePoint)(object)obj).RpcStopCapturePoint((byte)reader.ReadPackedUInt32());
+    }
+
+    protected static void InvokeRpcRpcTogglePauseCapturePoint(NetworkBehaviour obj, NetworkReader reader)
+    {
+        if (!NetworkClient.active)
+        {
+            Debug.LogError("RPC RpcTogglePauseCapturePoint called on server.");
+            return;
+        }
+        ((CaptureThePoint)(object)obj).RpcTogglePauseCapturePoint((byte)reader.ReadPackedUInt32());
+    }
+
+    protected static void InvokeRpcRpcNeutralCapturePoint(NetworkBehaviour obj, NetworkReader reader)
+    {
+        if (!NetworkClient.active)
+        {
+            Debug.LogError("RPC RpcNeutralCapturePoint called on server.");
+            return;
+        }
+        ((CaptureThePoint)(object)obj).RpcNeutralCapturePoint((byte)reader.ReadPackedUInt32());
+    }
+
+    protected static void InvokeRpcRpcCapturePoint(NetworkBehaviour obj, NetworkReader reader)
+    {
+        if (!NetworkClient.active)
+        {
+            Debug.LogError("RPC RpcCapturePoint called on server.");
+            return;
+        }
+        ((CaptureThePoint)(object)obj).RpcCapturePoint((byte)reader.ReadPackedUInt32());
+    }
+
+    protected static void InvokeRpcRpcShowResult(NetworkBehaviour obj, NetworkReader reader)
+    {
+        if (!NetworkClient.active)
+        {
+            Debug.LogError("RPC RpcShowResult called on server.");
+            return;
+        }
+        ((CaptureThePoint)(object)obj).RpcShowResult((byte)reader.ReadPackedUInt32());
+    }
+
+    public void CallRpcStartCapturePoint(byte teamCaptured)
+    {
+        if (!NetworkServer.active)
+        {
+            Debug.LogError("RPC Function RpcStartCapturePoint called on client.");
+            return;
+        }
+        NetworkWriter networkWriter = new NetworkWriter();
+        networkWriter.Write((short)0);
+        networkWriter.Write((short)MsgType.Rpc);
+        networkWriter.WritePackedUInt32((uint)kRpcRpcStartCapturePoint);
+        networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
+        networkWriter.WritePackedUInt32((uint)teamCaptured);
+        base.SendRPCInternal(networkWriter, 0, "RpcStartCapturePoint");
+    }
+
+    public void CallRpcStopCapturePoint(byte teamCaptured)
+    {
+        if (!NetworkServer.active)
+        {
+            Debug.LogError("RPC Function RpcStopCapturePoint called on client.");
+            return;
+        }
+        NetworkWriter networkWriter = new NetworkWriter();
+        networkWriter.Write((short)0);
+        networkWriter.Write((short)MsgType.Rpc);
+        networkWriter.WritePackedUInt32((uint)kRpcRpcStopCapturePoint);
+        networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
+        networkWriter.WritePackedUInt32((uint)teamCaptured);
+        base.SendRPCInternal(networkWriter, 0, "RpcStopCapturePoint");
+    }
+
+    public void CallRpcTogglePauseCapturePoint(byte teamCaptured)
+    {
+        if (!NetworkServer.active)
+        {
+            Debug.LogError("RPC Function RpcTogglePauseCapturePoint called on client.");
+            return;
+        }
+        NetworkWriter networkWriter = new NetworkWriter();
+        networkWriter.Write((short)0);
+        networkWriter.Write((short)MsgType.Rpc);
+        networkWriter.WritePackedUInt32((uint)kRpcRpcTogglePauseCapturePoint);
+        networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
+        networkWriter.WritePackedUInt32((uint)teamCaptured);
+        base.SendRPCInternal(networkWriter, 0, "RpcTogglePauseCapturePoint");
+    }
+
+    public void CallRpcNeutralCapturePoint(byte teamCaptured)
+    {
+        if (!NetworkServer.active)
+        {
+            Debug.LogError("RPC Function RpcNeutralCapturePoint called on client.");
+            return;
+        }
+        NetworkWriter networkWriter = new NetworkWriter();
+        networkWriter.Write((short)0);
+        networkWriter.Write((short)MsgType.Rpc);
+        networkWriter.WritePackedUInt32((uint)kRpcRpcNeutralCapturePoint);
+        networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
+        networkWriter.WritePackedUInt32((uint)teamCaptured);
+        base.SendRPCInternal(networkWriter, 0, "RpcNeutralCapturePoint");
+    }
+
+    public void CallRpcCapturePoint(byte teamCaptured)
+    {
+        if (!NetworkServer.active)
+        {
+            Debug.LogError("RPC Function RpcCapturePoint called on client.");
+            return;
+        }
+        NetworkWriter networkWriter = new NetworkWriter();
+        networkWriter.Write((short)0);
+        networkWriter.Write((short)MsgType.Rpc);
+        networkWriter.WritePackedUInt32((uint)kRpcRpcCapturePoint);
+        networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
+        networkWriter.WritePackedUInt32((uint)teamCaptured);
+        base.SendRPCInternal(networkWriter, 0, "RpcCapturePoint");
+    }
+
+    public void CallRpcShowResult(byte teamWin)
+    {
+        if (!NetworkServer.active)
+        {
+            Debug.LogError("RPC Function RpcShowResult called on client.");
+            return;
+        }
+        NetworkWriter networkWriter = new NetworkWriter();
+        networkWriter.Write((short)0);
+        networkWriter.Write((short)MsgType.Rpc);
+        networkWriter.WritePackedUInt32((uint)kRpcRpcShowResult);
+        networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
+        networkWriter.WritePackedUInt32((uint)teamWin);
+        base.SendRPCInternal(networkWriter, 0, "RpcShowResult");
+    }
+
+    public Byte NetworkpointTeamA
+    {
+        get
+        {
+            return this.pointTeamA;
+        }
+        set
+        {
+            Byte b = value;
+            ref Byte c = ref this.pointTeamA;
+            int d = 1;
+            if (NetworkServer.localClientActive && !base.syncVarHookGuard)
+            {
+                base.syncVarHookGuard = true;
+                this.UpdatePointTeamA(value);
+                base.syncVarHookGuard = false;
+            }
+            base.SetSyncVar<Byte>(b, ref c, (uint)d);
+        }
+    }
+
+    public Byte NetworkpointTeamB
+    {
+        get
+        {
+            return this.pointTeamB;
+        }
+        set
+        {
+            Byte b = value;
+            ref Byte c = ref this.pointTeamB;
+            int d = 2;
+            if (NetworkServer.localClientActive && !base.syncVarHookGuard)
+            {
+                base.syncVarHookGuard = true;
+                this.UpdatePointTeamB(value);
+                base.syncVarHookGuard = false;
+            }
+            base.SetSyncVar<Byte>(b, ref c, (uint)d);
+        }
+    }
+
+    public SByte NetworksyncTeamCaptured
+    {
+        get
+        {
+            return this.syncTeamCaptured;
+        }
+        set
+        {
+            this.SetSyncVar<SByte>(value, ref this.syncTeamCaptured, 4u);
+        }
+    }
+
+    static CaptureThePoint()
+    {
+        kRpcRpcStartCapturePoint = -1678466191;
+        NetworkBehaviour.RegisterRpcDelegate(typeof(CaptureThePoint), kRpcRpcStartCapturePoint, new NetworkBehaviour.CmdDelegate(InvokeRpcRpcStartCapturePoint));
+        kRpcRpcStopCapturePoint = 833690195;
+        NetworkBehaviour.RegisterRpcDelegate(typeof(CaptureThePoint), kRpcRpcStopCapturePoint, new NetworkBehaviour.CmdDelegate(InvokeRpcRpcStopCapturePoint));
+        kRpcRpcTogglePauseCapturePoint = 1973985807;
+        NetworkBehaviour.RegisterRpcDelegate(typeof(CaptureThePoint), kRpcRpcTogglePauseCapturePoint, new NetworkBehaviour.CmdDelegate(InvokeRpcRpcTogglePauseCapturePoint));
+        kRpcRpcNeutralCapturePoint = 1985857726;
+        NetworkBehaviour.RegisterRpcDelegate(typeof(CaptureThePoint), kRpcRpcNeutralCapturePoint, new NetworkBehaviour.CmdDelegate(InvokeRpcRpcNeutralCapturePoint));
+        kRpcRpcCapturePoint = 1171071019;
+        NetworkBehaviour.RegisterRpcDelegate(typeof(CaptureThePoint), kRpcRpcCapturePoint, new NetworkBehaviour.CmdDelegate(InvokeRpcRpcCapturePoint));
+        kRpcRpcShowResult = 1811941031;
+        NetworkBehaviour.RegisterRpcDelegate(typeof(CaptureThePoint), kRpcRpcShowResult, new NetworkBehaviour.CmdDelegate(InvokeRpcRpcShowResult));
+        NetworkCRC.RegisterBehaviour("CaptureThePoint", 0);
+    }
+
+    public override bool OnSerialize(NetworkWriter writer, bool forceAll)
+    {
+        bool flag;
+        if (forceAll)
+        {
+            writer.WritePackedUInt32((uint)this.pointTeamA);
+            writer.WritePackedUInt32((uint)this.pointTeamB);
+            writer.WritePackedUInt32((uint)this.syncTeamCaptured);
+            return true;
+        }
+        flag = false;
+        if ((base.syncVarDirtyBits & 1u) != 0u)
+        {
+            if (!flag)
+            {
+                writer.WritePackedUInt32(base.syncVarDirtyBits);
+                flag = true;
+            }
+            writer.WritePackedUInt32((uint)this.pointTeamA);
+        }
+        if ((base.syncVarDirtyBits & 2u) != 0u)
+        {
+            if (!flag)
+            {
+                writer.WritePackedUInt32(base.syncVarDirtyBits);
+                flag = true;
+            }
+            writer.WritePackedUInt32((uint)this.pointTeamB);
+        }
+        if ((base.syncVarDirtyBits & 4u) != 0u)
+        {
+            if (!flag)
+            {
+                writer.WritePackedUInt32(base.syncVarDirtyBits);
+                flag = true;
+            }
+            writer.WritePackedUInt32((uint)this.syncTeamCaptured);
+        }
+        if (!flag)
+        {
+            writer.WritePackedUInt32(base.syncVarDirtyBits);
+        }
+        return flag;
+    }
+
+    public override void OnDeserialize(NetworkReader reader, bool initialState)
+    {
+        if (initialState)
+        {
+            this.pointTeamA = (Byte)reader.ReadPackedUInt32();
+            this.pointTeamB = (Byte)reader.ReadPackedUInt32();
+            this.syncTeamCaptured = (SByte)reader.ReadPackedUInt32();
+            return;
+        }
+        int num = (int)reader.ReadPackedUInt32();
+        if ((num & 1) != 0)
+        {
+            this.UpdatePointTeamA((Byte)reader.ReadPackedUInt32());
+        }
+        if ((num & 2) != 0)
+        {
+            this.UpdatePointTeamB((Byte)reader.ReadPackedUInt32());
+        }
+        if ((num & 4) != 0)
+        {
+            this.syncTeamCaptured = (SByte)reader.ReadPackedUInt32();
+        }
+    }
+    #endregion
 }

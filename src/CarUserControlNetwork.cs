@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using UnityEngine.Networking;
-using CarPro;
-using SmartFox2X.Entities.Data;
 
 [RequireComponent(typeof (RCCCarControllerV2))]
 [NetworkSettings(channel = 1, sendInterval = 0.05f)]

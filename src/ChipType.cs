@@ -6,6 +6,9 @@ public class ChipType
     public const int Body = 1;
     public const int Weapon = 2;
     public const int Special = 3;
+    public const int BodyChip = Body;
+    public const int WeaponChip = Weapon;
+    public const int SpecialChip = Special;
 
     public enum CHIP_TYPE
     {

@@ -4,8 +4,6 @@
  * ReapplyEffectIcon resets an existing icon's duration, and RemoveEffectIcon destroys it. The
  * dictionary and the children of content are expected to stay in step.
  */
-using Photon;
-using SmartFoxClientAPI.Data;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;

@@ -3,7 +3,6 @@
  * it either loads the garage directly or first leaves the match's network sessions.
  */
 using UnityEngine;
-using Photon;
 using UnityEngine.Networking;
 
 public class GameOptionUI : MonoBehaviour

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using TMPro;
-using UniLinq;
+using System.Linq;
 
 public class GunnerController : MonoBehaviour
 {

@@ -3,7 +3,6 @@
  * by the gunner's homing bonus when initialised; updating and firing pass straight through to the
  * base gun.
  */
-using Photon;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -5,10 +5,6 @@
  * once per tick and moves the label along a shared counter, while DownFillRespawn starts an iTween
  * that drains the fill image through UpdateRespawnValue.
  */
-using Photon;
-using SmartFoxClientAPI;
-using SmartFoxClientAPI.Data;
-using SmartFoxClientAPI.Requests;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;

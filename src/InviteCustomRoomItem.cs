@@ -47,7 +47,7 @@ public class InviteCustomRoomItem : MonoBehaviour {
 
         ISFSObject parameters = new SFSObject();
 
-        if (ManualSingletonMono<GarageSceneController>.Instance.currentGameMode == GameMode.Deatchmatch)
+        if (ManualSingletonMono<GarageSceneController>.Instance.currentGameMode == GameMode.SoloDeathMatch)
         {
             parameters.PutUtfString("mode", "Deatchmatch");
         }

@@ -4,6 +4,8 @@
 public enum LootBoxType
 {
     LEVEL_UP,
+    NONE = LEVEL_UP,
+    Loot_Box_LevelUp = LEVEL_UP,
     COMMON,
     RARE
 }

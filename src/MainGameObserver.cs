@@ -14,10 +14,9 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Sfs2X;
-using Sfs2X.Evt;
 using UnityEngine;
 using UnityEngine.Networking;
-using UniLinq;
+using System.Linq;
 using PathologicalGames;
 using DG.Tweening;
 using UnityEngine.UI;
@@ -176,6 +175,8 @@ public class MainGameObserver : NetworkBehaviour {
     /// sorts the item prefabs by type and starts the minute-long ping.
     /// </summary>
     void Awake() {
+        listPosTeamA.InitializeBehaviour(this, kListlistPosTeamA);
+        listPosTeamB.InitializeBehaviour(this, kListlistPosTeamB);
         mInstance = this;
         mainCam = Camera.main;
         OpenCubeUI.isFromLoginScene = false;
@@ -788,4 +789,255 @@ public class MainGameObserver : NetworkBehaviour {
         }
 
     }
+
+    #region UNET ----------------------------------------------------------
+
+    private static int kListlistPosTeamA;
+    private static int kListlistPosTeamB;
+    private static int kRpcRpcTimeCountdown;
+    private static int kRpcRpcEndGame;
+    private static int kRpcRpcNoReward;
+
+    protected static void InvokeRpcRpcTimeCountdown(NetworkBehaviour obj, NetworkReader reader)
+    {
+        if (!NetworkClient.active)
+        {
+            Debug.LogError("RPC RpcTimeCountdown called on server.");
+            return;
+        }
+        ((MainGameObserver)(object)obj).RpcTimeCountdown((int)reader.ReadPackedUInt32());
+    }
+
+    protected static void InvokeRpcRpcEndGame(NetworkBehaviour obj, NetworkReader reader)
+    {
+        if (!NetworkClient.active)
+        {
+            Debug.LogError("RPC RpcEndGame called on server.");
+            return;
+        }
+        ((MainGameObserver)(object)obj).RpcEndGame();
+    }
+
+    protected static void InvokeRpcRpcNoReward(NetworkBehaviour obj, NetworkReader reader)
+    {
+        if (!NetworkClient.active)
+        {
+            Debug.LogError("RPC RpcNoReward called on server.");
+            return;
+        }
+        ((MainGameObserver)(object)obj).RpcNoReward();
+    }
+
+    public void CallRpcTimeCountdown(int _currentTimeInGame)
+    {
+        if (!NetworkServer.active)
+        {
+            Debug.LogError("RPC Function RpcTimeCountdown called on client.");
+            return;
+        }
+        NetworkWriter networkWriter = new NetworkWriter();
+        networkWriter.Write((short)0);
+        networkWriter.Write((short)MsgType.Rpc);
+        networkWriter.WritePackedUInt32((uint)kRpcRpcTimeCountdown);
+        networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
+        networkWriter.WritePackedUInt32((uint)_currentTimeInGame);
+        base.SendRPCInternal(networkWriter, 0, "RpcTimeCountdown");
+    }
+
+    public void CallRpcEndGame()
+    {
+        if (!NetworkServer.active)
+        {
+            Debug.LogError("RPC Function RpcEndGame called on client.");
+            return;
+        }
+        NetworkWriter networkWriter = new NetworkWriter();
+        networkWriter.Write((short)0);
+        networkWriter.Write((short)MsgType.Rpc);
+        networkWriter.WritePackedUInt32((uint)kRpcRpcEndGame);
+        networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
+        base.SendRPCInternal(networkWriter, 0, "RpcEndGame");
+    }
+
+    public void CallRpcNoReward()
+    {
+        if (!NetworkServer.active)
+        {
+            Debug.LogError("RPC Function RpcNoReward called on client.");
+            return;
+        }
+        NetworkWriter networkWriter = new NetworkWriter();
+        networkWriter.Write((short)0);
+        networkWriter.Write((short)MsgType.Rpc);
+        networkWriter.WritePackedUInt32((uint)kRpcRpcNoReward);
+        networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
+        base.SendRPCInternal(networkWriter, 0, "RpcNoReward");
+    }
+
+    public UInt16 NetworkscoreTeamA
+    {
+        get
+        {
+            return this.scoreTeamA;
+        }
+        set
+        {
+            UInt16 b = value;
+            ref UInt16 c = ref this.scoreTeamA;
+            int d = 1;
+            if (NetworkServer.localClientActive && !base.syncVarHookGuard)
+            {
+                base.syncVarHookGuard = true;
+                this.UpdateScoreTeamA(value);
+                base.syncVarHookGuard = false;
+            }
+            base.SetSyncVar<UInt16>(b, ref c, (uint)d);
+        }
+    }
+
+    public UInt16 NetworkscoreTeamB
+    {
+        get
+        {
+            return this.scoreTeamB;
+        }
+        set
+        {
+            UInt16 b = value;
+            ref UInt16 c = ref this.scoreTeamB;
+            int d = 2;
+            if (NetworkServer.localClientActive && !base.syncVarHookGuard)
+            {
+                base.syncVarHookGuard = true;
+                this.UpdateScoreTeamB(value);
+                base.syncVarHookGuard = false;
+            }
+            base.SetSyncVar<UInt16>(b, ref c, (uint)d);
+        }
+    }
+
+    protected static void InvokeSyncListlistPosTeamA(NetworkBehaviour obj, NetworkReader reader)
+    {
+        if (!NetworkClient.active)
+        {
+            Debug.LogError("SyncList listPosTeamA called on server.");
+            return;
+        }
+        ((MainGameObserver)(object)obj).listPosTeamA.HandleMsg(reader);
+    }
+
+    protected static void InvokeSyncListlistPosTeamB(NetworkBehaviour obj, NetworkReader reader)
+    {
+        if (!NetworkClient.active)
+        {
+            Debug.LogError("SyncList listPosTeamB called on server.");
+            return;
+        }
+        ((MainGameObserver)(object)obj).listPosTeamB.HandleMsg(reader);
+    }
+
+    public override float GetNetworkSendInterval()
+    {
+        return 0.1f;
+    }
+
+    static MainGameObserver()
+    {
+        kRpcRpcTimeCountdown = -442551273;
+        NetworkBehaviour.RegisterRpcDelegate(typeof(MainGameObserver), kRpcRpcTimeCountdown, new NetworkBehaviour.CmdDelegate(InvokeRpcRpcTimeCountdown));
+        kRpcRpcEndGame = 1432470664;
+        NetworkBehaviour.RegisterRpcDelegate(typeof(MainGameObserver), kRpcRpcEndGame, new NetworkBehaviour.CmdDelegate(InvokeRpcRpcEndGame));
+        kRpcRpcNoReward = -219063291;
+        NetworkBehaviour.RegisterRpcDelegate(typeof(MainGameObserver), kRpcRpcNoReward, new NetworkBehaviour.CmdDelegate(InvokeRpcRpcNoReward));
+        kListlistPosTeamA = 889417360;
+        NetworkBehaviour.RegisterSyncListDelegate(typeof(MainGameObserver), kListlistPosTeamA, new NetworkBehaviour.CmdDelegate(InvokeSyncListlistPosTeamA));
+        kListlistPosTeamB = 939750217;
+        NetworkBehaviour.RegisterSyncListDelegate(typeof(MainGameObserver), kListlistPosTeamB, new NetworkBehaviour.CmdDelegate(InvokeSyncListlistPosTeamB));
+        NetworkCRC.RegisterBehaviour("MainGameObserver", 0);
+    }
+
+    public override bool OnSerialize(NetworkWriter writer, bool forceAll)
+    {
+        bool flag;
+        if (forceAll)
+        {
+            writer.WritePackedUInt32((uint)this.scoreTeamA);
+            writer.WritePackedUInt32((uint)this.scoreTeamB);
+            Unity.GeneratedNetworkCode._WriteStructTeamNetworkStartPos_MainGameObserver(writer, this.listPosTeamA);
+            Unity.GeneratedNetworkCode._WriteStructTeamNetworkStartPos_MainGameObserver(writer, this.listPosTeamB);
+            return true;
+        }
+        flag = false;
+        if ((base.syncVarDirtyBits & 1u) != 0u)
+        {
+            if (!flag)
+            {
+                writer.WritePackedUInt32(base.syncVarDirtyBits);
+                flag = true;
+            }
+            writer.WritePackedUInt32((uint)this.scoreTeamA);
+        }
+        if ((base.syncVarDirtyBits & 2u) != 0u)
+        {
+            if (!flag)
+            {
+                writer.WritePackedUInt32(base.syncVarDirtyBits);
+                flag = true;
+            }
+            writer.WritePackedUInt32((uint)this.scoreTeamB);
+        }
+        if ((base.syncVarDirtyBits & 4u) != 0u)
+        {
+            if (!flag)
+            {
+                writer.WritePackedUInt32(base.syncVarDirtyBits);
+                flag = true;
+            }
+            Unity.GeneratedNetworkCode._WriteStructTeamNetworkStartPos_MainGameObserver(writer, this.listPosTeamA);
+        }
+        if ((base.syncVarDirtyBits & 8u) != 0u)
+        {
+            if (!flag)
+            {
+                writer.WritePackedUInt32(base.syncVarDirtyBits);
+                flag = true;
+            }
+            Unity.GeneratedNetworkCode._WriteStructTeamNetworkStartPos_MainGameObserver(writer, this.listPosTeamB);
+        }
+        if (!flag)
+        {
+            writer.WritePackedUInt32(base.syncVarDirtyBits);
+        }
+        return flag;
+    }
+
+    public override void OnDeserialize(NetworkReader reader, bool initialState)
+    {
+        if (initialState)
+        {
+            this.scoreTeamA = (UInt16)reader.ReadPackedUInt32();
+            this.scoreTeamB = (UInt16)reader.ReadPackedUInt32();
+            Unity.GeneratedNetworkCode._ReadStructTeamNetworkStartPos_MainGameObserver(reader, this.listPosTeamA);
+            Unity.GeneratedNetworkCode._ReadStructTeamNetworkStartPos_MainGameObserver(reader, this.listPosTeamB);
+            return;
+        }
+        int num = (int)reader.ReadPackedUInt32();
+        if ((num & 1) != 0)
+        {
+            this.UpdateScoreTeamA((UInt16)reader.ReadPackedUInt32());
+        }
+        if ((num & 2) != 0)
+        {
+            this.UpdateScoreTeamB((UInt16)reader.ReadPackedUInt32());
+        }
+        if ((num & 4) != 0)
+        {
+            Unity.GeneratedNetworkCode._ReadStructTeamNetworkStartPos_MainGameObserver(reader, this.listPosTeamA);
+        }
+        if ((num & 8) != 0)
+        {
+            Unity.GeneratedNetworkCode._ReadStructTeamNetworkStartPos_MainGameObserver(reader, this.listPosTeamB);
+        }
+    }
+    #endregion
 }

@@ -5,7 +5,6 @@
  * range, losing the target or overheating switches the beam off through CancelFire. The gun's id
  * changes are copied onto the bullet, and the car's death event also cancels the beam.
  */
-using Photon;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -141,7 +141,7 @@ public class PrepareBattleUI : MonoBehaviour {
 			lbNumBest.text = SGLocalDataManager.LoadData<int>(LocalDataType.BestKill) + string.Empty;
 		} else {
 			rightPracticeUI.SetActive(false);
-			if (GarageSceneController.Instance.currentGameMode != GameMode.Training)
+			if (GarageSceneController.Instance.currentGameMode != GameMode.Practice)
 				teamSelectionUI.SetActive(true);
 			InvokeRepeating("OnLoadTeam", 0, 1);
 			int idMap = currentRoom.GetVariable("mapId").GetIntValue();

@@ -2,7 +2,6 @@
  * Mine layer that scales explosive damage by the gunner's grenade bonus when initialised. It
  * always drops the target and the critical flag and aligns each mine with the gun's parent.
  */
-using Photon;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-using CarPro;
 using UnityEngine;
 
 public class RadarDetect : MonoBehaviour

@@ -2,7 +2,6 @@
  * BaseGun with no behaviour of its own: updating and firing pass the same arguments straight to
  * the base gun.
  */
-using Photon;
 using System.Collections.Generic;
 using UnityEngine;
 

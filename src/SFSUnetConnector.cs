@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using System.Collections;
+using Sfs2X;
 using Sfs2X.Core;
 using Sfs2X.Entities.Data;
 using Sfs2X.Entities;

@@ -5,6 +5,7 @@ using Pathfinding;
 public enum GameMode {
 	None = -1,
 	SoloDeathMatch = 0,
+	DeathMatch = SoloDeathMatch,
 	TeamDeathMatch = 1,
 	CaptureThePoint = 2,
 	Practice = 10
@@ -13,7 +14,9 @@ public enum GameMode {
 public enum Team {
 	None = -1,
 	TeamA = 0,
-	TeamB = 1
+	TeamB = 1,
+	A = TeamA,
+	B = TeamB
 }
 
 public enum UIDialogName {

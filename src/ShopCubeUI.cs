@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using RALNEREX.SFS2X.Network;
 
 public class ShopCubeUI : MonoBehaviour {
 	public Text TextClasscicCubePrice1;
@@ -10,8 +11,7 @@ public class ShopCubeUI : MonoBehaviour {
 	private ConfigShopRecord shop;
 	void Start()
 	{
-		ConfigShopRecord shopRecord = SGConfigManager.configShop as ConfigShopRecord;
-		shop = shopRecord.GetConfigByID(1);
+		shop = SGConfigManager.configShop.GetConfigByID(1);
 		TextClasscicCubePrice1.text = "" + shop.costBuyLootCommon;
 		int discount = shop.costBuyLootCommonMax / 10;
 		TextClasscicCubePrice5.text = "" + (shop.costBuyLootCommonMax - discount);

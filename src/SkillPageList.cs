@@ -44,7 +44,7 @@ public class SkillPageList : MonoBehaviour
                 var id = i + 1;
 
                 //Request buy skill page
-                OverloadSFS.Instance.Request(new BuySkillPageRequest(id), (res, state, unit) =>
+                OverloadSFS.Instance.Request<BuySkillPageResponse>(new BuySkillPageRequest(id), (res, state, unit) =>
                 {
                     if (state == SGSFRequestUnit.State.Completed)
                     {

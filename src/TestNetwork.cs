@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Network;
 using Sfs2X;
 using Sfs2X.Core;
 using Sfs2X.Entities;
@@ -83,6 +82,12 @@ public class TestNetwork : MonoBehaviour
 								GarageSceneController.Instance.playerPropComp.lbGem.text = SGPlayersManager.Instance.PlayerMe.Property.Gem.ToString();
 								GarageSceneController.Instance.playerPropComp.lbLevel.text = SGPlayersManager.Instance.PlayerMe.Property.Level.ToString();
 								GarageSceneController.Instance.ExpChanged(SGPlayersManager.Instance.PlayerMe.Property.Exp);
+							}
+							else
+							{
+								// From the login scene, the garage opens once the profile is filled.
+								OpenCubeUI.isFromLoginScene = true;
+								SGSceneManager.LoadLevel(SceneName.Garage);
 							}
 						}
 						else

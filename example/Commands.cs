@@ -1,0 +1,104 @@
+// Typed commands that stand for a player's clicks and reads of the screen:
+//   call <Component>.<Method> [args...]   clicks: calls the method on the first live component
+//   type <Component>.<field> <text>       types into an InputField (or sets a string field)
+//   wait <seconds>                         lets the game run
+//   show <Component>                       prints the component's labels (Text, InputField, Toggle)
+//   scene                                  prints the active scene
+// After each command the game runs for a short moment, as it would between two clicks.
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Example
+{
+    public static class Commands
+    {
+        const BindingFlags Members = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
+
+        public static void Execute(string line, TextWriter output)
+        {
+            string[] parts = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length == 0) return;
+            try
+            {
+                switch (parts[0])
+                {
+                    case "call": Call(parts[1], parts.Length > 2 ? parts[2].Split(' ') : new string[0], output); break;
+                    case "type": Type(parts[1], parts.Length > 2 ? parts[2] : string.Empty, output); break;
+                    case "wait": Host.Run(float.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture)); return;
+                    case "show": Show(parts[1], output); return;
+                    case "scene": output.WriteLine(UnityEngine.SceneManagement.SceneManager.GetActiveScene().name); return;
+                    default: output.WriteLine("unknown command: " + parts[0]); return;
+                }
+            }
+            catch (Exception e)
+            {
+                output.WriteLine("error: " + (e.InnerException ?? e).Message);
+            }
+            Host.Run(0.5f);
+        }
+
+        public static Component Find(string typeName)
+        {
+            System.Type type = typeof(GarageSceneController).Assembly.GetType(typeName)
+                ?? typeof(Text).Assembly.GetTypes().FirstOrDefault(t => t.Name == typeName);
+            if (type == null) throw new ArgumentException("no component type " + typeName);
+            Component found = UnityEngine.Object.FindObjectsOfType(type).Cast<Component>()
+                .FirstOrDefault(c => c.gameObject.activeInHierarchy)
+                ?? UnityEngine.Object.FindObjectsOfType(type).Cast<Component>().FirstOrDefault();
+            if (found == null) throw new ArgumentException("no live " + typeName);
+            return found;
+        }
+
+        static void Call(string target, string[] args, TextWriter output)
+        {
+            int dot = target.LastIndexOf('.');
+            Component c = Find(target.Substring(0, dot));
+            string name = target.Substring(dot + 1);
+            MethodInfo m = c.GetType().GetMethods(Members | BindingFlags.Static)
+                .FirstOrDefault(x => x.Name == name && x.GetParameters().Length == args.Length);
+            if (m == null) throw new ArgumentException("no method " + target + " with " + args.Length + " argument(s)");
+            object[] values = m.GetParameters().Select((p, i) => Convert(args[i], p.ParameterType)).ToArray();
+            object result = m.Invoke(m.IsStatic ? null : c, values);
+            if (result is System.Collections.IEnumerator routine) ((MonoBehaviour)c).StartCoroutine(routine);
+        }
+
+        static object Convert(string text, System.Type type)
+        {
+            if (type.IsEnum) return Enum.Parse(type, text);
+            if (type == typeof(bool)) return text == "true" || text == "1";
+            return System.Convert.ChangeType(text, type, System.Globalization.CultureInfo.InvariantCulture);
+        }
+
+        static void Type(string target, string text, TextWriter output)
+        {
+            int dot = target.LastIndexOf('.');
+            Component c = Find(target.Substring(0, dot));
+            FieldInfo f = c.GetType().GetField(target.Substring(dot + 1), Members);
+            if (f == null) throw new ArgumentException("no field " + target);
+            object value = f.GetValue(c);
+            if (value is InputField input) input.text = text;
+            else f.SetValue(c, text);
+        }
+
+        static void Show(string typeName, TextWriter output)
+        {
+            Component c = Find(typeName);
+            for (System.Type t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+            {
+                foreach (FieldInfo f in t.GetFields(Members | BindingFlags.DeclaredOnly))
+                {
+                    object v = f.GetValue(c);
+                    string text = v is Text label && label ? label.text
+                        : v is InputField input && input ? input.text
+                        : v is Toggle toggle && toggle ? toggle.isOn.ToString()
+                        : v is TMPro.TextMeshProUGUI tmp && tmp ? tmp.text : null;
+                    if (text != null) output.WriteLine(f.Name + ": " + text);
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,4 @@
+public class ConfigCarSoundRecord
+{
+    public int idCar;
+}
