@@ -7,7 +7,7 @@ using UnityEngine.UI;
 
 namespace Example
 {
-    public static class Scenes
+    public static partial class Scenes
     {
         /// <summary>The guest uid the login scene's TestNetwork logs in with (an inspector value).</summary>
         public static string Uid = "00000000-0000-0000-0000-000000000000";
@@ -17,7 +17,15 @@ namespace Example
             Host.RegisterScene(SceneName.Login, BuildLogin);
             Host.RegisterScene(SceneName.Loading, BuildLoading);
             Host.RegisterScene(SceneName.Garage, BuildGarage);
+            RegisterPracticeScenes();
+            RegisterOnlineScenes();
+            RegisterServerScene();
         }
+
+        // The practice, online-map and match-server scenes (Scenes.Practice.cs, Scenes.Online.cs, Scenes.Server.cs).
+        static partial void RegisterPracticeScenes();
+        static partial void RegisterOnlineScenes();
+        static partial void RegisterServerScene();
 
         public static GameObject Obj(string name, Transform parent = null)
         {
@@ -32,6 +40,7 @@ namespace Example
             GameObject global = Obj("GlobalData");
             global.AddComponent<GlobalData>();
             global.AddComponent<OverloadSFS>();
+            Obj("Music").AddComponent<CustomMusicController>();
 
             // The lobby's root canvas with the shared message box, dialogs and notifications.
             GameObject ui = Obj("UIManager");
@@ -64,14 +73,6 @@ namespace Example
         static void BuildLoading()
         {
             Obj("LoadingScene").AddComponent<LoadingSceneController>();
-        }
-
-        static void BuildGarage()
-        {
-            GameObject garage = Obj("GarageUI");
-            garage.AddComponent<GarageSceneController>();
-            garage.AddComponent<InvitationController>();
-            garage.AddComponent<BuddyController>();
         }
     }
 }
