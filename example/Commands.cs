@@ -1,5 +1,6 @@
 // Typed commands that stand for a player's clicks and reads of the screen:
 //   call <Component>.<Method> [args...]   clicks: calls the method on the first live component
+//                                          (<Component>[n] picks the n-th live one, from 0)
 //   type <Component>.<field> <text>       types into an InputField (or sets a string field)
 //   wait <seconds>                         lets the game run
 //   show <Component>                       prints the component's labels (Text, InputField, Toggle)
@@ -43,12 +44,19 @@ namespace Example
 
         public static Component Find(string typeName)
         {
+            int index = 0;
+            int bracket = typeName.IndexOf('[');
+            if (bracket > 0)
+            {
+                index = int.Parse(typeName.Substring(bracket + 1, typeName.Length - bracket - 2));
+                typeName = typeName.Substring(0, bracket);
+            }
             System.Type type = typeof(GarageSceneController).Assembly.GetType(typeName)
                 ?? typeof(Text).Assembly.GetTypes().FirstOrDefault(t => t.Name == typeName);
             if (type == null) throw new ArgumentException("no component type " + typeName);
-            Component found = UnityEngine.Object.FindObjectsOfType(type).Cast<Component>()
-                .FirstOrDefault(c => c.gameObject.activeInHierarchy)
-                ?? UnityEngine.Object.FindObjectsOfType(type).Cast<Component>().FirstOrDefault();
+            Component[] all = UnityEngine.Object.FindObjectsOfType(type).Cast<Component>().ToArray();
+            Component[] live = all.Where(c => c.gameObject.activeInHierarchy).ToArray();
+            Component found = (live.Length > 0 ? live : all).ElementAtOrDefault(index);
             if (found == null) throw new ArgumentException("no live " + typeName);
             return found;
         }
