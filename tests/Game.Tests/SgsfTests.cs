@@ -1,0 +1,124 @@
+// The typed $SG channel as the client joins it: OverloadSFS sends each request under "$SG", the
+// stand-in server answers with $H = [true, errorCode, id, type], and the manager matches the reply
+// to its request by id and reads it into the request's response type; pushed messages
+// ($H = [false, errorCode, type]) go to the handler registered for their type.
+using System.Linq;
+using RALNEREX.SFS2X.Network;
+using Sfs2X;
+using Sfs2X.Entities.Data;
+using Sfs2X.Requests;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class SgsfTests
+    {
+        [Fact]
+        public void RepliesAreMatchedToTheirRequestsByIdAndReadIntoTheirTypes()
+        {
+            TestHost.StartInGarage("sgsf-match");
+            StandInServer.Profile profile = TestHost.Profile("sgsf-match");
+            int chip = profile.Chips.Keys.First();
+            UpgradeChipRequest upgrade = new UpgradeChipRequest(chip);
+            BuySkillPageRequest page = new BuySkillPageRequest(2);
+            UpgradeChipResponse upgraded = null;
+            BuySkillPageResponse bought = null;
+
+            // Both go out in one frame, so both replies come back in one batch of events.
+            OverloadSFS.Instance.Request<UpgradeChipResponse>(upgrade, (res, state, unit) => upgraded = res);
+            OverloadSFS.Instance.Request<BuySkillPageResponse>(page, (res, state, unit) => bought = res);
+            Assert.True(Host.RunUntil(() => upgraded != null && bought != null, 1f));
+
+            Assert.Equal((upgrade.RequestId, SGSFResponseType.UPGRADE_CHIP, SGSFErrorCode.SUCCESS), (upgraded.Id, upgraded.Type, upgraded.ErrorCode));
+            Assert.Equal((2, profile.Scrap, profile.Coin), (upgraded.chipLevel, upgraded.userScrap, upgraded.userCoin));
+            Assert.Equal((page.RequestId, SGSFResponseType.BUY_SKILL_PAGE), (bought.Id, bought.Type));
+            Assert.Equal((profile.Gem, 2), (bought.newGem, bought.tableID));
+            Assert.Empty(OverloadSFS.Instance.RequestManager);
+        }
+
+        [Fact]
+        public void ARefusalTakesItsErrorCodeFromTheHeaderAndLeavesTheBodyUnread()
+        {
+            TestHost.StartInGarage("sgsf-refused");
+            TestHost.Profile("sgsf-refused").Gem = 0;
+            BuySkillPageResponse bought = null;
+            SGSFRequestUnit.State state = SGSFRequestUnit.State.Requesting;
+
+            OverloadSFS.Instance.Request<BuySkillPageResponse>(new BuySkillPageRequest(2), (res, s, unit) => { bought = res; state = s; });
+            Assert.True(Host.RunUntil(() => bought != null, 1f));
+
+            Assert.Equal((SGSFRequestUnit.State.Completed, SGSFErrorCode.NOT_ENOUGH_GEM), (state, bought.ErrorCode));
+            Assert.Equal((0, 0), (bought.newGem, bought.tableID));
+            Assert.DoesNotContain(Host.Logs, l => l.Contains("Could not"));
+        }
+
+        [Fact]
+        public void APushedMessageGoesToTheHandlerOfItsType()
+        {
+            GarageSceneController garage = TestHost.StartInGarage("sgsf-push");
+
+            // The match's reward message, as a match host sends it: this guest, 2 kills, 3 minutes.
+            OverloadSFS.Instance.SendMessageToServer(new MessageRequestRewardMatch(false, false,
+                Array("sgsf-push"), Array((short)2), Array((short)2), Array((short)0), Array((short)3), new SFSArray()));
+            Assert.True(Host.RunUntil(() => SGPlayersManager.Instance.PlayerMe.Property.HasReward, 1f));
+
+            StandInServer.Profile profile = TestHost.Profile("sgsf-push");
+            Assert.Equal((profile.Exp, profile.Level), (SGPlayersManager.Instance.PlayerMe.Property.Exp, SGPlayersManager.Instance.PlayerMe.Property.Level));
+            Assert.Equal(profile.Coin.ToString(), garage.playerPropComp.lbCoin.text);
+            Assert.Equal(profile.Level.ToString(), garage.playerPropComp.lbLevel.text);
+        }
+
+        [Fact]
+        public void ARequestLeftUnansweredTimesOutOnTheFrameLoopAfterItsTimeout()
+        {
+            TestHost.StartInGarage("sgsf-timeout");
+            // Logged out, the guest keeps the connection, but the server answers none of its requests.
+            OverloadSFS.Instance.Logout();
+            Host.Run(0.1f);
+            LoginViaGuessResponse reply = null;
+            SGSFRequestUnit.State? state = null;
+
+            OverloadSFS.Instance.Request<LoginViaGuessResponse>(new LoginViaGuessRequest(), (res, s, unit) => { reply = res; state = s; });
+            Host.Run(14.9f);
+            Assert.Null(state);
+            Assert.True(Host.RunUntil(() => state != null, 0.2f));
+
+            Assert.Equal(SGSFRequestUnit.State.Timeout, state);
+            Assert.Null(reply);
+            Assert.Empty(OverloadSFS.Instance.RequestManager);
+        }
+
+        [Fact]
+        public void ARefusedLoginKeepsTheClientOnTheLoginScene()
+        {
+            TestHost.StartInGarage("sgsf-twice");
+            // The client goes back to its login scene (as after a network error) while the same guest
+            // logs in from another device: the server refuses the second login of that name.
+            OverloadSFS.Instance.ForceBackToLogin();
+            SmartFox elsewhere = new SmartFox();
+            elsewhere.Connect("127.0.0.1", 9933);
+            elsewhere.ProcessEvents();
+            elsewhere.Send(new LoginRequest("sgsf-twice", string.Empty, "BaseExample"));
+
+            Assert.True(Host.RunUntil(() => Host.Logs.Exists(l => l.Contains("Login failed: User already logged in")), 5f),
+                string.Join("\n", Host.Logs));
+            Host.Run(2f);
+            Assert.Equal(SceneName.Login, SceneManager.GetActiveScene().name);
+            Assert.Null(SGPlayersManager.Instance.PlayerMe);
+            Assert.Null(OverloadSFS.MySelf);
+        }
+
+        static ISFSArray Array(params object[] values)
+        {
+            SFSArray a = new SFSArray();
+            foreach (object v in values)
+            {
+                if (v is short s) a.AddShort(s);
+                else a.AddUtfString((string)v);
+            }
+            return a;
+        }
+    }
+}
