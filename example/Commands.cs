@@ -1,6 +1,8 @@
 // Typed commands that stand for a player's clicks and reads of the screen:
 //   call <Component>.<Method> [args...]   clicks: calls the method on the first live component
 //                                          (<Component>[n] picks the n-th live one, from 0)
+//   click <Component>.<field>[i]           clicks the Button or Toggle held in that field (the i-th of an array)
+//   click <GameObject path>                clicks the Button or Toggle on that object (e.g. GarageUI/ChipTabs/Weapon)
 //   type <Component>.<field> <text>       types into an InputField (or sets a string field)
 //   wait <seconds>                         lets the game run
 //   show <Component>                       prints the component's labels (Text, InputField, Toggle)
@@ -28,6 +30,7 @@ namespace Example
                 switch (parts[0])
                 {
                     case "call": Call(parts[1], parts.Length > 2 ? parts[2].Split(' ') : new string[0], output); break;
+                    case "click": Click(parts[1], output); break;
                     case "type": Type(parts[1], parts.Length > 2 ? parts[2] : string.Empty, output); break;
                     case "wait": Host.Run(float.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture)); return;
                     case "show": Show(parts[1], output); return;
@@ -79,6 +82,35 @@ namespace Example
             if (type.IsEnum) return Enum.Parse(type, text);
             if (type == typeof(bool)) return text == "true" || text == "1";
             return System.Convert.ChangeType(text, type, System.Globalization.CultureInfo.InvariantCulture);
+        }
+
+        static void Click(string target, TextWriter output)
+        {
+            object value;
+            int dot = target.IndexOf('.');
+            if (dot < 0)
+            {
+                GameObject go = GameObject.Find(target);
+                if (go == null) throw new ArgumentException("no live object " + target);
+                value = go.GetComponent<Selectable>();
+            }
+            else
+            {
+                Component c = Find(target.Substring(0, dot));
+                string name = target.Substring(dot + 1);
+                int index = -1, bracket = name.IndexOf('[');
+                if (bracket > 0)
+                {
+                    index = int.Parse(name.Substring(bracket + 1, name.Length - bracket - 2));
+                    name = name.Substring(0, bracket);
+                }
+                FieldInfo f = c.GetType().GetField(name, Members);
+                if (f == null) throw new ArgumentException("no field " + target);
+                value = index >= 0 ? ((Array)f.GetValue(c)).GetValue(index) : f.GetValue(c);
+            }
+            if (!(value is Selectable control) || !(value is UnityEngine.EventSystems.IPointerClickHandler click)) throw new ArgumentException(target + " is no Button or Toggle");
+            if (!control.interactable || !control.gameObject.activeInHierarchy) output.WriteLine(target + " can't be clicked now");
+            click.OnPointerClick(null);
         }
 
         static void Type(string target, string text, TextWriter output)

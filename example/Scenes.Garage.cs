@@ -14,12 +14,13 @@ namespace Example
             GarageSceneController controller = garage.AddComponent<GarageSceneController>();
             garage.AddComponent<InvitationController>();
             garage.AddComponent<BuddyController>();
-            WireGarageMenus(controller);
             WireCars(controller);
             WireChips(controller);
             WireSkills(controller);
             WireShop(controller);
             WireRooms(controller);
+            // The menus link the panels that the parts above made.
+            WireGarageMenus(controller);
         }
 
         static partial void WireGarageMenus(GarageSceneController garage);

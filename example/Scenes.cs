@@ -20,6 +20,8 @@ namespace Example
             RegisterPracticeScenes();
             RegisterOnlineScenes();
             RegisterServerScene();
+            Prefabs.Register();
+            OnlinePrefabs.Register();
         }
 
         // The practice, online-map and match-server scenes (Scenes.Practice.cs, Scenes.Online.cs, Scenes.Server.cs).
@@ -50,7 +52,7 @@ namespace Example
             BuildMessageBox(ui.transform);
             Obj("Loading", ui.transform);
             uiManager.uiDialogManager = Obj("UIDialogManager", ui.transform).AddComponent<UIDialogManager>();
-            Obj("ExpUI", uiManager.uiDialogManager.transform).AddComponent<ExpUI>().gameObject.SetActive(false);
+            BuildExpUI(uiManager.uiDialogManager.transform);
             uiManager.uiNotificationManager = Obj("UINotification", ui.transform).AddComponent<UINotification>();
 
             Obj("Login").AddComponent<TestNetwork>().uid = Uid;

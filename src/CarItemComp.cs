@@ -149,6 +149,7 @@ public class CarItemComp : MonoBehaviour
             return;
         }
         ConfigSkinRecord skin = skins[idxSkin];
+        skin.isOwned = SGPlayersManager.Instance.PlayerMe != null && SGPlayersManager.Instance.PlayerMe.ListOwnedSkins.Contains(skin.id);
         Texture texture = Resources.Load<Texture>("Sprites/Skins/" + skin.skinBody);
         Transform mesh = carModel != null ? carModel.transform.FindChild("Mesh") : null;
         if (texture != null && mesh != null)

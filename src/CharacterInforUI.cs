@@ -14,7 +14,7 @@ public class CharacterInforUI : MonoBehaviour
 	public ChipUI chipUI;
 
 	private int tempCarID;
-	private CarChipDetail carChipDetail;
+	private CarChipDetail carChipDetail = new CarChipDetail();
 	List<ChipUI> listChipItem = new List<ChipUI>();
 	List<ChipUI> listCarChip = new List<ChipUI>();
 	List<ChipUI> listCarChipWeapon = new List<ChipUI>();

@@ -125,7 +125,7 @@ public class ChipListUI : MonoBehaviour
 		}
 		for (int i = 0; i < ListChipItem.Count; i++)
 		{
-			ListChipItem[i].gameObject.SetActive(false);
+			ListChipItem[i].IsConvert = true;
 		}
 		if (Singleton<SGPlayersManager>.Instance.PlayerMe.InventoryChip.listChips.Count <= 0)
 		{
@@ -135,6 +135,7 @@ public class ChipListUI : MonoBehaviour
 		foreach (KeyValuePair<int, int> listChip in inventoryChip.listChips)
 		{
 			ChipUI orCreateNewChipItem = GetOrCreateNewChipItem();
+			orCreateNewChipItem.IsConvert = false;
 			orCreateNewChipItem.ChipData = new ConfigChipRecord().GetChipRecordByID(listChip.Key);
 			orCreateNewChipItem.ChipLevel = listChip.Value;
 			orCreateNewChipItem.TextChipName.color = ChipNameRarityColors[orCreateNewChipItem.ChipRarity];
@@ -356,9 +357,11 @@ public class ChipListUI : MonoBehaviour
 			ButtonEquip.interactable = false;
 			ButtonRemove.gameObject.SetActive(false);
 			ButtonUpgrade.interactable = false;
+			ButtonApply.interactable = true;
 			break;
 		case "Remove":
 			OnRemoveChip();
+			ButtonApply.interactable = true;
 			break;
 		case "Upgrade":
 			OnShowInforUpgradeChip(selectedChipUI);
@@ -420,6 +423,7 @@ public class ChipListUI : MonoBehaviour
 				{
 					DisableAllButtons();
 					ButtonApply.interactable = false;
+					Singleton<SGPlayersManager>.Instance.PlayerMe.CarChip.SetCarChips(_carID, _listBodyChips, _listWeaponChips, _listSpecificChips, Singleton<SGPlayersManager>.Instance.PlayerMe.InventoryChip);
 					if (TotalBonusUI.OnChipChanged != null)
 					{
 						TotalBonusUI.OnChipChanged();
@@ -443,6 +447,10 @@ public class ChipListUI : MonoBehaviour
 				if (res.ErrorCode == SGSFErrorCode.NONE)
 				{
 					selectedChipUI.ChipLevel = res.chipLevel;
+					Singleton<SGPlayersManager>.Instance.PlayerMe.InventoryChip.listChips[chipID] = res.chipLevel;
+					Singleton<SGPlayersManager>.Instance.PlayerMe.CarChip.UpdateLevels(Singleton<SGPlayersManager>.Instance.PlayerMe.InventoryChip);
+					Singleton<SGPlayersManager>.Instance.PlayerMe.Property.Scrap = res.userScrap;
+					Singleton<SGPlayersManager>.Instance.PlayerMe.Property.Coin = res.userCoin;
 					lbScrapValue.text = res.userScrap + string.Empty;
 					ManualSingletonMono<GarageSceneController>.Instance.playerPropComp.lbCoin.text = res.userCoin + string.Empty;
 					OnShowInforUpgradeChip(selectedChipUI);

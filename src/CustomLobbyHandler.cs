@@ -73,7 +73,7 @@ public class CustomLobbyHandler : MonoBehaviour {
         
 
 		if(currentRoom.ContainsVariable("mapId")){
-            int mapId = currentRoom.GetVariable("mapId").GetIntValue();
+            int mapId = curSelectedIndexMap = currentRoom.GetVariable("mapId").GetIntValue();
 			var map = SGConfigManager.configMaps.GetMapByID(mapId);
 			if(map != null){
 				lbMapName.text = map.titleName;
@@ -496,6 +496,7 @@ public class CustomLobbyHandler : MonoBehaviour {
     }
 
     private void ChangeMap(int _mapId) {
+        curSelectedIndexMap = _mapId;
         ConfigMapRecord map = SGConfigManager.configMaps.GetMapByID(_mapId);
         if (map != null) {
             imgMap.sprite = SpriteRepository.GetMapSprite(map.iconName);

@@ -43,8 +43,8 @@ public class MessageResponseRewardMatch : SGSFBaseMessageFromServer
             }
 
             Singleton<SGPlayersManager>.Instance.PlayerMe.Property.HasReward = true;
-            Singleton<SGPlayersManager>.Instance.PlayerMe.Property.Exp = userEXP;
             Singleton<SGPlayersManager>.Instance.PlayerMe.Property.Level = userLevel;
+            Singleton<SGPlayersManager>.Instance.PlayerMe.Property.Exp = userEXP;
             Singleton<SGPlayersManager>.Instance.PlayerMe.Property.Coin = userCoin;
             Singleton<SGPlayersManager>.Instance.PlayerMe.Property.LootLevelUp = userLootLevelUp;
         }

@@ -40,6 +40,7 @@ public class OpenCubeUI : MonoBehaviour {
 
 			if(isFromLoginScene)
 			{
+				isFromLoginScene = false;
 				int current = GetCurrentOpenBoxTypeRemain(LootBoxType.LEVEL_UP);
 				if (current > 0)
 				{
@@ -212,6 +213,11 @@ public class OpenCubeUI : MonoBehaviour {
 				{
 					hasEpic = false;
 					itemCount = res.arrReward.Size();
+					// The server took one cube and added the rewards.
+					PlayerMeModel me = Singleton<SGPlayersManager>.Instance.PlayerMe;
+					if (lootBoxType == LootBoxType.COMMON) me.Property.LootCommon--;
+					else if (lootBoxType == LootBoxType.RARE) me.Property.LootRare--;
+					else me.Property.LootLevelUp--;
 					for (int i = 0; i < res.arrReward.Size(); i++)
 					{
 						ISFSObject obj = res.arrReward.GetSFSObject(i);
@@ -220,6 +226,7 @@ public class OpenCubeUI : MonoBehaviour {
 							var Item = ListCubeItem[i];
 							Item.InitState();
 							Item.SetInfo("Coins", string.Empty + obj.GetInt("coin"), ItemIcons[CoinIcon]);
+							me.Property.Coin += obj.GetInt("coin");
 							Item.SetRarityColor(1);
 						}
 						else if (obj.ContainsKey("newChip"))
@@ -228,6 +235,7 @@ public class OpenCubeUI : MonoBehaviour {
 							Item.InitState();
 							ConfigChipRecord chipRecord = new ConfigChipRecord();
 							ConfigChipRecord chip = chipRecord.GetChipRecordByID(obj.GetInt("newChip"));
+							me.InventoryChip.listChips[chip.id] = 1;
                             Item.SetInfo("Chip", chip.name, ChipInfos.GetIconByTypeAndRarity(chip.type,chip.rarity));
 							Item.SetRarityColor(chip.rarity);
 							if (chip.rarity == 3)
@@ -247,6 +255,7 @@ public class OpenCubeUI : MonoBehaviour {
                             Item.SetInfo("Chip", chip.name, ChipInfos.GetIconByTypeAndRarity(chip.type, chip.rarity));
                             Item.SetRarityColor(chip.rarity);
 							Item.SetConverted(scrapConverted);
+							me.Property.Scrap += scrapConverted;
 							if (chip.rarity == 3)
 							{
 								hasEpic = true;

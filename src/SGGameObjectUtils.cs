@@ -48,14 +48,15 @@ public static class SGGameObjectUtils
     }
 
     /// <summary>
-    /// Destroys every child of the container (at the end of the frame, as Destroy does).
+    /// Destroys every child of the container at once: callers refill it in the same frame and look
+    /// the new children up by name.
     /// </summary>
     public static void ClearAllChild(GameObject container)
     {
         Transform trans = container.transform;
         for (int i = trans.childCount - 1; i >= 0; i--)
         {
-            Object.Destroy(trans.GetChild(i).gameObject);
+            Object.DestroyImmediate(trans.GetChild(i).gameObject);
         }
     }
 }

@@ -39,11 +39,18 @@ public class ShopCubeUI : MonoBehaviour {
 	{
 		if (lootBoxType == 0)
 			return;
+		int maxPrice = lootBoxType == LootBoxType.COMMON ? shop.costBuyLootCommonMax : shop.costBuyLootRareMax;
+		int price = amount == 1 ? (lootBoxType == LootBoxType.COMMON ? shop.costBuyLootCommon : shop.costBuyLootRare) : maxPrice - maxPrice / 10;
 		OverloadSFS.Instance.Request<BuyLootBoxResponse>(new BuyLootBoxRequest(lootBoxType, amount), (res, state, unit) => {
 			if (state == SGSFRequestUnit.State.Completed)
 			{
 				if (res.ErrorCode == SGSFErrorCode.NONE)
 				{
+					// The server took the price shown and added the cubes.
+					PlayerPropertyModel property = Singleton<SGPlayersManager>.Instance.PlayerMe.Property;
+					property.Gem -= price;
+					if (lootBoxType == LootBoxType.COMMON) property.LootCommon += amount;
+					else property.LootRare += amount;
 					ManualSingletonMono<GarageSceneController>.Instance.SetActiveGarageUI(false);
 					if (OpenCubeUI.OpenCube != null)
 						OpenCubeUI.OpenCube(lootBoxType);

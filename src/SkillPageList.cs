@@ -52,6 +52,7 @@ public class SkillPageList : MonoBehaviour
                         {
                             //Set Gem
                             SGPlayersManager.Instance.PlayerMe.Property.Gem = res.newGem;
+                            SGPlayersManager.Instance.PlayerMe.ListPlayerSkills[res.tableID] = string.Empty;
 
                             //Set Page
                             skillPageList[res.tableID - 1].gameObject.SetActive(true);

@@ -144,6 +144,7 @@ public class SkillTreeUI : MonoBehaviour
     public void OnButtonApplyClicked()
     {
         LearnedSkillRequest(PageList.tableID, learnedSkills);
+        oldLearnedSkills = new Dictionary<int, int>(learnedSkills);
         
         CustomMusicController.instance.PlaySFX("Audio/UI_sfx/sfx_overload_apply", 0, CustomMusicController.VOLUME_SFX);
         
@@ -170,6 +171,7 @@ public class SkillTreeUI : MonoBehaviour
         {
             GetSkillTreeByType(GetSkillTypeById(list[i].id)).RemoveSkill(list[i].id);
         }
+        learnedSkills = new Dictionary<int, int>();
 
         OnSkillSelect(selectedItem);
         ButtonApply.interactable = false;
@@ -222,6 +224,8 @@ public class SkillTreeUI : MonoBehaviour
         SkillPoint = SGConfigManager.configLevel.GetLevelInfo(SGPlayersManager.Instance.PlayerMe.Property.Level).totalSkillPoint;
 
         //tree
+        learnedSkills = new Dictionary<int, int>();
+        oldLearnedSkills = new Dictionary<int, int>();
         OffenseTree.ResetTree();
         DefendTree.ResetTree();
         AbilityTree.ResetTree();
@@ -376,6 +380,8 @@ public class SkillTreeUI : MonoBehaviour
         {
             if (state == SGSFRequestUnit.State.Completed)
             {
+                if (res.ErrorCode == SGSFErrorCode.SUCCESS)
+                    SGPlayersManager.Instance.PlayerMe.ListPlayerSkills[pageID] = string.Empty;
                 UIManager.HideLoading();
             }
         });
@@ -402,6 +408,7 @@ public class SkillTreeUI : MonoBehaviour
             {
                 if (res.ErrorCode == SGSFErrorCode.SUCCESS)
                 {
+                    SGPlayersManager.Instance.PlayerMe.ListPlayerSkills[tableID] = string.Join("-", skill.Select(pair => pair.Key + ":" + pair.Value));
                     ButtonReset.interactable = true;
                 }
             }

@@ -47,6 +47,7 @@ public class SkinListComp : MonoBehaviour
             item.groupSkinID = groupSkinID;
             item.configSkins = configSkins;
             item.skinIcon.sprite = Resources.Load<Sprite>("Skin_icon/" + configSkins[i].skinIcon);
+            configSkins[i].isOwned = SGPlayersManager.Instance.PlayerMe != null && SGPlayersManager.Instance.PlayerMe.ListOwnedSkins.Contains(configSkins[i].id);
             item.imgLock.gameObject.SetActive(!configSkins[i].isOwned);
             if (i != selectedIdxSkin)
             {

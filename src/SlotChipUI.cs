@@ -3,7 +3,9 @@
  * type 1-3). Each slot is a toggle with an icon; a slot holds at most one chip of SlotType.
  * Turning a filled slot's toggle on selects its chip as a chip-list toggle does
  * (ChipUI.OnChipItemSelected), so the chip menu offers Remove; Remove then empties the selected
- * slot. Equipping only changes these slots: ChipListUI sends the lists on Apply.
+ * slot. A chip put in a slot leaves that slot selected (the chip menu hides Remove after an Equip
+ * and turns the slots off after loading a car), so a refused Apply removes that chip again.
+ * Equipping only changes these slots: ChipListUI sends the lists on Apply.
  */
 using UnityEngine;
 using UnityEngine.UI;
@@ -52,8 +54,8 @@ public class SlotChipUI : MonoBehaviour
         }
     }
 
-    /// <summary>Puts the chip in the first empty slot; a chip of another type, a chip already
-    /// equipped here or full slots leave the slots as they are.</summary>
+    /// <summary>Puts the chip in the first empty slot and selects that slot; a chip of another
+    /// type, a chip already equipped here or full slots leave the slots as they are.</summary>
     public void EquipChipToEmptySlot(ChipUI chip)
     {
         if (chip == null || chip.ChipType != SlotType || isChipEquipped(chip))
@@ -65,6 +67,7 @@ public class SlotChipUI : MonoBehaviour
             if (Chips[i] == null)
             {
                 SetSlot(i, chip);
+                ToggleSlots[i].isOn = true;
                 return;
             }
         }

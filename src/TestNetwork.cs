@@ -269,6 +269,12 @@ public class TestNetwork : MonoBehaviour
 					if (state == SGSFRequestUnit.State.Completed) {
 						Debug.Log(res.ErrorCode);
 						if (res.ErrorCode == SGSFErrorCode.SUCCESS) {
+							PlayerMeModel me = SGPlayersManager.Instance.PlayerMe;
+							ConfigBreakChipRecord gain = SGConfigManager.configBreakChip.GetConfigByLevel(me.InventoryChip.listChips[chipID]);
+							int rarity = new ConfigChipRecord().GetChipRecordByID(chipID).rarity;
+							me.Property.Scrap += rarity == ChipRarity.Epic ? gain.scrapEpic : rarity == ChipRarity.Rare ? gain.scrapRare : gain.scrapCommon;
+							me.InventoryChip.listChips.Remove(chipID);
+							me.CarChip.UpdateLevels(me.InventoryChip);
 						}
 					}
 				}
@@ -283,6 +289,7 @@ public class TestNetwork : MonoBehaviour
 						Debug.Log(res.ErrorCode);
 						if (res.ErrorCode == SGSFErrorCode.SUCCESS) {
 							Debug.Log("group id: " + res.groupID);	
+							SGPlayersManager.Instance.PlayerMe.ListOwnedSkins.AddRange(_listCarSkinID);
 						}
 					}
 				}

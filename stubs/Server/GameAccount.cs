@@ -14,7 +14,7 @@ namespace StandInServer
 	{
 		// The stand-in's own numbers, where the game's data tables carry none.
 		public static int StartCoin = 5000, StartGem = 1000, StartScrap = 500;
-		public static int StartLootCommon = 1, StartLootRare = 1, StartLootLevelUp = 1;
+		public static int StartLootCommon = 1, StartLootRare = 1, StartLootLevelUp = 0;
 		public static int SkillPageGemCost = 100;
 		public static int SkinUnlockGemCost = 50;
 		public static int ChipMaxLevel = 3;
@@ -116,7 +116,9 @@ namespace StandInServer
 					int total = 0;
 					for (int i = 0; i < skills.Size(); i++)
 					{
+						// The skill tree sends "id:level"; TestNetwork's harness "id;level". Pages keep "id:level".
 						string[] parts = skills.GetUtfString(i).Split(':', ';');
+						if (parts.Length != 2) return FAILED;
 						int id = int.Parse(parts[0]), level = int.Parse(parts[1]);
 						var row = table.Find("id", id);
 						if (level < 0 || (table.Loaded && (row == null || level > ConfigTable.Int(row, "maxPoint")))) return FAILED;
@@ -173,12 +175,10 @@ namespace StandInServer
 					int max = ConfigTable.Int(shop, "buyLootCommonMax");
 					int maxCost = ConfigTable.Int(shop, "costBuyLoot" + kind + "Max");
 					// The whole lot is sold at the price the shop shows: its max price less 10 %.
-					// As the shop table has it, common cubes cost coins and rare cubes gems.
+					// Both kinds cost gems (the shop's only refusal is "Not enough gem!").
 					int cost = amount == max ? maxCost - maxCost / 10 : amount * ConfigTable.Int(shop, "costBuyLoot" + kind);
-					if (box == LOOT_COMMON && p.Coin < cost) return NOT_ENOUGH_COIN;
-					if (box == LOOT_RARE && p.Gem < cost) return NOT_ENOUGH_GEM;
-					if (box == LOOT_COMMON) p.Coin -= cost;
-					else p.Gem -= cost;
+					if (p.Gem < cost) return NOT_ENOUGH_GEM;
+					p.Gem -= cost;
 					if (box == LOOT_COMMON) p.LootCommon += amount;
 					else p.LootRare += amount;
 					resp.AddBool(true);

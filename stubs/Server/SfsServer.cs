@@ -3,7 +3,7 @@
 // invitations and buddies. Clients (Sfs2X.SmartFox) reach it in-process; each request is handled inside
 // SmartFox.Send and its answers are queued on the clients. There is no thread: timers advance on the
 // server's clock whenever a client sends or processes events. The game's extension is in GameRooms.cs
-// (plain commands) and GameAccount.cs ($SG requests and messages).
+// (plain commands) and GameAccount.cs ($SG requests and messages); a match server's room in MatchServer.cs.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -268,7 +268,7 @@ namespace StandInServer
 
 		void JoinRequest(ServerUser u, JoinRoomRequest req)
 		{
-			ServerRoom r = req.Id is int id ? FindRoom(id) : FindRoom(req.Id as string);
+			ServerRoom r = (req.Id is int id ? FindRoom(id) : FindRoom(req.Id as string)) ?? MatchServerRoom(u, req.Id, req.Password);
 			string error = null;
 			if (r == null) error = "Room not found: " + req.Id;
 			else if (r.HasUser(u)) error = "Room already joined: " + r.Name;

@@ -234,10 +234,13 @@ namespace UnityEngine.Networking
 			SendToReady(identity, writer.ToArray(), false);
 		}
 
-		// Spawns every active networked object of the loaded scenes that is not spawned yet.
+		// Spawns every active networked object of the loaded scenes that is not spawned yet. A scene's
+		// networked objects that are disabled (as UNet keeps them in a built scene) are enabled first.
 		public static bool SpawnObjects()
 		{
 			if (!s_Active) return false;
+			foreach (GameObject go in Host.SceneObjects())
+				if (!go.activeSelf && go.GetComponent<NetworkIdentity>() != null && !go.name.EndsWith("(Clone)")) go.SetActive(true);
 			foreach (NetworkBehaviour b in Object.FindObjectsOfType<NetworkBehaviour>())
 				if (!b.gameObject.name.EndsWith("(Clone)")) Spawn(b.gameObject);
 			foreach (NetworkIdentity identity in Object.FindObjectsOfType<NetworkIdentity>())

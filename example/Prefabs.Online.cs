@@ -1,0 +1,121 @@
+// The online match's prefabs: the player cars (Prefabs/Online/Vehicles/<car>_Online, one per car of
+// configCharacter, named as OverloadUnet looks them up) and the map pieces that the match server
+// loads for its map (SFSUnetConnector) and the observer reads (MainGameObserver): player spawn
+// points, team spawn points (two sides), pickup markers, the desert capture point and the colosseum
+// flame traps. Positions are plain numbers laid out on each map's ground plane.
+using UnityEngine;
+using UnityEngine.Networking;
+
+namespace Example
+{
+    public static class OnlinePrefabs
+    {
+        public static void Register()
+        {
+            foreach (ConfigCharacterRecord car in SGConfigManager.configCharacter.Records)
+            {
+                string name = car.carPlayerPrefab.Replace("Offline", "Online");
+                Host.RegisterPrefab("Prefabs/Online/Vehicles/" + name, () => OnlineCar(name));
+            }
+
+            Host.RegisterPrefab("Prefabs/Online/PlayerSpawnPos/Colosseum_SpawnPos", () => Ring("Colosseum_SpawnPos", 6, 30f));
+            Host.RegisterPrefab("Prefabs/ItemSpawnPos/Colosseum_ItemSpawnPos", () => ItemMarkers("Colosseum_ItemSpawnPos", 0f));
+            foreach (string map in new[] { "City", "Desert" })
+            {
+                string m = map;
+                Host.RegisterPrefab("Prefabs/Online/PlayerTeamSpawnPos/" + m + "_TeamSpawnPos", () => TeamSides(m + "_TeamSpawnPos", 3, 60f));
+                Host.RegisterPrefab("Prefabs/ItemTeamSpawnPos/" + m + "_ItemTeamSpawnPos", () => ItemMarkers(m + "_ItemTeamSpawnPos", 20f));
+            }
+            Host.RegisterPrefab("Prefabs/Online/CapturePoints/Desert_CapturePoint", CapturePoint);
+            Host.RegisterPrefab("Prefabs/Online/ColosseumTrap", ColosseumTrap);
+        }
+
+        /// <summary>A player car as the match server spawns it (the car's body parts come later).</summary>
+        static GameObject OnlineCar(string name)
+        {
+            GameObject car = new GameObject(name);
+            car.tag = "Player";
+            car.AddComponent<NetworkIdentity>();
+            car.AddComponent<PlayerControllerNetwork>();
+            return car;
+        }
+
+        static GameObject Point(string name, Transform parent, Vector3 position, float yaw)
+        {
+            GameObject p = Scenes.Obj(name, parent);
+            p.transform.localPosition = position;
+            p.transform.localRotation = Quaternion.Euler(0f, yaw, 0f);
+            return p;
+        }
+
+        /// <summary>Spawn points on a circle, each facing the centre.</summary>
+        static GameObject Ring(string name, int count, float radius)
+        {
+            GameObject root = new GameObject(name);
+            for (int i = 0; i < count; i++)
+            {
+                float angle = 360f * i / count;
+                Vector3 pos = Quaternion.Euler(0f, angle, 0f) * new Vector3(0f, 1f, -radius);
+                Point("SpawnPos" + i, root.transform, pos, angle);
+            }
+            return root;
+        }
+
+        /// <summary>Two sides facing each other across the map, each with its own spawn points.</summary>
+        static GameObject TeamSides(string name, int perSide, float distance)
+        {
+            GameObject root = new GameObject(name);
+            for (int side = 0; side < 2; side++)
+            {
+                Transform team = Scenes.Obj("Side" + side, root.transform).transform;
+                float z = side == 0 ? -distance : distance;
+                for (int i = 0; i < perSide; i++)
+                    Point("SpawnPos" + i, team, new Vector3((i - (perSide - 1) / 2f) * 8f, 1f, z), side == 0 ? 0f : 180f);
+            }
+            return root;
+        }
+
+        /// <summary>Pickup markers: random support items in the middle and on two sides, weapons on the others.</summary>
+        static GameObject ItemMarkers(string name, float spread)
+        {
+            GameObject root = new GameObject(name);
+            Marker(root.transform, "Support0", new Vector3(0f, 1f, 0f), ItemType.Support);
+            Marker(root.transform, "Support1", new Vector3(-15f - spread, 1f, 0f), ItemType.Support);
+            Marker(root.transform, "Support2", new Vector3(15f + spread, 1f, 0f), ItemType.Support);
+            Marker(root.transform, "Weapon0", new Vector3(0f, 1f, -15f - spread), ItemType.Weapon);
+            Marker(root.transform, "Weapon1", new Vector3(0f, 1f, 15f + spread), ItemType.Weapon);
+            return root;
+        }
+
+        static void Marker(Transform parent, string name, Vector3 position, ItemType type)
+        {
+            BaseItem marker = Point(name, parent, position, 0f).AddComponent<BaseItem>();
+            marker.itemType = type;
+            marker.timeSpawn = 10f;
+        }
+
+        static GameObject CapturePoint()
+        {
+            GameObject point = new GameObject("Desert_CapturePoint");
+            point.AddComponent<NetworkIdentity>();
+            point.AddComponent<SpriteRenderer>();
+            point.AddComponent<CaptureThePoint>();
+            return point;
+        }
+
+        /// <summary>The trap handler and its four flame traps (off until triggered).</summary>
+        static GameObject ColosseumTrap()
+        {
+            GameObject trap = new GameObject("ColosseumTrap");
+            trap.AddComponent<NetworkIdentity>();
+            ColosseumTrapHandler handler = trap.AddComponent<ColosseumTrapHandler>();
+            handler.trapContents = Scenes.Obj("TrapContents", trap.transform);
+            for (int i = 0; i < 4; i++)
+            {
+                float angle = 90f * i;
+                Point("FlameTrap" + i, handler.trapContents.transform, Quaternion.Euler(0f, angle, 0f) * new Vector3(0f, 0f, 18f), angle).SetActive(false);
+            }
+            return trap;
+        }
+    }
+}

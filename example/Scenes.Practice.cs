@@ -1,0 +1,213 @@
+// The practice scenes (scene_city_practice, scene_desert_practice, scene_colosseum_practice): the same
+// table on each map. SpawnManager with the map's points (player respawn, enemy spawn points, waypoints,
+// pickup markers), the spawn pools, the cameras, and the HUD: MainUI (buttons, item slots, special and
+// support skill, indicators), PlayerInfo, the effect icons, PracticeUI with its wave notice and result,
+// the options menu and the floating damage texts. PracticeContacts stands for the physics engine.
+using System.Collections.Generic;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace Example
+{
+    public static partial class Scenes
+    {
+        static partial void RegisterPracticeScenes()
+        {
+            foreach (string map in new[] { "city", "desert", "colosseum" })
+                Host.RegisterScene("scene_" + map + "_practice", BuildPractice);
+        }
+
+        static void BuildPractice()
+        {
+            Obj("EventSystem").AddComponent<EventSystem>();
+            Obj("Physics").AddComponent<PracticeContacts>();
+            Obj("Map").AddComponent<MapContainer>();
+            Obj("Ground").tag = "Ground";
+
+            // The cameras: the main one and the aim camera follow the player's car (SpawnManager.SpawnPlayer).
+            Transform cameras = Obj("Cameras").transform;
+            GameObject main = Obj("Main Camera", cameras);
+            main.tag = "MainCamera";
+            main.transform.position = new Vector3(0f, 8f, -15f);
+            main.transform.rotation = Quaternion.Euler(20f, 0f, 0f);
+            main.AddComponent<Camera>();
+            main.AddComponent<SmoothFollow>();
+            main.AddComponent<CameraOrbit>();
+            GameObject camTarget = Obj("CamTarget", cameras);
+            camTarget.tag = "CamTarget";
+            camTarget.AddComponent<Camera>();
+            camTarget.AddComponent<SmoothFollow>();
+
+            // The map's points: the player's respawn, the enemies' spawn points, the waypoints and the pickups
+            // (a weapon next to the respawn, the others around it).
+            Obj("Respawn").tag = "Respawn";
+            Transform enemyPoints = Obj("EnemySpawnPos").transform;
+            Vector3[] enemyAt = { new Vector3(-12f, 0f, 30f), new Vector3(0f, 0f, 35f), new Vector3(12f, 0f, 30f), new Vector3(-24f, 0f, 36f), new Vector3(24f, 0f, 36f), new Vector3(0f, 0f, 25f) };
+            for (int i = 0; i < enemyAt.Length; i++) Obj("EnemyPos" + i, enemyPoints).transform.position = enemyAt[i];
+            GameObject waypoints = Obj("WayPoints");
+            waypoints.tag = "WayPoint";
+            Vector3[] wayAt = { new Vector3(-30f, 0f, 30f), new Vector3(30f, 0f, 30f), new Vector3(30f, 0f, -30f), new Vector3(-30f, 0f, -30f) };
+            for (int i = 0; i < wayAt.Length; i++) Obj("WayPoint" + i, waypoints.transform).transform.position = wayAt[i];
+            Transform itemPoints = Obj("ItemSpawnPos").transform;
+            ItemMarker(itemPoints, new Vector3(0f, 0f, 2f), ItemType.Weapon);
+            ItemMarker(itemPoints, new Vector3(-30f, 0f, 0f), ItemType.Support);
+            ItemMarker(itemPoints, new Vector3(30f, 0f, 0f), ItemType.Weapon);
+            ItemMarker(itemPoints, new Vector3(0f, 0f, -30f), ItemType.Support);
+
+            Prefabs.AddPools(Obj("Pools").transform);
+            Obj("CameraCanvas").tag = "CameraCanvas";
+
+            // The HUD. MainUI first: the player's car reads its slots when it starts.
+            GameObject hud = Obj("Canvas");
+            hud.AddComponent<Canvas>();
+            BuildMainUI(hud.transform);
+            BuildPlayerInfo(hud.transform);
+            EffectIcon effects = Obj("EffectIcon", hud.transform).AddComponent<EffectIcon>();
+            effects.content = Obj("Content", effects.transform);
+            ItemEffectIcon icon = Obj("ItemEffectIcon", effects.transform).AddComponent<ItemEffectIcon>();
+            icon.gameObject.SetActive(false);
+            effects.iconPrefab = icon.gameObject;
+            Obj("HUDText", hud.transform).AddComponent<SGHUDTextManager>().TextPrefab = Resources.Load<GameObject>("Prefabs/GameStuffs/HUDText");
+
+            PracticeUI practice = Obj("PracticeUI", hud.transform).AddComponent<PracticeUI>();
+            practice.lbCurrentWave = Obj("lbCurrentWave", practice.transform).AddComponent<TextMeshProUGUI>();
+            practice.lbCurrentWave.gameObject.SetActive(false);
+            practice.notifySpawnUI = Obj("NotifyWave", practice.transform).AddComponent<NotifyWaveUI>();
+            practice.notifySpawnUI.gameObject.SetActive(false);
+            practice.resultMatchUI = Obj("ResultMatchUI", practice.transform).AddComponent<ResultMatchUI>();
+            practice.resultMatchUI.gameObject.SetActive(false);
+            GameOptionUI options = Obj("GameOptionUI", hud.transform).AddComponent<GameOptionUI>();
+            options.menuObject = Obj("Menu", options.transform);
+            options.menuObject.SetActive(false);
+
+            SpawnManager spawn = Obj("SpawnManager").AddComponent<SpawnManager>();
+            spawn.itemSpawnPosContainer = itemPoints.gameObject;
+            spawn.enemySpawnPosContainer = enemyPoints.gameObject;
+        }
+
+        static void ItemMarker(Transform parent, Vector3 position, ItemType type)
+        {
+            GameObject marker = Obj(type + "Item", parent);
+            marker.transform.position = position;
+            BaseItem item = marker.AddComponent<BaseItem>();
+            item.itemType = type;
+            item.timeSpawn = 5f;
+        }
+
+        /// <summary>
+        /// The game HUD: the special skill slot, the two weapon slots and the grenade slot (each with its
+        /// ammo label, cooldown image and "disable" cover), the support skill button and the off-screen
+        /// enemy indicators.
+        /// </summary>
+        static void BuildMainUI(Transform canvas)
+        {
+            GameObject go = Obj("MainUI", canvas);
+            go.AddComponent<RectTransform>().sizeDelta = new Vector2(1280f, 720f);
+            MainUI ui = go.AddComponent<MainUI>();
+            ui.hudMainGame = Obj("HUD", go.transform);
+
+            GameObject special = Obj("SlotSpecialSkill", ui.hudMainGame.transform);
+            special.AddComponent<Image>();
+            ui.imgDisableSpecialSkill = Obj("imgDisableSkill", special.transform).AddComponent<Image>();
+            Obj("disable", special.transform);
+            ui.imgCooldownStackSpecialSkill = Obj("CooldownStack", special.transform).AddComponent<Image>();
+            ui.tickCooldownStackSpecialSkill = Obj("Tick", special.transform).AddComponent<Image>();
+            ui.lbCooldownSpecialSkill = Obj("lbCooldown", special.transform).AddComponent<TextMeshProUGUI>();
+            ui.lbCurrentStackSpecialSkill = Obj("lbStack", special.transform).AddComponent<TextMeshProUGUI>();
+
+            ui.coolDownItems = new Image[3];
+            for (int i = 0; i < 3; i++)
+            {
+                Transform root = Obj("SlotItemRoot" + i, ui.hudMainGame.transform).transform;
+                GameObject slot = Obj("SlotItem" + i, root);
+                slot.tag = "SlotItem";
+                slot.AddComponent<Image>();
+                Obj("amount_Extra", slot.transform).AddComponent<TextMeshProUGUI>();
+                ui.coolDownItems[i] = Obj("Cooldown", slot.transform).AddComponent<Image>();
+                Obj("disable", root);
+            }
+
+            Transform support = Obj("SupportSkill", ui.hudMainGame.transform).transform;
+            Obj("icon", support).AddComponent<Image>();
+            ui.cooldownSupportSkill = Obj("Cooldown", support).AddComponent<Image>();
+
+            ui.indicator = new Image[6];
+            for (int i = 0; i < ui.indicator.Length; i++) ui.indicator[i] = Obj("Indicator" + i, go.transform).AddComponent<Image>();
+        }
+
+        /// <summary>The player's HP, guard, kills and hit arrows (four directions each).</summary>
+        static void BuildPlayerInfo(Transform canvas)
+        {
+            PlayerInfoUI info = Obj("PlayerInfo", canvas).AddComponent<PlayerInfoUI>();
+            info.bloodBar = Obj("BloodBar", info.transform).AddComponent<Image>();
+            Obj("Fill", info.bloodBar.transform).AddComponent<Image>();
+            info.guardBar = Obj("GuardBar", info.transform).AddComponent<Image>();
+            Obj("Fill", info.guardBar.transform).AddComponent<Image>();
+            info.hitArrow = Obj("HitArrow", info.transform);
+            info.hitBroken = Obj("HitBroken", info.transform);
+            for (int i = 0; i < 4; i++)
+            {
+                Obj("Arrow" + i, info.hitArrow.transform).AddComponent<Animator>();
+                Obj("Broken" + i, info.hitBroken.transform).AddComponent<Animator>();
+            }
+            info.numAssist = Obj("numAssist", Obj("Assist", info.transform).transform).AddComponent<TextMeshProUGUI>();
+        }
+    }
+
+    /// <summary>
+    /// Stands for the physics engine in the practice scenes (there is none): it calls the trigger and
+    /// collision messages that the game's scripts wait for. A car's radar (a box) gets OnTriggerEnter when
+    /// another car's body comes inside it and OnTriggerExit when it leaves; a projectile fired at a target
+    /// hits it (the car gets OnCollisionEnter, then the projectile); a car that comes within reach of a
+    /// pickup gets OnTriggerEnter with it. A contact begins once and ends when either side goes away.
+    /// </summary>
+    public class PracticeContacts : MonoBehaviour
+    {
+        public float pickupReach = 3f;
+
+        readonly HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
+        readonly HashSet<BaseProjectile> fired = new HashSet<BaseProjectile>();
+
+        void FixedUpdate()
+        {
+            touching.RemoveWhere(t => !Live(t.Item1) || !Live(t.Item2));
+            fired.RemoveWhere(p => p == null || !p.gameObject.activeInHierarchy);
+
+            CarProperties[] cars = FindObjectsOfType<CarProperties>();
+            foreach (CarProperties car in cars)
+                foreach (CarProperties other in cars)
+                    if (car != other) Touch(car.radarCol.gameObject, car.radarCol, other.refColliders, car.radarCol.bounds.Contains(other.refColliders.transform.position));
+
+            foreach (BaseProjectile p in FindObjectsOfType<BaseProjectile>())
+            {
+                CarProperties target = p.Target == null ? null : p.Target.root.GetComponent<CarProperties>();
+                if (target == null || !Live(p.Collider) || !Live(target.refColliders) || !fired.Add(p)) continue;
+                target.gameObject.SendMessage("OnCollisionEnter", new Collision { collider = p.Collider }, SendMessageOptions.DontRequireReceiver);
+                p.gameObject.SendMessage("OnCollisionEnter", new Collision { collider = target.refColliders }, SendMessageOptions.DontRequireReceiver);
+            }
+
+            foreach (BaseItem item in FindObjectsOfType<BaseItem>())
+                if (item.CompareTag("Item"))
+                    foreach (CarProperties car in cars)
+                        Touch(car.gameObject, car.refColliders, item.col, Vector3.Distance(car.transform.position, item.transform.position) <= pickupReach);
+        }
+
+        // Sends the enter/exit message about the other collider to the receiver (the radar, or the car's
+        // root, which holds the car's rigidbody) when the contact begins/ends.
+        void Touch(GameObject receiver, Collider self, Collider other, bool inside)
+        {
+            if (!Live(self) || !Live(other)) return;
+            if (inside && touching.Add((self, other)))
+                receiver.SendMessage("OnTriggerEnter", other, SendMessageOptions.DontRequireReceiver);
+            else if (!inside && touching.Remove((self, other)))
+                receiver.SendMessage("OnTriggerExit", other, SendMessageOptions.DontRequireReceiver);
+        }
+
+        static bool Live(Collider c)
+        {
+            return c != null && c.enabled && c.gameObject.activeInHierarchy;
+        }
+    }
+}
