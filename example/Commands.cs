@@ -55,7 +55,8 @@ namespace Example
                 typeName = typeName.Substring(0, bracket);
             }
             System.Type type = typeof(GarageSceneController).Assembly.GetType(typeName)
-                ?? typeof(Text).Assembly.GetTypes().FirstOrDefault(t => t.Name == typeName);
+                ?? typeof(Text).Assembly.GetTypes().FirstOrDefault(t => t.Name == typeName)
+                ?? typeof(Commands).Assembly.GetTypes().FirstOrDefault(t => t.Name == typeName);
             if (type == null) throw new ArgumentException("no component type " + typeName);
             Component[] all = UnityEngine.Object.FindObjectsOfType(type).Cast<Component>().ToArray();
             Component[] live = all.Where(c => c.gameObject.activeInHierarchy).ToArray();
@@ -81,6 +82,7 @@ namespace Example
         {
             if (type.IsEnum) return Enum.Parse(type, text);
             if (type == typeof(bool)) return text == "true" || text == "1";
+            if (type == typeof(System.Collections.Generic.List<int>)) return text.Split(',').Select(int.Parse).ToList();
             return System.Convert.ChangeType(text, type, System.Globalization.CultureInfo.InvariantCulture);
         }
 

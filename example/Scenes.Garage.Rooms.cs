@@ -84,8 +84,8 @@ namespace Example
 
             // A second player for the typed session (call GuestClient.Login <uid>, ...): a plain SmartFox
             // client on the same stand-in server, kept across scenes.
-            if (Object.FindObjectOfType<StandInServer.GuestClient>() == null)
-                Object.DontDestroyOnLoad(Obj("GuestClient").AddComponent<StandInServer.GuestClient>());
+            if (Object.FindObjectOfType<GuestClient>() == null)
+                Object.DontDestroyOnLoad(Obj("GuestClient").AddComponent<GuestClient>());
         }
     }
 }

@@ -16,7 +16,6 @@ namespace StandInServer
 		public static int StartCoin = 5000, StartGem = 1000, StartScrap = 500;
 		public static int StartLootCommon = 1, StartLootRare = 1, StartLootLevelUp = 0;
 		public static int SkillPageGemCost = 100;
-		public static int SkinUnlockGemCost = 50;
 		public static int ChipMaxLevel = 3;
 		public static int LootBoxItems = 3;
 		public static int LootCoinCommon = 100, LootCoinRare = 300, LootCoinLevelUp = 200;
@@ -252,9 +251,6 @@ namespace StandInServer
 						if (!p.OwnedSkins.Contains(id) && !add.Contains(id)) add.Add(id);
 					}
 					if (add.Count == 0) return FAILED;
-					int cost = add.Count * SkinUnlockGemCost;
-					if (p.Gem < cost) return NOT_ENOUGH_GEM;
-					p.Gem -= cost;
 					foreach (int id in add) p.OwnedSkins.Add(id);
 					resp.AddInt(group);
 					return SUCCESS;

@@ -12,28 +12,8 @@ using Xunit;
 namespace Game.Tests
 {
     // The garage's own jobs: choose a car and a skin, the support skill, settings, lobby chat, menus.
-    public class GarageTests : IDisposable
+    public class GarageTests
     {
-        // The top menu's static events keep the listeners of scenes that an engine reset dropped without
-        // messages; a new process would start without them.
-        public GarageTests()
-        {
-            TopMenuUI.MenuChanged = null;
-            CustomButtonToggleUI.MenuChanged = null;
-        }
-
-        // The choices are static in the game (they outlive the scene): the next test starts from the defaults.
-        public void Dispose()
-        {
-            TopMenuUI.MenuChanged = null;
-            CustomButtonToggleUI.MenuChanged = null;
-            CarListComp.selectedIdxCar = 0;
-            OverloadSFS.playerPrefabIndex = 0;
-            SkinListComp.selectedIdxSkin = 0;
-            SkillListComp.idSkillChosen = 0;
-            PrepareBattleUI.skinId = 0;
-        }
-
         static T[] Live<T>() where T : Component { return UnityEngine.Object.FindObjectsOfType<T>(); }
 
         static InfoUIController OpenInfo()

@@ -3,31 +3,18 @@
 // players logged in as guests (plain SmartFox clients) on the same server.
 using System.Linq;
 using Sfs2X.Entities;
+using Example;
 using StandInServer;
 using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
 {
-    public class RoomTests : System.IDisposable
+    public class RoomTests
     {
         static SfsServer Server { get { return SfsServer.Find(9933); } }
         static string Message { get { return UIManager.messageBox.contentMessage.text; } }
         static Room MyGameRoom { get { return OverloadSFS.Instance.SFS.JoinedRooms.Find(r => r.IsGame); } }
-
-        public RoomTests()
-        {
-            // The match server's address outlives the engine reset: start from none, so it comes from the room.
-            OverloadSFS.uServerHost = null;
-            OverloadSFS.uServerPort = 0;
-        }
-
-        public void Dispose()
-        {
-            // Back to what a new process has.
-            OverloadSFS.uServerHost = "localhost";
-            OverloadSFS.uServerPort = 7777;
-        }
 
         static GuestClient Guest(string uid)
         {

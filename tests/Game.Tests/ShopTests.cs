@@ -11,14 +11,6 @@ namespace Game.Tests
     {
         static OpenCubeUI Viewer { get { return Object.FindObjectOfType<OpenCubeUI>(); } }
 
-        public ShopTests()
-        {
-            // The cube viewer's static hooks outlive the engine reset; a new process would start empty.
-            OpenCubeUI.OpenCube = null;
-            OpenCubeUI.CheckLevelUp = null;
-            OpenCubeEvents.OnCubeOpened = null;
-        }
-
         /// <summary>Runs until the opened cube's cards are filled, then ends its opening animation.</summary>
         static void OpenAnimationEnds(LootBoxType type)
         {

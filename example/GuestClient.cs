@@ -1,4 +1,4 @@
-// Stand-in for a second player's game client (there is no second game scene here): a plain SmartFox
+// The host's second player (there is no second game scene here): a plain SmartFox
 // client that the host drives, by typed commands or from a test, with the room requests the game's
 // client sends (quick play, custom rooms, teams, start, invitations, chat). Its labels show what it
 // got back; it answers nothing on its own.
@@ -13,7 +13,7 @@ using Sfs2X.Requests.Game;
 using UnityEngine;
 using UnityEngine.UI;
 
-namespace StandInServer
+namespace Example
 {
 	public class GuestClient : MonoBehaviour
 	{
@@ -124,7 +124,7 @@ namespace StandInServer
 			Room room = GameRoom;
 			SFSObject p = new SFSObject();
 			p.PutUtfString("mode", room.GroupId == "customsolo" ? "Deatchmatch" : room.GroupId == "customteam" ? "Team Deatchmatch" : "Capture The Flag");
-			p.PutUtfString("map", ConfigTable.Str(ConfigTable.Get("configMaps").Find("id", room.GetVariable("mapId").GetIntValue()), "titleName"));
+			p.PutUtfString("map", StandInServer.ConfigTable.Str(StandInServer.ConfigTable.Get("configMaps").Find("id", room.GetVariable("mapId").GetIntValue()), "titleName"));
 			p.PutInt("roomId", room.Id);
 			p.PutBool("passProtected", room.IsPasswordProtected);
 			Sfs.Send(new InviteUsersRequest(new List<object> { Sfs.UserManager.GetUserByName(userName) }, 20, p));
