@@ -15,28 +15,29 @@ namespace Example
             foreach (ConfigCharacterRecord car in SGConfigManager.configCharacter.Records)
             {
                 string name = car.carPlayerPrefab.Replace("Offline", "Online");
-                Host.RegisterPrefab("Prefabs/Online/Vehicles/" + name, () => OnlineCar(name));
+                int id = car.id;
+                Host.RegisterPrefab("Prefabs/Online/Vehicles/" + name, () => OnlineCar(name, id));
             }
 
             Host.RegisterPrefab("Prefabs/Online/PlayerSpawnPos/Colosseum_SpawnPos", () => Ring("Colosseum_SpawnPos", 6, 30f));
             Host.RegisterPrefab("Prefabs/ItemSpawnPos/Colosseum_ItemSpawnPos", () => ItemMarkers("Colosseum_ItemSpawnPos", 0f));
             foreach (string map in new[] { "City", "Desert" })
             {
-                string m = map;
-                Host.RegisterPrefab("Prefabs/Online/PlayerTeamSpawnPos/" + m + "_TeamSpawnPos", () => TeamSides(m + "_TeamSpawnPos", 3, 60f));
-                Host.RegisterPrefab("Prefabs/ItemTeamSpawnPos/" + m + "_ItemTeamSpawnPos", () => ItemMarkers(m + "_ItemTeamSpawnPos", 20f));
+                Host.RegisterPrefab("Prefabs/Online/PlayerTeamSpawnPos/" + map + "_TeamSpawnPos", () => TeamSides(map + "_TeamSpawnPos", 3, 60f));
+                Host.RegisterPrefab("Prefabs/ItemTeamSpawnPos/" + map + "_ItemTeamSpawnPos", () => ItemMarkers(map + "_ItemTeamSpawnPos", 20f));
             }
             Host.RegisterPrefab("Prefabs/Online/CapturePoints/Desert_CapturePoint", CapturePoint);
             Host.RegisterPrefab("Prefabs/Online/ColosseumTrap", ColosseumTrap);
         }
 
-        /// <summary>A player car as the match server spawns it (the car's body parts come later).</summary>
-        static GameObject OnlineCar(string name)
+        /// <summary>A player car of the match: the shared car body with the networked controllers.</summary>
+        static GameObject OnlineCar(string name, int id)
         {
-            GameObject car = new GameObject(name);
-            car.tag = "Player";
+            GameObject car = Prefabs.Car(name, id);
             car.AddComponent<NetworkIdentity>();
             car.AddComponent<PlayerControllerNetwork>();
+            car.AddComponent<CarUserControlNetwork>();
+            car.AddComponent<PlayerSkillCommands>();
             return car;
         }
 

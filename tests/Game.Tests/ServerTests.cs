@@ -63,6 +63,7 @@ namespace Game.Tests
             guest.Send(new JoinRoomRequest("Match1", "pw"));
             Host.Run(2f);
             Assert.False(Host.QuitRequested);
+            Assert.DoesNotContain(Host.Logs, l => l.StartsWith("[E]"));
 
             guest.Send(new LeaveRoomRequest());
             Assert.True(Host.RunUntil(() => Host.QuitRequested, 3f));
@@ -121,6 +122,7 @@ namespace Game.Tests
             Assert.NotNull(GameObject.Find("ItemRespawnPos"));
             Host.Run(0.1f);
             Assert.Equal(mode == GameMode.SoloDeathMatch ? 0 : 3, MainGameObserver.Instance.listPosTeamA.Count);
+            Assert.DoesNotContain(Host.Logs, l => l.StartsWith("[E]"));
             Assert.Equal(240, GameLogic.GameTime);
             Assert.Equal(30, GameLogic.RequireTimeToQuitGame);
             Assert.True(SFSUnetConnector.nonReward);
