@@ -172,4 +172,51 @@ public class BaseController : MonoBehaviour
     {
 		carProps.immuneFrost = false;
     }
+
+    protected void AssignConfigs()
+    {
+        ConfigStatsRecord configStats = SGConfigManager.configStats.GetStatsById(idCar);
+        if (configStats != null)
+        {
+            maxHP = (short)configStats.maxHP;
+            // Car Controller //
+            carController.maxspeed = configStats.maxSpeed;
+            carController.originSpeed = carController.maxspeed;
+            carController.steerAngle = (ushort)configStats.maxSteerAngle;
+            carController.highspeedsteerAngle = (ushort)configStats.maxSteerAngleAtHighestSpeed;
+            carController.highspeedsteerAngleAtspeed = (ushort)configStats.steerAngleAtHighestSpeed;
+            carController.engineTorque = configStats.engineTorque;
+            carController.antiRoll = configStats.antiRollForce;
+            carProps.jumpForce = configStats.jumpForce;   
+        }
+        else
+        {
+            Debug.LogError("Error get config stats in offline scene");
+        }
+
+        ConfigSpecialSkillRecord configSkill = SGConfigManager.configSpecialSkill.GetSkillByName(carProps.gunner.specialSkill.name);
+        if (configSkill != null)
+        {
+            SpecialSkillProperties mSkill = new SpecialSkillProperties();
+            mSkill.name = configSkill.name;
+            mSkill.maxStack = (byte)configSkill.maxStack;
+            mSkill.timeUseCoolDown = configSkill.timeUseCoolDown;
+            mSkill.timeStackCoolDown = configSkill.timeStackCoolDown;
+            mSkill.speed = configSkill.speed;
+            mSkill.kineticDamage = (short)configSkill.kineticDamage;
+            mSkill.burningDamage = (short)configSkill.burningDamage;
+            mSkill.explosiveDamage = (short)configSkill.explosiveDamage;
+            mSkill.powerImpact = configSkill.powerImpact;
+            mSkill.radiusImpact = configSkill.radiusImpact;
+            mSkill.upwardsModifier = configSkill.upwardsModifier;
+            mSkill.durationEffect = configSkill.durationEffect;
+            mSkill.slowPercent = configSkill.slowPercent;
+            mSkill.timeDestroy = configSkill.timeDestroy;
+            carProps.gunner.specialSkill.InitSpecialSkill(mSkill);
+        }
+        else
+        {
+            Debug.LogError("Error get config special skill in offline scene");
+        }
+    }
 }
