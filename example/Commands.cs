@@ -138,6 +138,7 @@ namespace Example
                         : v is InputField input && input ? input.text
                         : v is Toggle toggle && toggle ? toggle.isOn.ToString()
                         : v is TMPro.TextMeshProUGUI tmp && tmp ? tmp.text : null;
+                    if (v is Text[] labels) text = string.Join(" | ", labels.Where(l => l).Select(l => l.text));
                     if (text != null) output.WriteLine(f.Name + ": " + text);
                 }
             }

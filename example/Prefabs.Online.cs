@@ -28,12 +28,15 @@ namespace Example
             }
             Host.RegisterPrefab("Prefabs/Online/CapturePoints/Desert_CapturePoint", CapturePoint);
             Host.RegisterPrefab("Prefabs/Online/ColosseumTrap", ColosseumTrap);
+            // The capture point's flag on the camera canvas.
+            Host.RegisterPrefab("Prefabs/GameStuffs/zFlagCapture", () => { GameObject flag = new GameObject("zFlagCapture"); flag.AddComponent<RectTransform>(); return flag; });
         }
 
         /// <summary>A player car of the match: the shared car body with the networked controllers.</summary>
         static GameObject OnlineCar(string name, int id)
         {
             GameObject car = Prefabs.Car(name, id);
+            car.AddComponent<Rigidbody>();
             car.AddComponent<NetworkIdentity>();
             car.AddComponent<PlayerControllerNetwork>();
             car.AddComponent<CarUserControlNetwork>();
@@ -49,7 +52,7 @@ namespace Example
             return p;
         }
 
-        /// <summary>Spawn points on a circle, each facing the centre.</summary>
+        /// <summary>Spawn points on a circle, each facing the centre (the match server's start positions).</summary>
         static GameObject Ring(string name, int count, float radius)
         {
             GameObject root = new GameObject(name);
@@ -57,7 +60,7 @@ namespace Example
             {
                 float angle = 360f * i / count;
                 Vector3 pos = Quaternion.Euler(0f, angle, 0f) * new Vector3(0f, 1f, -radius);
-                Point("SpawnPos" + i, root.transform, pos, angle);
+                Point("SpawnPos" + i, root.transform, pos, angle).AddComponent<NetworkStartPosition>();
             }
             return root;
         }

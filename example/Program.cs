@@ -78,6 +78,8 @@ namespace Example
             StandInServer.SfsServer.Clock = () => Time.time;
             Host.OnReset -= StandInServer.SfsServer.ResetAll;
             Host.OnReset += StandInServer.SfsServer.ResetAll;
+            // The client's online match runs its server in this process (MatchHost).
+            if (firstScene != Scenes.ServerOnly) MatchHost.Install();
             UnityEngine.SceneManagement.SceneManager.LoadScene(firstScene);
             Host.Run(3f);
         }

@@ -160,8 +160,9 @@ namespace Example
     /// Stands for the physics engine in the practice scenes (there is none): it calls the trigger and
     /// collision messages that the game's scripts wait for. A car's radar (a box) gets OnTriggerEnter when
     /// another car's body comes inside it and OnTriggerExit when it leaves; a projectile fired at a target
-    /// hits it (the car gets OnCollisionEnter, then the projectile); a car that comes within reach of a
-    /// pickup gets OnTriggerEnter with it. A contact begins once and ends when either side goes away.
+    /// hits it (the car gets OnCollisionEnter, then the projectile); a flame or a laser beam gets
+    /// OnTriggerEnter/Exit with the cars in its box; a car that comes within reach of a pickup gets
+    /// OnTriggerEnter with it. A contact begins once and ends when either side goes away.
     /// </summary>
     public class PracticeContacts : MonoBehaviour
     {
@@ -187,6 +188,12 @@ namespace Example
                 target.gameObject.SendMessage("OnCollisionEnter", new Collision { collider = p.Collider }, SendMessageOptions.DontRequireReceiver);
                 p.gameObject.SendMessage("OnCollisionEnter", new Collision { collider = target.refColliders }, SendMessageOptions.DontRequireReceiver);
             }
+
+            // A flame or a laser beam is a trigger: it touches the cars inside its box.
+            foreach (BaseProjectile area in FindObjectsOfType<BaseProjectile>())
+                if (area is FlameThrower || area is LaserBeam)
+                    foreach (CarProperties car in cars)
+                        Touch(area.gameObject, area.Collider, car.refColliders, area.Collider.bounds.Contains(car.refColliders.transform.position));
 
             foreach (BaseItem item in FindObjectsOfType<BaseItem>())
                 if (item.CompareTag("Item"))

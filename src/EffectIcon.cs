@@ -119,7 +119,7 @@ public class EffectIcon : ManualSingletonMono<EffectIcon>
         }
 
         // Replaces the remaining time with the full configured duration instead of adding to it.
-        dictEffectIcons[idEffect].duration = configEffectRecord.duration;
+        dictEffectIcons[idEffect].Duration = configEffectRecord.duration;
     }
 
     public void RemoveEffectIcon(int idEffect)

@@ -67,6 +67,8 @@ public class IceCreamSpecialSkill : BaseSpecialSkill
 		IceProjectile b = PoolManager.Pools[DefinedPoolName.PROJECTILES].Spawn(projectileName).GetComponent<IceProjectile>();
 		b.projectileName = projectileName;
 		b.OwnerId = ownerId;
+		b.kineticDamage = bullet.kineticDamage;
+		b.explosiveDamage = bullet.explosiveDamage;
 		b.timeDestroy = bullet.timeDestroy;
 		b.transform.position = position;
 		b.transform.rotation = transform.root.rotation;

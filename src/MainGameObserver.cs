@@ -710,10 +710,10 @@ public class MainGameObserver : NetworkBehaviour {
                                                                 .ToDictionary(x => x.Key, x => x.Value);
         } else {
             if (gameMode == GameMode.TeamDeathMatch) {
-                // The same 0, 1 or 2 encoding as in RpcEndGame. CaptureThePoint leaves winTeam at
-                // 0, so team 0 is marked as winning.
+                // The same 0, 1 or 2 encoding as in RpcEndGame.
                 winTeam = scoreTeamA > scoreTeamB ? 0 : (scoreTeamA < scoreTeamB ? 1 : 2);
             } else if (gameMode == GameMode.CaptureThePoint) {
+                winTeam = CaptureThePoint.Instance.pointTeamA <= CaptureThePoint.Instance.pointTeamB ? 1 : 0;
             }
         }
 

@@ -80,6 +80,7 @@ public class MainUI : ManualSingletonMono<MainUI> {
     void Start() {
         runtimePlatform = Application.platform;
 
+        isPractice = false;
         if(GameObject.FindGameObjectWithTag("Unet") == null) {
             isPractice = true;
         }

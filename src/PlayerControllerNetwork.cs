@@ -578,7 +578,7 @@ public class PlayerControllerNetwork : BaseControllerNetwork
             Singleton<SGPlayersManager>.Instance.unetPlayers[this.unetId].pNet = this;
         }
 
-        if (!this.isServer && !this.isLocalPlayer)
+        if (this.isClient && !this.isLocalPlayer)
         {
             if (MainGameObserver.gameMode == GameMode.TeamDeathMatch || MainGameObserver.gameMode == GameMode.CaptureThePoint)
             {
@@ -906,7 +906,7 @@ public class PlayerControllerNetwork : BaseControllerNetwork
                 this.curTimeHeartBeat = 0;
             }
         }
-        else
+        if (this.isClient)
         {
             if (!this.carProps.IsDie) {
                 this.carProps.skillManager.Update();
@@ -1473,6 +1473,7 @@ public class PlayerControllerNetwork : BaseControllerNetwork
         playerProps.prefabIndex = this.idxPlayerPrefab;
         playerProps.unetId = this.unetId;
         playerProps.team = this.team;
+        playerProps.slotId = this.slotId;
         playerProps.nickname = this.nickName;
         playerProps.idSkillSupport = this.idSkillSupport;
         playerProps.skinId = this.skinId;
@@ -1516,7 +1517,7 @@ public class PlayerControllerNetwork : BaseControllerNetwork
     #region GetItem
     private void OnGetItem(BaseItem item)
     {
-        if (this.isServer)
+        if (!this.isClient)
         {
             return;
         }

@@ -270,6 +270,7 @@ public class PlayerSkillCommands : NetworkBehaviour
     private static int kCmdCmdStun;
     private static int kCmdCmdFreeze;
     private static int kCmdCmdActiveFrost;
+    private static int kCmdCmdRepairSkill;
     private static int kRpcRpcFireSpiderMine;
     private static int kRpcRpcMineTarget;
     private static int kRpcRpcDestroySpiderMine;
@@ -368,6 +369,16 @@ public class PlayerSkillCommands : NetworkBehaviour
             return;
         }
         ((PlayerSkillCommands)(object)obj).CmdActiveFrost(reader.ReadPackedUInt32(), reader.ReadSingle());
+    }
+
+    protected static void InvokeCmdCmdRepairSkill(NetworkBehaviour obj, NetworkReader reader)
+    {
+        if (!NetworkServer.active)
+        {
+            Debug.LogError("Command CmdRepairSkill called on client.");
+            return;
+        }
+        ((PlayerSkillCommands)(object)obj).CmdRepairSkill(reader.ReadSingle(), reader.ReadSingle(), (short)reader.ReadPackedUInt32());
     }
 
     public void CallCmdFireSpiderMine(string strIndexs, uint pNetId, Vector3 position, CompressedRotation _compressedRotation)
@@ -568,6 +579,29 @@ public class PlayerSkillCommands : NetworkBehaviour
         networkWriter.WritePackedUInt32(ownerId);
         networkWriter.Write(duration);
         base.SendCommandInternal(networkWriter, 0, "CmdActiveFrost");
+    }
+
+    public void CallCmdRepairSkill(float duration, float intervalTime, short intervalRestoreHP)
+    {
+        if (!NetworkClient.active)
+        {
+            Debug.LogError("Command function CmdRepairSkill called on server.");
+            return;
+        }
+        if (base.isServer)
+        {
+            this.CmdRepairSkill(duration, intervalTime, intervalRestoreHP);
+            return;
+        }
+        NetworkWriter networkWriter = new NetworkWriter();
+        networkWriter.Write((short)0);
+        networkWriter.Write((short)MsgType.Command);
+        networkWriter.WritePackedUInt32((uint)kCmdCmdRepairSkill);
+        networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
+        networkWriter.Write(duration);
+        networkWriter.Write(intervalTime);
+        networkWriter.WritePackedUInt32((uint)intervalRestoreHP);
+        base.SendCommandInternal(networkWriter, 0, "CmdRepairSkill");
     }
 
     protected static void InvokeRpcRpcFireSpiderMine(NetworkBehaviour obj, NetworkReader reader)
@@ -842,6 +876,8 @@ public class PlayerSkillCommands : NetworkBehaviour
         NetworkBehaviour.RegisterCommandDelegate(typeof(PlayerSkillCommands), kCmdCmdFreeze, new NetworkBehaviour.CmdDelegate(InvokeCmdCmdFreeze));
         kCmdCmdActiveFrost = 1988434019;
         NetworkBehaviour.RegisterCommandDelegate(typeof(PlayerSkillCommands), kCmdCmdActiveFrost, new NetworkBehaviour.CmdDelegate(InvokeCmdCmdActiveFrost));
+        kCmdCmdRepairSkill = -1606023551;
+        NetworkBehaviour.RegisterCommandDelegate(typeof(PlayerSkillCommands), kCmdCmdRepairSkill, new NetworkBehaviour.CmdDelegate(InvokeCmdCmdRepairSkill));
         kRpcRpcFireSpiderMine = -113076252;
         NetworkBehaviour.RegisterRpcDelegate(typeof(PlayerSkillCommands), kRpcRpcFireSpiderMine, new NetworkBehaviour.CmdDelegate(InvokeRpcRpcFireSpiderMine));
         kRpcRpcMineTarget = -1807404532;

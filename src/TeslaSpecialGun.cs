@@ -46,6 +46,8 @@ public class TeslaSpecialGun : BaseSpecialSkill
 		TeslaProjectile _clone = _go.GetComponent<TeslaProjectile> ();
 		_clone.projectileName = projectileName;
 		_clone.OwnerId = ownerId;
+		_clone.kineticDamage = bullet.kineticDamage;
+		_clone.explosiveDamage = bullet.explosiveDamage;
 		_clone.transform.position = position;
 		_clone.transform.rotation = dir;
 		_clone.stunDuration = (bullet as TeslaProjectile).stunDuration * (1 + extraStunDuration);

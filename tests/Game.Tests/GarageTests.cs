@@ -90,7 +90,7 @@ namespace Game.Tests
             Host.Run(0.1f);
 
             Assert.Equal(2, SkillListComp.idSkillChosen);
-            Assert.Equal("Restores part of your HP at once.", Live<SkillListComp>().Single().lbDescription.text);
+            Assert.Equal("Restores your HP over a few seconds.", Live<SkillListComp>().Single().lbDescription.text);
             Assert.Equal(2, StandInServer.SfsServer.Find(9933).FindUser("garage-support").IntVar("support_skill"));
         }
 

@@ -1,0 +1,575 @@
+// Combat (issue 12): the main gun and the weapon items, the special, passive and support skills, the
+// status effects and their icons, pickups and traps, through the game's own classes. Practice runs
+// them offline against an AI car; an online match (a team deathmatch from a custom room, run by the
+// host's part with a stand-in second player, MatchGuest) runs them through PlayerControllerNetwork's
+// commands and RPCs. The scenes' PracticeContacts delivers shots, flames, beams and pickups to the
+// cars as the physics engine would; where a hit needs a contact the scene does not make (a mine
+// driven over), the test sends it, standing for the engine.
+using System.Collections.Generic;
+using System.Linq;
+using Example;
+using PathologicalGames;
+using UnityEngine;
+using UnityEngine.Networking;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class CombatTests : System.IDisposable
+    {
+        public void Dispose()
+        {
+            MatchHost.SecondPlayer = true;
+            SGConfigManager.Instance = new SGConfigManager();
+            Host.Reset();
+        }
+
+        /// <summary>
+        /// Garage (after change, if any, to the guest's profile), the car, practice with the support skill:
+        /// runs until the car is on the map.
+        /// </summary>
+        static PlayerController StartPractice(string uid, int car, System.Action<StandInServer.Profile> change = null, int support = 0)
+        {
+            TestHost.StartInGarage(uid);
+            if (change != null)
+            {
+                change(TestHost.Profile(uid));
+                GarageSceneController old = GarageSceneController.Instance;
+                OverloadSFS.Instance.ForceBackToLogin();
+                Assert.True(Host.RunUntil(() => GarageSceneController.Instance != null && GarageSceneController.Instance != old
+                    && GarageSceneController.Instance.playerPropComp.lbCoin.text != string.Empty, 20f));
+            }
+            Object.FindObjectsOfType<CarItemComp>().Single(c => c.idxCar == car).OnItemClick();
+            GarageSceneController.Instance.OnClickedButtonPlay();
+            Object.FindObjectOfType<PlayModeUI>().OnClickedPracticeMode();
+            PrepareBattleUI prepare = Object.FindObjectOfType<PrepareBattleUI>();
+            prepare.OnClickedChooseSkill();
+            Host.Run(0.1f);
+            Object.FindObjectsOfType<SkillItemComp>().Single(s => s.skillId == support).OnClickedItem();
+            prepare.OnClickedPlayPractice();
+            Assert.True(Host.RunUntil(() => SpawnManager.Instance != null && SpawnManager.Instance.player != null
+                && SpawnManager.Instance.player.GetCurrentHP > 0, 10f), string.Join("\n", Host.Logs));
+            // Away from the pickups of the map: the car takes only those the test gives it.
+            SpawnManager.Instance.player.transform.position = new Vector3(0f, 0f, -15f);
+            return SpawnManager.Instance.player;
+        }
+
+        /// <summary>
+        /// The first wave's enemy, holding its fire, with hp HP, standing ahead of the player's car (in
+        /// its radar, its flame and its beam); the player's main gun is locked unless mainGun.
+        /// </summary>
+        static AIController Enemy(PlayerController player, short hp = 1000, bool mainGun = false)
+        {
+            SpawnManager spawn = SpawnManager.Instance;
+            Assert.True(Host.RunUntil(() => spawn.listEnemyInScene.Count > 0, 8f));
+            AIController enemy = spawn.listEnemyInScene[0];
+            enemy.canFire = false;
+            player.carProps.gunner.lockedMainGun = !mainGun;
+            Host.Step();
+            enemy.transform.position = player.transform.position + player.transform.forward * 10f;
+            enemy.maxHP = hp;
+            enemy.CurrentHP = hp;
+            Host.Step();
+            return enemy;
+        }
+
+        /// <summary>A pickup of the ITEM pool laid under the car, which takes it; returns the slot of its weapon.</summary>
+        static int Pickup(BaseController car, string item)
+        {
+            Transform pickup = PoolManager.Pools[DefinedPoolName.ITEM].Spawn(item);
+            pickup.position = car.transform.position;
+            Assert.True(Host.RunUntil(() => !pickup.gameObject.activeSelf, 1f));
+            string gun = pickup.GetComponent<BaseItem>().itemNamePrefab;
+            int slot = car.carProps.gunner.ListGuns.Keys.ToList().IndexOf(gun);
+            return slot >= 0 ? slot : 2 + car.carProps.gunner.ListGrenadeItem.Keys.ToList().IndexOf(gun);
+        }
+
+        static int HpShown(PlayerController player)
+        {
+            return int.Parse(player.playerMeInfoUI.lbHP.text.Split('>')[1].Split('/')[0]);
+        }
+
+        // ---- main gun and weapon items ----
+
+        [Fact]
+        public void TheMachineGunOverheatsAfterItsFireTimeAndFiresAgainAfterAPause()
+        {
+            PlayerController player = StartPractice("combat-overheat", 0);
+            AIController enemy = Enemy(player, 30000, true);
+            short shot = player.carProps.gunner.mainGuns[0].bullet.kineticDamage;
+
+            // 41 shots of 0.1 s pass the 4 s of fire; the gun then holds until it has rested 1 s.
+            Assert.True(Host.RunUntil(() => enemy.CurrentHP < 30000, 1f));
+            List<short> hp = new List<short>();
+            for (int i = 0; i < 400; i++) { hp.Add(enemy.CurrentHP); Host.Step(); }
+            int pause = hp.FindIndex(h => h == 30000 - 41 * shot);
+            Assert.True(pause > 0);
+            int resumed = hp.FindIndex(pause, h => h < 30000 - 41 * shot);
+            Assert.InRange((resumed - pause) * Host.FrameTime, 1f, 1.3f);
+        }
+
+        [Theory]
+        [InlineData("Item_Rocket", 100)]
+        [InlineData("Item_Mortar", 150)]
+        [InlineData("Item_RollingBomb", 180)]
+        [InlineData("Item_ProximityMine", 200)]
+        public void AWeaponItemFiresItsPooledProjectileAtTheEnemy(string item, short damage)
+        {
+            PlayerController player = StartPractice("combat-weapon-" + item, 0);
+            AIController enemy = Enemy(player);
+            MainUI.Instance.DoFireWeaponItem(Pickup(player, item));
+
+            BaseProjectile shot = Object.FindObjectsOfType<BaseProjectile>().Single(p => p.Collider != null && p.Collider.enabled && !(p is MachineProjectile));
+            if (shot.Target == null)
+            {
+                // A mine lies where it was dropped: the enemy drives over it.
+                enemy.gameObject.SendMessage("OnCollisionEnter", new Collision { collider = shot.Collider });
+                shot.gameObject.SendMessage("OnCollisionEnter", new Collision { collider = enemy.carProps.refColliders });
+            }
+            Assert.True(Host.RunUntil(() => enemy.CurrentHP < 1000, 1f));
+            Assert.Equal(1000 - damage, enemy.CurrentHP);
+        }
+
+        [Fact]
+        public void TheHomingMissileGetsTheBonusOfTheSeekerChip()
+        {
+            // Seeker Chip at level 3: +7% homing missile damage, on the Van's weapon slot.
+            PlayerController player = StartPractice("combat-homing", 0, p =>
+            {
+                p.Chips[100004] = 3;
+                p.CarChips[0] = new[] { new List<int>(), new List<int> { 100004 }, new List<int>() };
+            });
+            AIController enemy = Enemy(player);
+            MainUI.Instance.DoFireWeaponItem(Pickup(player, "Item_HomingMissile"));
+
+            Assert.True(Host.RunUntil(() => enemy.CurrentHP < 1000, 1f));
+            Assert.Equal(1000 - (short)(120 * 1.07f), enemy.CurrentHP);
+        }
+
+        // ---- special skills ----
+
+        [Fact]
+        public void ASpecialSkillSpendsItsStacksAndWinsOneBackAfterItsCooldown()
+        {
+            PlayerController player = StartPractice("combat-stacks", 4);
+            MainUI ui = MainUI.Instance;
+            Assert.Equal("3", ui.lbCurrentStackSpecialSkill.text);
+
+            ui.DoFireSpecialGun();
+            ui.DoFireSpecialGun();
+            Host.Step();
+            // One use, then a second of use cooldown.
+            Assert.Equal("2", ui.lbCurrentStackSpecialSkill.text);
+            Assert.Equal("1", ui.lbCooldownSpecialSkill.text);
+            Assert.True(ui.imgDisableSpecialSkill.gameObject.activeSelf);
+            for (int i = 0; i < 2; i++)
+            {
+                Assert.True(Host.RunUntil(() => ui.lbCooldownSpecialSkill.text == string.Empty, 1.1f));
+                Host.Step();
+                ui.DoFireSpecialGun();
+                Host.Step();
+            }
+            Assert.Equal(string.Empty, ui.lbCurrentStackSpecialSkill.text);
+            Assert.False(player.carProps.gunner.specialSkill.isCanUse());
+
+            // With none left, one comes back after the stack cooldown, 12 s.
+            Host.Run(11.5f);
+            Assert.Equal(string.Empty, ui.lbCurrentStackSpecialSkill.text);
+            Assert.True(Host.RunUntil(() => ui.lbCurrentStackSpecialSkill.text == "1", 1f));
+            Assert.True(player.carProps.gunner.specialSkill.isCanUse());
+        }
+
+        [Theory]
+        [InlineData(0, (StatusEffectsID)0, 600)]        // Van: four missiles of 150
+        [InlineData(1, StatusEffectsID.Burning, 6)]      // Ferrari: the flame burns (20 over 3 s)
+        [InlineData(4, StatusEffectsID.Stun, 80)]        // Tesla: the bolt stuns
+        [InlineData(6, StatusEffectsID.Guilty, 20)]      // Police: the guilty mark hurts every 0.5 s
+        [InlineData(7, StatusEffectsID.Virus, 20)]       // Ambulance: the virus (100 over 5 s)
+        [InlineData(8, (StatusEffectsID)0, 60)]         // Motor: the laser beam
+        [InlineData(9, StatusEffectsID.Frost, 50)]       // Ice Cream: the ice sphere freezes
+        public void EachCarsSpecialSkillReachesTheEnemy(int car, StatusEffectsID effect, short damage)
+        {
+            PlayerController player = StartPractice("combat-special-" + car, car);
+            AIController enemy = Enemy(player);
+
+            MainUI.Instance.DoFireSpecialGun();
+
+            // The first hit (a critical one does half again: the Motor's passive raises their chance).
+            Assert.True(Host.RunUntil(() => enemy.CurrentHP < 1000, 2f));
+            if (damage == 600) Assert.True(Host.RunUntil(() => enemy.CurrentHP <= 1000 - damage, 1f));
+            Assert.Contains(1000 - enemy.CurrentHP, new[] { damage, damage * 3 / 2 });
+            if (effect != 0) Assert.True(enemy.carProps.statusEffectManager.dictEffects.ContainsKey((int)effect));
+        }
+
+        [Fact]
+        public void TheAssassinsStealthHidesItUntilItFires()
+        {
+            PlayerController player = StartPractice("combat-stealth", 5);
+            AIController enemy = Enemy(player);
+            Host.Step();
+            Assert.Contains(player.transform, enemy.carProps.listRadarTarget);
+
+            MainUI.Instance.DoFireSpecialGun();
+            Host.Step();
+
+            Assert.True(player.carProps.isInvisible);
+            Assert.DoesNotContain(player.transform, enemy.carProps.listRadarTarget);
+            Assert.True(EffectIcon.Instance.dictEffectIcons.ContainsKey((int)EFFECT_ICON_ENUM.STEALTH_SKILL));
+            // The stealth lasts its 6 s; firing ends it at once.
+            Host.Run(2f);
+            Assert.True(player.carProps.isInvisible);
+            MainUI.Instance.DoFireWeaponItem(Pickup(player, "Item_Rocket"));
+            Host.Step();
+            Assert.False(player.carProps.isInvisible);
+            Assert.False(EffectIcon.Instance.dictEffectIcons.ContainsKey((int)EFFECT_ICON_ENUM.STEALTH_SKILL));
+        }
+
+        // ---- status effects ----
+
+        [Fact]
+        public void BurningTicksOverItsDurationAndTheSlowEndsWithIt()
+        {
+            PlayerController player = StartPractice("combat-burning", 1);
+            AIController enemy = Enemy(player);
+            RCCCarControllerV2 car = enemy.CarController;
+
+            MainUI.Instance.DoFireSpecialGun();
+
+            // The flame slows the car to 70% and sets it burning: 20 over 3 s, a tick a second.
+            Assert.True(Host.RunUntil(() => enemy.CurrentHP < 1000, 1f));
+            Assert.Equal(car.originSpeed * 0.7f, car.maxspeed, 3);
+            Assert.True(enemy.carProps.particleBurning.activeSelf);
+            List<short> ticks = new List<short> { enemy.CurrentHP };
+            for (int i = 0; i < 4; i++)
+            {
+                Host.Run(1f);
+                ticks.Add(enemy.CurrentHP);
+            }
+            Assert.Equal(new short[] { 994, 988, 982, 982, 982 }, ticks);
+            Assert.False(enemy.carProps.particleBurning.activeSelf);
+            Assert.Equal(car.originSpeed, car.maxspeed);
+            Assert.Empty(enemy.carProps.statusEffectManager.dictEffects);
+        }
+
+        [Fact]
+        public void TheVirusTicksOverItsDurationAndItsShareHealsTheAmbulance()
+        {
+            PlayerController player = StartPractice("combat-virus", 7);
+            AIController enemy = Enemy(player);
+            Assert.True(Host.RunUntil(() => player.Guard == 0, 4f));
+            player.CurrentHP -= 100;
+
+            MainUI.Instance.DoFireSpecialGun();
+
+            // 100 over 5 s: 20 a second, 2 of which (10%, the Ambulance passive) heal the caster.
+            List<short> ticks = new List<short>();
+            for (int i = 0; i < 6; i++)
+            {
+                ticks.Add(enemy.CurrentHP);
+                Host.Run(1f);
+            }
+            Assert.Equal(new short[] { 980, 960, 940, 920, 900, 900 }, ticks);
+            Assert.Equal(player.maxHP - 100 + 5 * 2, player.CurrentHP);
+            Assert.Empty(enemy.carProps.statusEffectManager.dictEffects);
+        }
+
+        [Fact]
+        public void AStunHoldsTheCarAndItsIconShowsUntilItEnds()
+        {
+            PlayerController player = StartPractice("combat-stun", 0);
+            AIController enemy = Enemy(player);
+
+            Stun(player, enemy, 2f);
+
+            Assert.True(player.CarController.rigid.isKinematic);
+            Assert.False(player.GetComponent<CarUserControl>().enabled);
+            Assert.False(MainUI.Instance.enabled);
+            Assert.True(EffectIcon.Instance.dictEffectIcons.ContainsKey((int)StatusEffectsID.Stun));
+            // A second stun a second later starts the icon's time again.
+            Host.Run(1f);
+            Stun(player, enemy, 2f);
+            Host.Run(1.5f);
+            Assert.True(EffectIcon.Instance.dictEffectIcons.ContainsKey((int)StatusEffectsID.Stun));
+            Host.Run(0.6f);
+            Assert.False(player.CarController.rigid.isKinematic);
+            Assert.True(player.GetComponent<CarUserControl>().enabled);
+            Assert.True(MainUI.Instance.enabled);
+            Assert.False(EffectIcon.Instance.dictEffectIcons.ContainsKey((int)StatusEffectsID.Stun));
+        }
+
+        /// <summary>A Tesla bolt of the enemy hits car, as the physics engine reports it.</summary>
+        static void Stun(BaseController car, AIController enemy, float duration)
+        {
+            TeslaProjectile bolt = PoolManager.Pools[DefinedPoolName.PROJECTILES].Spawn("TeslaProjectile").GetComponent<TeslaProjectile>();
+            bolt.OwnerId = enemy.id;
+            bolt.kineticDamage = 0;
+            bolt.stunDuration = duration;
+            bolt.statusEffect.Clear();
+            bolt.DoAfterFire();
+            car.gameObject.SendMessage("OnCollisionEnter", new Collision { collider = bolt.Collider });
+        }
+
+        // ---- passive and support skills, pickups ----
+
+        [Fact]
+        public void TheHummersRampageRaisesItsMineDamageOnAKill()
+        {
+            PlayerController player = StartPractice("combat-rampage", 2);
+            AIController enemy = Enemy(player, 100, true);
+            HummerSpecialSkill mines = (HummerSpecialSkill)player.carProps.gunner.specialSkill;
+
+            Assert.True(Host.RunUntil(() => player.CountKilled == 1, 5f));
+
+            Assert.Equal(0.1f, mines.rateMineDamage, 3);
+            Assert.True(EffectIcon.Instance.dictEffectIcons.ContainsKey(9));
+        }
+
+        [Fact]
+        public void ThePolicesLockdownDisablesTheCarThatHitItWithAMissile()
+        {
+            PlayerController player = StartPractice("combat-lockdown", 6);
+            AIController enemy = Enemy(player);
+            Pickup(enemy, "Item_Rocket");
+            enemy.canFire = true;
+
+            Assert.True(Host.RunUntil(() => enemy.isDisableSkill, 3f));
+            Assert.True(enemy.carProps.statusEffectManager.dictEffects.ContainsKey((int)StatusEffectsID.Disable));
+        }
+
+        [Theory]
+        [InlineData("Item_Health")]
+        [InlineData("Item_PowerUp")]
+        public void ASupportPickupRestoresHpOrRaisesTheDamage(string item)
+        {
+            PlayerController player = StartPractice("combat-support-" + item, 0);
+            AIController enemy = Enemy(player);
+            Assert.True(Host.RunUntil(() => player.Guard == 0, 4f));
+            player.CurrentHP -= 400;
+
+            Pickup(player, item);
+            Host.Run(0.5f);
+            player.carProps.gunner.lockedMainGun = false;
+            Assert.True(Host.RunUntil(() => enemy.CurrentHP < 1000, 1f));
+
+            bool health = item == "Item_Health";
+            Assert.Equal(player.maxHP - (health ? 100 : 400), HpShown(player));
+            Assert.Equal(health ? 1000 - 20 : 1000 - 25, enemy.CurrentHP);
+            Assert.Equal(!health, player.carProps.highDamage != null && player.carProps.highDamage.activeSelf);
+        }
+
+        [Theory]
+        [InlineData(Skills.Shield)]
+        [InlineData(Skills.Nitro)]
+        [InlineData(Skills.Repair)]
+        [InlineData(Skills.JammingDevice)]
+        public void TheSupportSkillWorksWhileItLastsThenWaitsForItsCooldown(Skills support)
+        {
+            PlayerController player = StartPractice("combat-support-skill-" + support, 0, null, (int)support);
+            Assert.True(Host.RunUntil(() => player.Guard == 0, 4f));
+            player.CurrentHP -= 400;
+            Host.Run(0.5f);
+            MainUI ui = MainUI.Instance;
+            int icon = SGConfigManager.configEffect.Records.Single(e => e.iconSupportSkill == player.ActiveSkill.iconName).id;
+
+            ui.UseSupportSkill();
+            Host.Run(0.5f);
+
+            // Its effect and its icon while it lasts (5 s)...
+            Assert.True(EffectIcon.Instance.dictEffectIcons.ContainsKey(icon));
+            Assert.Equal(support == Skills.Shield ? 500 : 0, player.Guard);
+            Assert.Equal(support == Skills.Shield, player.carProps.shield.activeSelf);
+            Assert.Equal(player.CarController.originSpeed * (support == Skills.Nitro ? 1.5f : 1f), player.CarController.maxspeed);
+            Assert.Equal(support == Skills.Nitro, player.carProps.particleSpeed.activeSelf);
+            Assert.Equal(player.maxHP - 400 + (support == Skills.Repair ? 60 : 0), HpShown(player));
+            Host.Run(5f);
+            Assert.Equal(player.maxHP - 400 + (support == Skills.Repair ? 5 * 60 : 0), HpShown(player));
+            Assert.False(EffectIcon.Instance.dictEffectIcons.ContainsKey(icon));
+            Assert.Equal(0, player.Guard);
+            Assert.Equal(player.CarController.originSpeed, player.CarController.maxspeed);
+
+            // ...then its cooldown runs on the button; a use meanwhile does nothing.
+            Assert.True(ui.cooldownSupportSkill.fillAmount > 0f);
+            ui.UseSupportSkill();
+            Host.Step();
+            Assert.False(EffectIcon.Instance.dictEffectIcons.ContainsKey(icon));
+            Assert.True(Host.RunUntil(() => ui.cooldownSupportSkill.fillAmount == 0f, player.ActiveSkill.timeCooldown));
+            ui.UseSupportSkill();
+            Host.Step();
+            Assert.True(EffectIcon.Instance.dictEffectIcons.ContainsKey(icon));
+        }
+
+        // ---- online: a team deathmatch against the stand-in second player ----
+
+        static PlayerControllerNetwork Me { get { return PlayerControllerNetwork.playerMeObject; } }
+
+        /// <summary>
+        /// The player creates a team room, a guest joins, the player chooses the support skill and
+        /// starts it: runs until both cars are on the map (the guest's car of carIndex, 10 m ahead of
+        /// the player's) and the player's spawn guard is up; the player's main gun is locked.
+        /// </summary>
+        static MatchGuest StartMatch(string uid, short carIndex = 0, int support = 0)
+        {
+            GarageSceneController garage = TestHost.StartInGarage(uid);
+            GuestClient other = new GameObject(uid + "-guest").AddComponent<GuestClient>();
+            other.Login(uid + "-guest");
+            Assert.True(Host.RunUntil(() => other.LoggedIn && other.Sfs.LastJoinedRoom != null, 5f));
+            garage.OnClickedButtonPlay();
+            garage.gameModeUI.GetComponent<PlayModeUI>().OnClickedBtnCustom();
+            GameObject.Find("GarageUI/ListCustomRoomUI/BtnCreateRoom").GetComponent<UnityEngine.UI.Button>().OnPointerClick(null);
+            Host.Run(0.1f);
+            garage.createRoomUI.OnClickedSelectMode(1);
+            garage.createRoomUI.OnClickedCreateRoom();
+            Assert.True(Host.RunUntil(() => garage.customRoomUI.gameObject.activeSelf, 5f));
+            other.JoinCustomRoom();
+            garage.prepareBattleUI.OnClickedChooseSkill();
+            Host.Run(0.5f);
+            Object.FindObjectsOfType<SkillItemComp>().Single(s => s.skillId == support).OnClickedItem();
+            MatchHost.SecondPlayer = false;
+            garage.customRoomUI.OnClickStartGame();
+            Assert.True(Host.RunUntil(() => Me != null && Me.unetId != 0, 40f), string.Join("\n", Host.Logs));
+            MatchGuest guest = MatchGuest.Join(OverloadSFS.uServerPort, OverloadSFS.Instance.SFS.JoinedRooms.Find(r => r.IsGame));
+            guest.carIndex = carIndex;
+            Assert.True(Host.RunUntil(() => guest.Car != null && guest.Car.CompareTag("Enemy") && Me.guard > 0, 5f));
+            Me.carProps.gunner.lockedMainGun = true;
+            guest.Car.transform.position = Me.transform.position + Me.transform.forward * 10f;
+            Host.Step();
+            return guest;
+        }
+
+        [Fact]
+        public void OnlineTheGuardTakesTheShotsFirstThenTheServerTakesTheHpToTheKill()
+        {
+            MatchGuest guest = StartMatch("combat-online-hits");
+            PlayerInfoUI hud = Me.playerMeInfoUI;
+
+            // The guest's client aims at the player: its car fires on every client, the player's
+            // client takes the hits and reports them (CmdSendDamage), the server sends the HP back.
+            guest.Target(Me.unetId);
+            Assert.True(Host.RunUntil(() => Me.guard < 500, 1f));
+            Assert.Equal(1300, Me.currentHP);
+            Assert.Equal(Me.guard / 1000f, hud.guardBar.fillAmount, 3);
+            Assert.True(Me.carProps.shield.activeSelf);
+            Assert.True(Host.RunUntil(() => Me.currentHP < 1300, 5f));
+            Assert.Equal(0, Me.guard);
+            Assert.False(Me.carProps.shield.activeSelf);
+            guest.Target(0);
+            Host.Run(0.5f);
+            Assert.StartsWith("<color=#FFFFFF>" + Me.currentHP + "/", hud.lbHP.text);
+
+            guest.Target(Me.unetId);
+            Assert.True(Host.RunUntil(() => Me.countDead == 1, 20f));
+            Assert.Equal(1, guest.Car.countKilled);
+            Assert.Equal("1", RankingManager.Instance.lbScoreTeamB.text);
+            Assert.True(Host.RunUntil(() => HudTextNotifyUI.Instance.killNotifyObj.gameObject.activeSelf, 1f));
+            Assert.Contains(guest.uid + "</color></b></size> <i>has slain</i>", HudTextNotifyUI.Instance.killNotifyObj.text);
+        }
+
+        [Theory]
+        [InlineData(0, 600, (StatusEffectsID)0)]         // Van: the missile salvo
+        [InlineData(4, 80, StatusEffectsID.Stun)]        // Tesla: the bolt, and its stun
+        public void OnlineTheGuestsSpecialSkillHitsThePlayerThroughTheServer(short car, short damage, StatusEffectsID effect)
+        {
+            MatchGuest guest = StartMatch("combat-online-special-" + car, car);
+            Assert.True(Host.RunUntil(() => Me.guard == 0, 4f));
+            Host.Run(0.5f);
+
+            // The server tells every client to use it (RpcUseSpecialSkill); the player's client takes
+            // the hits (CmdSendDamage) and asks the server for the bolt's stun (CmdStun, RpcStun).
+            guest.UseSpecialSkill(Me.unetId);
+
+            Assert.True(Host.RunUntil(() => Me.currentHP <= 1300 - damage, 2f));
+            Assert.Equal(1300 - damage, Me.currentHP);
+            if (effect != 0)
+            {
+                Assert.True(Me.carProps.statusEffectManager.dictEffects.ContainsKey((int)effect));
+                Assert.False(MainUI.Instance.enabled);
+                Assert.False(Me.GetComponent<CarUserControlNetwork>().enabled);
+                Assert.True(EffectIcon.Instance.dictEffectIcons.ContainsKey((int)effect));
+                Assert.True(Host.RunUntil(() => MainUI.Instance.enabled, 2.5f));
+                Assert.True(Me.GetComponent<CarUserControlNetwork>().enabled);
+                Assert.Empty(Me.carProps.statusEffectManager.dictEffects);
+            }
+        }
+
+        [Fact]
+        public void OnlineThePlayersSpecialSkillGoesThroughTheServerAndSpendsAStack()
+        {
+            MatchGuest guest = StartMatch("combat-online-special");
+            Assert.True(Host.RunUntil(() => Me.targetId == guest.unetId, 1f));
+            int missiles = Object.FindObjectsOfType<HomingMissileProjectile>().Length;
+
+            MainUI.Instance.DoFireSpecialGun();
+            Host.Step();
+
+            Assert.Equal("2", MainUI.Instance.lbCurrentStackSpecialSkill.text);
+            Assert.True(Host.RunUntil(() => Object.FindObjectsOfType<HomingMissileProjectile>().Count(m => m.Target == guest.Car.transform) > 0, 1f));
+            Assert.True(MainUI.Instance.imgDisableSpecialSkill.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void OnlineAWeaponPickupGoesThroughTheServerAndItsShotsToo()
+        {
+            MatchGuest guest = StartMatch("combat-online-weapon");
+            BaseItem pickup = Object.FindObjectsOfType<BaseItem>().First(i => i.CompareTag("Item") && i.itemType == ItemType.Weapon);
+            uint pickupId = pickup.GetComponent<NetworkIdentity>().netId.Value;
+            Me.transform.position = pickup.transform.position;
+            guest.Car.transform.position = Me.transform.position + Me.transform.forward * 10f;
+
+            // CmdAddGunWeaponItem: the server gives the gun to every client and takes the pickup away.
+            GunnerController gunner = Me.carProps.gunner;
+            Assert.True(Host.RunUntil(() => gunner.ListGuns.Count + gunner.ListGrenadeItem.Count == 1, 1f));
+            Assert.Null(NetworkServer.FindLocalObject(new NetworkInstanceId(pickupId)));
+            BaseGun gun = gunner.ListGuns.Count == 1 ? gunner.ListGuns.Values.Single() : gunner.ListGrenadeItem.Values.Single();
+            int slot = gunner.ListGuns.Count == 1 ? 0 : 2;
+            TMPro.TextMeshProUGUI amount = (slot == 0 ? Me.listSlotItemUI[0] : Me.listSlotGrenadeUI[0]).transform.Find("amount_Extra").GetComponent<TMPro.TextMeshProUGUI>();
+            Assert.Equal(gun.CurrentAmmo.ToString(), amount.text);
+            int ammo = gun.CurrentAmmo;
+
+            // CmdFireWeaponItem: the server tells every client to fire it.
+            MainUI.Instance.DoFireWeaponItem(slot);
+            Host.Step();
+            Assert.Equal((ammo - 1).ToString(), amount.text);
+            Assert.Contains(Object.FindObjectsOfType<BaseProjectile>(), p => p.Collider != null && p.Collider.enabled && p.OwnerId == Me.unetId && !(p is MachineProjectile));
+        }
+
+        [Fact]
+        public void OnlineASupportPickupHealsOrPowersUpThroughTheServer()
+        {
+            MatchGuest guest = StartMatch("combat-online-support");
+            Assert.True(Host.RunUntil(() => Me.guard == 0, 4f));
+            guest.HitPlayer(500);
+            Assert.True(Host.RunUntil(() => Me.currentHP == 800, 1f));
+            BaseItem pickup = Object.FindObjectsOfType<BaseItem>().First(i => i.CompareTag("Item") && i.itemType == ItemType.Support);
+            bool health = pickup.recoverHP_Percent > 0;
+
+            // CmdGetSupportItem: the server restores the HP (configItem: 300) or sends the damage
+            // buff (25% for 10 s) to every client.
+            Me.transform.position = pickup.transform.position;
+            Assert.True(Host.RunUntil(() => !pickup.gameObject.activeInHierarchy, 1f));
+            Host.Run(0.5f);
+
+            Assert.Equal(health ? 1100 : 800, Me.currentHP);
+            Assert.StartsWith("<color=#FFFFFF>" + Me.currentHP + "/", Me.playerMeInfoUI.lbHP.text);
+            Assert.Equal(health ? 0f : 0.25f, Me.carProps.gunner.mainGuns[0].bullet.rateItemBuffDamage);
+        }
+
+        [Theory]
+        [InlineData(Skills.Shield)]
+        [InlineData(Skills.Repair)]
+        public void OnlineTheSupportSkillGoesThroughTheServer(Skills support)
+        {
+            MatchGuest guest = StartMatch("combat-online-" + support, 0, (int)support);
+            Assert.True(Host.RunUntil(() => Me.guard == 0, 4f));
+            guest.HitPlayer(500);
+            Assert.True(Host.RunUntil(() => Me.currentHP == 800, 1f));
+
+            // CmdUseActiveSkill, RpcUseActiveSkill; the repair asks the server (CmdRepairSkill).
+            MainUI.Instance.UseSupportSkill();
+            Host.Run(1.5f);
+
+            Assert.Equal(support == Skills.Shield ? 500 : 0, Me.guard);
+            Assert.Equal(support == Skills.Repair ? 800 + 2 * 60 : 800, Me.currentHP);
+            Assert.True(MainUI.Instance.cooldownSupportSkill.fillAmount > 0.9f);
+        }
+    }
+}
