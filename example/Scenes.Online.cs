@@ -24,23 +24,9 @@ namespace Example
 
         static void BuildOnline()
         {
-            Obj("EventSystem").AddComponent<EventSystem>();
-            Obj("Physics").AddComponent<PracticeContacts>();
-            Obj("Map").AddComponent<MapContainer>();
-            Obj("Ground").tag = "Ground";
-
-            Transform cameras = Obj("Cameras").transform;
-            GameObject main = Obj("Main Camera", cameras);
-            main.tag = "MainCamera";
-            main.transform.position = new Vector3(0f, 8f, -15f);
-            main.AddComponent<Camera>();
-            main.AddComponent<SmoothFollow>();
+            GameObject main = BuildMapBase();
             // It shakes when an explosion hits the player's car.
             main.AddComponent<Thinksquirrel.Utilities.CameraShake>();
-            GameObject camTarget = Obj("CamTarget", cameras);
-            camTarget.tag = "CamTarget";
-            camTarget.AddComponent<Camera>();
-            camTarget.AddComponent<SmoothFollow>();
 
             Prefabs.AddPools(Obj("Pools").transform);
             // The canvas of the cars' health bars; its first three children are the rank icons (top 1 to 3).

@@ -19,26 +19,35 @@ namespace Example
                 Host.RegisterScene("scene_" + map + "_practice", BuildPractice);
         }
 
-        static void BuildPractice()
+        /// <summary>
+        /// What every map scene holds: the event system, the stand-in for physics, the map, the ground and
+        /// the cameras (the main one and the aim camera follow the player's car). Returns the main camera.
+        /// </summary>
+        static GameObject BuildMapBase()
         {
             Obj("EventSystem").AddComponent<EventSystem>();
             Obj("Physics").AddComponent<PracticeContacts>();
             Obj("Map").AddComponent<MapContainer>();
             Obj("Ground").tag = "Ground";
 
-            // The cameras: the main one and the aim camera follow the player's car (SpawnManager.SpawnPlayer).
             Transform cameras = Obj("Cameras").transform;
             GameObject main = Obj("Main Camera", cameras);
             main.tag = "MainCamera";
             main.transform.position = new Vector3(0f, 8f, -15f);
-            main.transform.rotation = Quaternion.Euler(20f, 0f, 0f);
             main.AddComponent<Camera>();
             main.AddComponent<SmoothFollow>();
-            main.AddComponent<CameraOrbit>();
             GameObject camTarget = Obj("CamTarget", cameras);
             camTarget.tag = "CamTarget";
             camTarget.AddComponent<Camera>();
             camTarget.AddComponent<SmoothFollow>();
+            return main;
+        }
+
+        static void BuildPractice()
+        {
+            GameObject main = BuildMapBase();
+            main.transform.rotation = Quaternion.Euler(20f, 0f, 0f);
+            main.AddComponent<CameraOrbit>();
 
             // The map's points: the player's respawn, the enemies' spawn points, the waypoints and the pickups
             // (a weapon next to the respawn, the others around it).
