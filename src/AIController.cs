@@ -250,27 +250,7 @@ public class AIController : BaseController
 
                 if (item.highDamage > 0)
                 {
-                    carProps.gunner.OnBuffDamageByItem(item.highDamage);
-
-                    if (carProps.highDamage == null)
-                    {
-                        if (carProps.meshParticle != null)
-                        {
-                            carProps.highDamage = SGGameObjectUtils.LoadGameObject(carProps.meshParticle.transform, "Prefabs/Effects/Power_Up");
-                        }
-                        else
-                        {
-                            carProps.highDamage = SGGameObjectUtils.LoadGameObject(carProps.particlesContainer, "Prefabs/Effects/Power_Up");
-                        }
-                    }
-                    if (carProps.meshParticle != null)
-                    {
-                        carProps.meshParticle.SetActive(true);
-                    }
-                    carProps.highDamage.SetActive(true);
-
-                    CancelInvoke("InvokeDisableBuffDamage");
-                    Invoke("InvokeDisableBuffDamage", item.duration);
+                    BuffDamageByItem(item.highDamage, item.duration);
                 }
                 ManualSingletonMono<SpawnManager>.Instance.DestroyItem(item.gameObject);
                 break;
@@ -514,18 +494,5 @@ public class AIController : BaseController
     {
         gun.bullet.kineticDamage = (short)(gun.bullet.kineticDamage * damagePercent);
         gun.bullet.explosiveDamage = (short)(gun.bullet.explosiveDamage * damagePercent);
-    }
-
-    void InvokeDisableBuffDamage()
-    {
-        carProps.gunner.OnResetBuffDamageItem();
-        if (carProps.meshParticle != null)
-        {
-            carProps.meshParticle.SetActive(false);
-        }
-        if (carProps.highDamage != null)
-        {
-            carProps.highDamage.SetActive(false);
-        }
     }
 }

@@ -219,4 +219,43 @@ public class BaseController : MonoBehaviour
             Debug.LogError("Error get config special skill in offline scene");
         }
     }
+
+    /// <summary>
+    /// A damage pick-up: the gunner's damage rises and the power-up effect shows until duration ends.
+    /// </summary>
+    protected void BuffDamageByItem(float highDamage, float duration)
+    {
+        carProps.gunner.OnBuffDamageByItem(highDamage);
+        if (carProps.highDamage == null)
+        {
+            if (carProps.meshParticle != null)
+            {
+                carProps.highDamage = SGGameObjectUtils.LoadGameObject(carProps.meshParticle.transform, "Prefabs/Effects/Power_Up");
+            }
+            else
+            {
+                carProps.highDamage = SGGameObjectUtils.LoadGameObject(carProps.particlesContainer, "Prefabs/Effects/Power_Up");
+            }
+        }
+        if (carProps.meshParticle != null)
+        {
+            carProps.meshParticle.SetActive(true);
+        }
+        carProps.highDamage.SetActive(true);
+        CancelInvoke("InvokeDisableBuffDamage");
+        Invoke("InvokeDisableBuffDamage", duration);
+    }
+
+    protected void InvokeDisableBuffDamage()
+    {
+        carProps.gunner.OnResetBuffDamageItem();
+        if (carProps.meshParticle != null)
+        {
+            carProps.meshParticle.SetActive(false);
+        }
+        if (carProps.highDamage != null)
+        {
+            carProps.highDamage.SetActive(false);
+        }
+    }
 }

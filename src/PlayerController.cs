@@ -667,26 +667,7 @@ public class PlayerController : BaseController
                 }
                 if (item.highDamage > 0)
                 {
-                    carProps.gunner.OnBuffDamageByItem(item.highDamage);
-                    if (carProps.highDamage == null)
-                    {
-                        if (carProps.meshParticle != null)
-                        {
-                            carProps.highDamage = SGGameObjectUtils.LoadGameObject(carProps.meshParticle.transform, "Prefabs/Effects/Power_Up");
-                        }
-                        else
-                        {
-                            carProps.highDamage = SGGameObjectUtils.LoadGameObject(carProps.particlesContainer, "Prefabs/Effects/Power_Up");
-                        }
-                    }
-                    if (carProps.meshParticle != null)
-                    {
-                        carProps.meshParticle.SetActive(true);
-                    }
-                    carProps.highDamage.SetActive(true);
-
-                    CancelInvoke("InvokeDisableBuffDamage");
-                    Invoke("InvokeDisableBuffDamage", item.duration);
+                    BuffDamageByItem(item.highDamage, item.duration);
                 }
                 isCatched = true;
                 break;
@@ -705,19 +686,6 @@ public class PlayerController : BaseController
                 effect.SetParent(trans);
                 effect.localPosition = new Vector3(0, 2, 0);
             }
-        }
-    }
-
-    void InvokeDisableBuffDamage()
-    {
-        carProps.gunner.OnResetBuffDamageItem();
-        if (carProps.meshParticle != null)
-        {
-            carProps.meshParticle.SetActive(false);
-        }
-        if (carProps.highDamage != null)
-        {
-            carProps.highDamage.SetActive(false);
         }
     }
 
