@@ -36,7 +36,6 @@ namespace Example
         static GameObject OnlineCar(string name, int id)
         {
             GameObject car = Prefabs.Car(name, id);
-            car.AddComponent<Rigidbody>();
             car.AddComponent<NetworkIdentity>();
             car.AddComponent<PlayerControllerNetwork>();
             car.AddComponent<CarUserControlNetwork>();
@@ -107,17 +106,29 @@ namespace Example
             return point;
         }
 
-        /// <summary>The trap handler and its four flame traps (off until triggered).</summary>
+        /// <summary>
+        /// The trap handler and its four flame traps (off until lit), each with its plate (ItemTrigger) 6 m
+        /// inside it. The handler's rays look for cars on their layer (15).
+        /// </summary>
         static GameObject ColosseumTrap()
         {
             GameObject trap = new GameObject("ColosseumTrap");
             trap.AddComponent<NetworkIdentity>();
             ColosseumTrapHandler handler = trap.AddComponent<ColosseumTrapHandler>();
+            handler.TrapDetectLayer = new LayerMask { value = 1 << 15 };
             handler.trapContents = Scenes.Obj("TrapContents", trap.transform);
+            GameObject plates = Scenes.Obj("Plates", trap.transform);
             for (int i = 0; i < 4; i++)
             {
                 float angle = 90f * i;
-                Point("FlameTrap" + i, handler.trapContents.transform, Quaternion.Euler(0f, angle, 0f) * new Vector3(0f, 0f, 18f), angle).SetActive(false);
+                GameObject flameTrap = Point("FlameTrap" + i, handler.trapContents.transform, Quaternion.Euler(0f, angle, 0f) * new Vector3(0f, 0f, 18f), angle);
+                flameTrap.SetActive(false);
+
+                GameObject plate = Point("Plate" + i, plates.transform, Quaternion.Euler(0f, angle, 0f) * new Vector3(0f, 0f, 12f), angle);
+                plate.AddComponent<BoxCollider>().size = new Vector3(4f, 2f, 4f);
+                ItemTrigger trigger = plate.AddComponent<ItemTrigger>();
+                trigger.TrapObj = flameTrap;
+                trigger.index = i;
             }
             return trap;
         }

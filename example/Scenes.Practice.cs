@@ -28,7 +28,9 @@ namespace Example
             Obj("EventSystem").AddComponent<EventSystem>();
             Obj("Physics").AddComponent<PracticeContacts>();
             Obj("Map").AddComponent<MapContainer>();
-            Obj("Ground").tag = "Ground";
+            GameObject ground = Obj("Ground");
+            ground.tag = "Ground";
+            ground.AddComponent<BoxCollider>().size = new Vector3(400f, 0.1f, 400f);
 
             Transform cameras = Obj("Cameras").transform;
             GameObject main = Obj("Main Camera", cameras);
@@ -169,9 +171,11 @@ namespace Example
     /// Stands for the physics engine in the practice scenes (there is none): it calls the trigger and
     /// collision messages that the game's scripts wait for. A car's radar (a box) gets OnTriggerEnter when
     /// another car's body comes inside it and OnTriggerExit when it leaves; a projectile fired at a target
-    /// hits it (the car gets OnCollisionEnter, then the projectile); a flame or a laser beam gets
+    /// flies to its body and hits it (the car gets OnCollisionEnter, then the projectile); a flame or a laser beam gets
     /// OnTriggerEnter/Exit with the cars in its box; a car that comes within reach of a pickup gets
-    /// OnTriggerEnter with it. A contact begins once and ends when either side goes away.
+    /// OnTriggerEnter with it; a thrown spider mine lands on the ground; a trap's plate (ItemTrigger) gets OnTriggerEnter with a car's body on it. A
+    /// contact begins once and ends when either side goes away. It answers the physics queries too
+    /// (Physics.Sweep), with the live colliders' boxes; a chained Tesla bolt hits the first car on its line.
     /// </summary>
     public class PracticeContacts : MonoBehaviour
     {
@@ -179,11 +183,46 @@ namespace Example
 
         readonly HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
         readonly HashSet<BaseProjectile> fired = new HashSet<BaseProjectile>();
+        readonly HashSet<SpiderMine> landed = new HashSet<SpiderMine>();
+
+        void Awake()
+        {
+            Physics.Sweep = Sweep;
+        }
+
+        /// <summary>Stands for the player driving (there is no vehicle physics): puts the player's car on the named object.</summary>
+        public void DriveTo(string name)
+        {
+            GameObject.FindGameObjectWithTag("Player").transform.position = GameObject.Find(name).transform.position;
+        }
+
+        // The live colliders on the mask's layers whose boxes lie within radius of the segment, nearest first.
+        static RaycastHit[] Sweep(Vector3 start, Vector3 end, float radius, int mask)
+        {
+            List<RaycastHit> hits = new List<RaycastHit>();
+            foreach (Collider c in FindObjectsOfType<Collider>())
+            {
+                if (!Live(c) || (mask & (1 << c.gameObject.layer)) == 0) continue;
+                Bounds box = c.bounds;
+                Vector3 line = end - start;
+                float t = line == Vector3.zero ? 0f : Mathf.Clamp01(Vector3.Dot(box.center - start, line) / line.sqrMagnitude);
+                if (Distance(box, start + line * t) <= radius) hits.Add(new RaycastHit { collider = c, distance = Distance(box, start) });
+            }
+            hits.Sort((a, b) => a.distance.CompareTo(b.distance));
+            return hits.ToArray();
+        }
+
+        static float Distance(Bounds box, Vector3 point)
+        {
+            Vector3 lo = box.min, hi = box.max;
+            return Vector3.Distance(point, new Vector3(Mathf.Clamp(point.x, lo.x, hi.x), Mathf.Clamp(point.y, lo.y, hi.y), Mathf.Clamp(point.z, lo.z, hi.z)));
+        }
 
         void FixedUpdate()
         {
             touching.RemoveWhere(t => !Live(t.Item1) || !Live(t.Item2));
             fired.RemoveWhere(p => p == null || !p.gameObject.activeInHierarchy);
+            landed.RemoveWhere(p => p == null || !p.gameObject.activeInHierarchy);
 
             CarProperties[] cars = FindObjectsOfType<CarProperties>();
             foreach (CarProperties car in cars)
@@ -192,17 +231,36 @@ namespace Example
 
             foreach (BaseProjectile p in FindObjectsOfType<BaseProjectile>())
             {
-                CarProperties target = p.Target == null ? null : p.Target.root.GetComponent<CarProperties>();
+                Transform aim = p.Target;
+                if (aim == null && p is TeslaProjectile bolt && bolt.isChildProjectile && Live(p.Collider))
+                    aim = System.Array.Find(Sweep(p.transform.position, p.transform.position + p.transform.forward * 100f, 0f, 1 << 15), h => h.distance > 0f).transform;
+                CarProperties target = aim == null ? null : aim.root.GetComponent<CarProperties>();
                 if (target == null || !Live(p.Collider) || !Live(target.refColliders) || !fired.Add(p)) continue;
-                target.gameObject.SendMessage("OnCollisionEnter", new Collision { collider = p.Collider }, SendMessageOptions.DontRequireReceiver);
-                p.gameObject.SendMessage("OnCollisionEnter", new Collision { collider = target.refColliders }, SendMessageOptions.DontRequireReceiver);
+                // It has flown to the target's body.
+                p.transform.position = target.refColliders.bounds.center;
+                ContactPoint[] contact = { new ContactPoint { normal = -p.transform.forward } };
+                target.gameObject.SendMessage("OnCollisionEnter", new Collision { collider = p.Collider, contacts = contact }, SendMessageOptions.DontRequireReceiver);
+                p.gameObject.SendMessage("OnCollisionEnter", new Collision { collider = target.refColliders, contacts = contact }, SendMessageOptions.DontRequireReceiver);
             }
+
+            // A thrown spider mine lands on the ground.
+            GameObject ground = GameObject.FindGameObjectWithTag("Ground");
+            foreach (SpiderMine mine in FindObjectsOfType<SpiderMine>())
+                if (ground != null && Live(mine.Collider) && landed.Add(mine))
+                    mine.gameObject.SendMessage("OnCollisionEnter", new Collision { collider = ground.GetComponent<Collider>() }, SendMessageOptions.DontRequireReceiver);
 
             // A flame or a laser beam is a trigger: it touches the cars inside its box.
             foreach (BaseProjectile area in FindObjectsOfType<BaseProjectile>())
                 if (area is FlameThrower || area is LaserBeam)
                     foreach (CarProperties car in cars)
                         Touch(area.gameObject, area.Collider, car.refColliders, area.Collider.bounds.Contains(car.refColliders.transform.position));
+
+            foreach (ItemTrigger plate in FindObjectsOfType<ItemTrigger>())
+            {
+                Collider col = plate.GetComponent<Collider>();
+                foreach (CarProperties car in cars)
+                    Touch(plate.gameObject, col, car.refColliders, col.bounds.Contains(car.refColliders.transform.position));
+            }
 
             foreach (BaseItem item in FindObjectsOfType<BaseItem>())
                 if (item.CompareTag("Item"))

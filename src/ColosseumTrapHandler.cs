@@ -150,4 +150,97 @@ public class ColosseumTrapHandler : NetworkBehaviour {
             }
         }
     }
+
+    #region UNet generated code
+    private static int kListlistSyncTrapActive;
+    private static int kListlistSyncTrapDirection;
+
+    void Awake()
+    {
+        listSyncTrapActive.InitializeBehaviour(this, kListlistSyncTrapActive);
+        listSyncTrapDirection.InitializeBehaviour(this, kListlistSyncTrapDirection);
+    }
+
+    protected static void InvokeSyncListlistSyncTrapActive(NetworkBehaviour obj, NetworkReader reader)
+    {
+        if (!NetworkClient.active)
+        {
+            Debug.LogError("SyncList listSyncTrapActive called on server.");
+            return;
+        }
+        ((ColosseumTrapHandler)(object)obj).listSyncTrapActive.HandleMsg(reader);
+    }
+
+    protected static void InvokeSyncListlistSyncTrapDirection(NetworkBehaviour obj, NetworkReader reader)
+    {
+        if (!NetworkClient.active)
+        {
+            Debug.LogError("SyncList listSyncTrapDirection called on server.");
+            return;
+        }
+        ((ColosseumTrapHandler)(object)obj).listSyncTrapDirection.HandleMsg(reader);
+    }
+
+    static ColosseumTrapHandler()
+    {
+        kListlistSyncTrapActive = -1563187467;
+        NetworkBehaviour.RegisterSyncListDelegate(typeof(ColosseumTrapHandler), kListlistSyncTrapActive, new NetworkBehaviour.CmdDelegate(InvokeSyncListlistSyncTrapActive));
+        kListlistSyncTrapDirection = 1160264810;
+        NetworkBehaviour.RegisterSyncListDelegate(typeof(ColosseumTrapHandler), kListlistSyncTrapDirection, new NetworkBehaviour.CmdDelegate(InvokeSyncListlistSyncTrapDirection));
+        NetworkCRC.RegisterBehaviour("ColosseumTrapHandler", 0);
+    }
+
+    public override bool OnSerialize(NetworkWriter writer, bool forceAll)
+    {
+        if (forceAll)
+        {
+            SyncListBool.WriteInstance(writer, this.listSyncTrapActive);
+            SyncListInt.WriteInstance(writer, this.listSyncTrapDirection);
+            return true;
+        }
+        bool flag = false;
+        if ((base.syncVarDirtyBits & 1u) != 0u)
+        {
+            if (!flag)
+            {
+                writer.WritePackedUInt32(base.syncVarDirtyBits);
+                flag = true;
+            }
+            SyncListBool.WriteInstance(writer, this.listSyncTrapActive);
+        }
+        if ((base.syncVarDirtyBits & 2u) != 0u)
+        {
+            if (!flag)
+            {
+                writer.WritePackedUInt32(base.syncVarDirtyBits);
+                flag = true;
+            }
+            SyncListInt.WriteInstance(writer, this.listSyncTrapDirection);
+        }
+        if (!flag)
+        {
+            writer.WritePackedUInt32(base.syncVarDirtyBits);
+        }
+        return flag;
+    }
+
+    public override void OnDeserialize(NetworkReader reader, bool initialState)
+    {
+        if (initialState)
+        {
+            SyncListBool.ReadReference(reader, this.listSyncTrapActive);
+            SyncListInt.ReadReference(reader, this.listSyncTrapDirection);
+            return;
+        }
+        int num = (int)reader.ReadPackedUInt32();
+        if ((num & 1) != 0)
+        {
+            SyncListBool.ReadReference(reader, this.listSyncTrapActive);
+        }
+        if ((num & 2) != 0)
+        {
+            SyncListInt.ReadReference(reader, this.listSyncTrapDirection);
+        }
+    }
+    #endregion
 }

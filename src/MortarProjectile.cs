@@ -150,7 +150,7 @@ public class MortarProjectile : BaseProjectile
 
             if(objectAroud.transform.root == other.transform.root)
             {
-                return;
+                continue;
             }
             if (objectAroud.transform.root.GetComponent<BaseController>() != null)
             {

@@ -1,6 +1,9 @@
 // Stand-in for UnityEngine's physics (Unity is not available here): there is no physics engine.
-// Colliders and Rigidbody keep the values set on them; queries find nothing; collisions and
-// triggers happen only where the game or the host calls OnTriggerEnter/OnCollisionEnter.
+// Colliders and Rigidbody keep the values set on them; collisions and triggers happen only where
+// the game or the host calls OnTriggerEnter/OnCollisionEnter. Queries find nothing unless the host,
+// standing for the engine, answers them through Physics.Sweep.
+using System;
+
 namespace UnityEngine
 {
 	public class Collider : Component
@@ -58,7 +61,17 @@ namespace UnityEngine
 	{
 		public float distance { get; set; }
 		public Collider collider { get; set; }
-		public Transform transform { get { return collider?.transform; } }
+
+		// As in Unity: the transform of the rigidbody that the collider belongs to, else the collider's.
+		public Transform transform
+		{
+			get
+			{
+				if (collider == null) return null;
+				Rigidbody body = collider.GetComponentInParent<Rigidbody>();
+				return body != null ? body.transform : collider.transform;
+			}
+		}
 	}
 
 	public struct LayerMask
@@ -94,21 +107,48 @@ namespace UnityEngine
 	{
 		public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
 
+		/// <summary>
+		/// The host's answer to a query, standing for the engine (null: queries find nothing): the
+		/// colliders on the mask's layers within radius of the segment from start to end, nearest to
+		/// start first, each with its distance from start (0 for one that holds start).
+		/// </summary>
+		public static Func<Vector3, Vector3, float, int, RaycastHit[]> Sweep;
+
+		static RaycastHit[] Find(Vector3 start, Vector3 end, float radius, int layerMask)
+		{
+			return Sweep == null ? new RaycastHit[0] : Sweep(start, end, radius, layerMask);
+		}
+
+		// A ray does not find a collider that it starts in.
+		static bool First(RaycastHit[] hits, out RaycastHit hitInfo)
+		{
+			hitInfo = Array.Find(hits, h => h.distance > 0f);
+			return hitInfo.collider != null;
+		}
+
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
 		{
-			hitInfo = new RaycastHit();
-			return false;
+			return First(Find(origin, origin + direction.normalized * maxDistance, 0f, layerMask), out hitInfo);
 		}
 
 		public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask)
 		{
-			hitInfo = new RaycastHit();
-			return false;
+			return First(Find(start, end, 0f, layerMask), out hitInfo);
 		}
 
-		public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask) { return new Collider[0]; }
+		public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask)
+		{
+			return Array.ConvertAll(Find(position, position, radius, layerMask), h => h.collider);
+		}
 
-		public static int SphereCastNonAlloc(Vector3 origin, float radius, Vector3 direction, RaycastHit[] results, float maxDistance, int layerMask) { return 0; }
+		// Fills results with the hits (those the sphere starts in too) that it holds; returns their count.
+		public static int SphereCastNonAlloc(Vector3 origin, float radius, Vector3 direction, RaycastHit[] results, float maxDistance, int layerMask)
+		{
+			RaycastHit[] hits = Find(origin, origin + direction.normalized * maxDistance, radius, layerMask);
+			int count = Math.Min(hits.Length, results.Length);
+			Array.Copy(hits, results, count);
+			return count;
+		}
 
 		public static void IgnoreCollision(Collider collider1, Collider collider2) { }
 

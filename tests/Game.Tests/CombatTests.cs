@@ -182,6 +182,8 @@ namespace Game.Tests
         [Theory]
         [InlineData(0, (StatusEffectsID)0, 600)]        // Van: four missiles of 150
         [InlineData(1, StatusEffectsID.Burning, 6)]      // Ferrari: the flame burns (20 over 3 s)
+        [InlineData(2, StatusEffectsID.Burning, 360)]    // Hummer: three spider mines of 120 lock on and burst
+        [InlineData(3, (StatusEffectsID)0, 150)]         // BigFoot: the shockwave of its landing
         [InlineData(4, StatusEffectsID.Stun, 80)]        // Tesla: the bolt stuns
         [InlineData(6, StatusEffectsID.Guilty, 20)]      // Police: the guilty mark hurts every 0.5 s
         [InlineData(7, StatusEffectsID.Virus, 20)]       // Ambulance: the virus (100 over 5 s)
@@ -199,6 +201,30 @@ namespace Game.Tests
             if (damage == 600) Assert.True(Host.RunUntil(() => enemy.CurrentHP <= 1000 - damage, 1f));
             Assert.Contains(1000 - enemy.CurrentHP, new[] { damage, damage * 3 / 2 });
             if (effect != 0) Assert.True(enemy.carProps.statusEffectManager.dictEffects.ContainsKey((int)effect));
+        }
+
+        [Theory]
+        [InlineData(0, "Item_Mortar", (StatusEffectsID)0, 150)]   // the mortar's blast
+        [InlineData(4, null, StatusEffectsID.Stun, 0)]             // the Tesla bolt chains to it
+        [InlineData(9, null, StatusEffectsID.Slow, 0)]             // the ice sphere's splash
+        public void AHitsSplashReachesTheEnemyBesideItsTarget(int car, string item, StatusEffectsID effect, short damage)
+        {
+            PlayerController player = StartPractice("combat-splash-" + car, car);
+            SpawnManager.Instance.wave = 2;
+            AIController target = Enemy(player);
+            AIController beside = SpawnManager.Instance.listEnemyInScene[1];
+            beside.canFire = false;
+            beside.transform.position = target.transform.position + player.transform.right * 3f;
+            beside.maxHP = 1000;
+            beside.CurrentHP = 1000;
+
+            if (item == null) MainUI.Instance.DoFireSpecialGun();
+            else MainUI.Instance.DoFireWeaponItem(Pickup(player, item));
+
+            Assert.True(Host.RunUntil(() => target.CurrentHP < 1000, 1f));
+            Host.Run(0.5f);
+            if (damage > 0) Assert.Equal(1000 - damage, beside.CurrentHP);
+            if (effect != 0) Assert.True(beside.carProps.statusEffectManager.dictEffects.ContainsKey((int)effect));
         }
 
         [Fact]
@@ -467,6 +493,7 @@ namespace Game.Tests
         [Theory]
         [InlineData(0, 600, (StatusEffectsID)0)]         // Van: the missile salvo
         [InlineData(4, 80, StatusEffectsID.Stun)]        // Tesla: the bolt, and its stun
+        [InlineData(3, 150, (StatusEffectsID)0)]         // BigFoot: the shockwave of its landing
         public void OnlineTheGuestsSpecialSkillHitsThePlayerThroughTheServer(short car, short damage, StatusEffectsID effect)
         {
             MatchGuest guest = StartMatch("combat-online-special-" + car, car);

@@ -186,6 +186,22 @@ namespace Game.Tests
             Assert.Equal(new[] { "1", "0" }, rows.Select(r => r.lbKill.text));
         }
 
+        [Fact]
+        public void ACarOnAColosseumPlateLightsItsFlameTrapTowardItForAWhile()
+        {
+            StartMatch("match-trap", Solo, new[] { "trap-guest" }, 60);
+            ItemTrigger plate = UnityEngine.Object.FindObjectsOfType<ItemTrigger>().Single(p => p.index == 0);
+            Me.transform.position = plate.transform.position;
+
+            // The trap wakes after its delay and lights as soon as its ray finds the car.
+            Host.Run(GameLogic.TimeDelayActiveFlameTrap - 0.5f);
+            Assert.False(plate.TrapObj.activeSelf);
+            Assert.True(Host.RunUntil(() => plate.TrapObj.activeSelf, 1f));
+            Vector3 towardCar = (Me.transform.position - plate.TrapObj.transform.position).normalized;
+            Assert.True(Vector3.Distance(towardCar, plate.TrapObj.transform.forward) < 0.01f);
+            Assert.True(Host.RunUntil(() => !plate.TrapObj.activeSelf, GameLogic.TimeTriggerFlameTrap + 0.5f));
+        }
+
         [Theory]
         [InlineData(1, 0, "VICTORY")]
         [InlineData(0, 1, "DEFEAT")]
