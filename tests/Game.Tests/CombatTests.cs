@@ -108,6 +108,23 @@ namespace Game.Tests
             Assert.InRange((resumed - pause) * Host.FrameTime, 1f, 1.3f);
         }
 
+        [Fact]
+        public void TheFerrarisFlameBeamBurnsWhileItFiresAndRestsWhenHot()
+        {
+            PlayerController player = StartPractice("combat-beam", 1);
+            AIController enemy = Enemy(player, 30000, true);
+            GameObject flame = player.carProps.gunner.mainGuns[0].bullet.gameObject;
+
+            // The flame burns 4 HP every 0.1 s; each frame's shot adds 0.1 s of fire, and at 4 s the beam goes off.
+            Assert.True(Host.RunUntil(() => enemy.CurrentHP < 30000, 0.2f));
+            Assert.True(Host.RunUntil(() => !flame.activeSelf, 1f));
+            short burnt = enemy.CurrentHP;
+            Assert.Equal(0, (30000 - burnt) % 4);
+            Host.Run(0.9f);
+            Assert.Equal(burnt, enemy.CurrentHP);
+            Assert.True(Host.RunUntil(() => flame.activeSelf && enemy.CurrentHP < burnt, 0.3f));
+        }
+
         [Theory]
         [InlineData("Item_Rocket", 100)]
         [InlineData("Item_Mortar", 150)]

@@ -116,7 +116,7 @@ namespace Game.Tests
             foreach (AIController enemy in spawn.listEnemyInScene)
             {
                 ConfigStatsRecord stats = SGConfigManager.configStats.GetStatsById(enemy.idCar);
-                short baseDamage = Resources.Load<GameObject>("Prefabs/Offline/AI/" + stats.name + "_AI").GetComponentInChildren<MachineGun>().bullet.kineticDamage;
+                short baseDamage = Resources.Load<GameObject>("Prefabs/Offline/AI/" + stats.name + "_AI").GetComponentInChildren<GunnerController>().mainGuns[0].bullet.kineticDamage;
                 Assert.Equal((short)(stats.maxHP * config.hPercent), enemy.maxHP);
                 Assert.Equal(enemy.maxHP, enemy.CurrentHP);
                 Assert.Equal((short)(baseDamage * config.damagePercent), enemy.carProps.gunner.mainGuns[0].bullet.kineticDamage);
