@@ -511,6 +511,7 @@ namespace Game.Tests
         [InlineData(0, 600, (StatusEffectsID)0)]         // Van: the missile salvo
         [InlineData(4, 80, StatusEffectsID.Stun)]        // Tesla: the bolt, and its stun
         [InlineData(3, 150, (StatusEffectsID)0)]         // BigFoot: the shockwave of its landing
+        [InlineData(9, 50, StatusEffectsID.Frost)]       // Ice Cream: the sphere, and its freeze (CmdFreeze)
         public void OnlineTheGuestsSpecialSkillHitsThePlayerThroughTheServer(short car, short damage, StatusEffectsID effect)
         {
             MatchGuest guest = StartMatch("combat-online-special-" + car, car);
