@@ -450,9 +450,10 @@ namespace Game.Tests
         /// starts it: runs until both cars are on the map (the guest's car of carIndex, 10 m ahead of
         /// the player's) and the player's spawn guard is up; the player's main gun is locked.
         /// </summary>
-        static MatchGuest StartMatch(string uid, short carIndex = 0, int support = 0)
+        static MatchGuest StartMatch(string uid, short carIndex = 0, int support = 0, int playerCar = 0)
         {
             GarageSceneController garage = TestHost.StartInGarage(uid);
+            Object.FindObjectsOfType<CarItemComp>().Single(c => c.idxCar == playerCar).OnItemClick();
             GuestClient other = new GameObject(uid + "-guest").AddComponent<GuestClient>();
             other.Login(uid + "-guest");
             Assert.True(Host.RunUntil(() => other.LoggedIn && other.Sfs.LastJoinedRoom != null, 5f));
@@ -549,6 +550,20 @@ namespace Game.Tests
             Assert.Equal("2", MainUI.Instance.lbCurrentStackSpecialSkill.text);
             Assert.True(Host.RunUntil(() => Object.FindObjectsOfType<HomingMissileProjectile>().Count(m => m.Target == guest.Car.transform) > 0, 1f));
             Assert.True(MainUI.Instance.imgDisableSpecialSkill.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void OnlineThePlayersSpiderMinesLockOnTheGuestThroughTheServer()
+        {
+            MatchGuest guest = StartMatch("combat-online-mines", playerCar: 2);
+            guest.Car.transform.position = Me.transform.position + Me.transform.forward * 5f;
+            Assert.True(Host.RunUntil(() => Me.guard == 0, 4f));
+
+            // The player's client finds the guest's car near its landed mines and asks the server (CmdMineTarget),
+            // which sends every client the mines' target (RpcMineTarget).
+            MainUI.Instance.DoFireSpecialGun();
+            Assert.True(Host.RunUntil(() => Object.FindObjectsOfType<SpiderMine>().Length == 3
+                && Object.FindObjectsOfType<SpiderMine>().All(m => m.Target != null && m.Target.root == guest.Car.transform), 1.5f));
         }
 
         [Fact]
