@@ -232,8 +232,9 @@ namespace Example
             foreach (BaseProjectile p in FindObjectsOfType<BaseProjectile>())
             {
                 Transform aim = p.Target;
-                if (aim == null && p is TeslaProjectile bolt && bolt.isChildProjectile && Live(p.Collider))
-                    aim = System.Array.Find(Sweep(p.transform.position, p.transform.position + p.transform.forward * 100f, 0f, 1 << 15), h => h.distance > 0f).transform;
+                if (aim == null && p is TeslaProjectile bolt && bolt.isChildProjectile && Live(p.Collider)
+                    && Physics.Raycast(p.transform.position, p.transform.forward, out RaycastHit hit, 100f, 1 << 15))
+                    aim = hit.transform;
                 CarProperties target = aim == null ? null : aim.root.GetComponent<CarProperties>();
                 if (target == null || !Live(p.Collider) || !Live(target.refColliders) || !fired.Add(p)) continue;
                 // It has flown to the target's body.
@@ -251,21 +252,21 @@ namespace Example
 
             // A flame or a laser beam is a trigger: it touches the cars inside its box.
             foreach (BaseProjectile area in FindObjectsOfType<BaseProjectile>())
-                if (area is FlameThrower || area is LaserBeam)
-                    foreach (CarProperties car in cars)
-                        Touch(area.gameObject, area.Collider, car.refColliders, area.Collider.bounds.Contains(car.refColliders.transform.position));
-
+                if (area is FlameThrower || area is LaserBeam) TouchCarsInside(area.Collider, cars);
             foreach (ItemTrigger plate in FindObjectsOfType<ItemTrigger>())
-            {
-                Collider col = plate.GetComponent<Collider>();
-                foreach (CarProperties car in cars)
-                    Touch(plate.gameObject, col, car.refColliders, col.bounds.Contains(car.refColliders.transform.position));
-            }
+                TouchCarsInside(plate.GetComponent<Collider>(), cars);
 
             foreach (BaseItem item in FindObjectsOfType<BaseItem>())
                 if (item.CompareTag("Item"))
                     foreach (CarProperties car in cars)
                         Touch(car.gameObject, car.refColliders, item.col, Vector3.Distance(car.transform.position, item.transform.position) <= pickupReach);
+        }
+
+        // A trigger box touches the bodies of the cars inside it.
+        void TouchCarsInside(Collider box, CarProperties[] cars)
+        {
+            foreach (CarProperties car in cars)
+                Touch(box.gameObject, box, car.refColliders, box.bounds.Contains(car.refColliders.transform.position));
         }
 
         // Sends the enter/exit message about the other collider to the receiver (the radar, or the car's
