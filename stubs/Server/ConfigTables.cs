@@ -60,7 +60,6 @@ namespace StandInServer
 
 		public static int Int(Dictionary<string, string> row, string col) { return (int)Math.Round(Num(row, col)); }
 
-		public bool HasColumn(string col) { return Rows.Count > 0 && Rows[0].ContainsKey(col); }
 
 		public Dictionary<string, string> Find(string col, int value)
 		{

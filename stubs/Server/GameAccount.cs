@@ -142,11 +142,9 @@ namespace StandInServer
 				case BUY_SKILL_PAGE:
 				{
 					int page = req.GetInt(0);
-					ConfigTable shop = ConfigTable.Get("configShop");
-					int cost = shop.HasColumn("costBuySkillPage") ? ConfigTable.Int(shop.Find("id", 1), "costBuySkillPage") : SkillPageGemCost;
 					if (page < 1 || p.SkillPages.ContainsKey(page)) return FAILED;
-					if (p.Gem < cost) return NOT_ENOUGH_GEM;
-					p.Gem -= cost;
+					if (p.Gem < SkillPageGemCost) return NOT_ENOUGH_GEM;
+					p.Gem -= SkillPageGemCost;
 					p.SkillPages[page] = "";
 					resp.AddInt(p.Gem);
 					resp.AddInt(page);

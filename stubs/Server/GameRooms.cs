@@ -30,14 +30,6 @@ namespace StandInServer
 		const int SOMETHING_WRONG = 1, NOT_ENOUGH_PLAYER = 2, TEAMS_NOT_BALANCED = 3, ALREADY_SIT = 4, TEAMS_NOT_SAME_SIZE = 5;
 
 		// The command line a dedicated match server for the room on this UNet port is started with, or null.
-		public static string[] MatchServerArgs(int unetPort)
-		{
-			foreach (SfsServer s in servers.Values)
-				foreach (ServerRoom r in s.Rooms)
-					if (r.IsGame && r.UnetPort == unetPort)
-						return new[] { "-port", unetPort.ToString(), "-room", r.Name, "-pass", r.Password ?? "", "-sec", MatchServerSecret };
-			return null;
-		}
 
 		static SFSObject Code(int code)
 		{

@@ -22,28 +22,16 @@ namespace StandInServer
 {
 	public partial class SfsServer
 	{
-		// The server's clock in seconds. Null: wall time scaled by TimeScale. The host may set it to Unity's Time.
+		// The server's clock in seconds. Null: wall time. The host may set it to Unity's Time.
 		public static Func<double> Clock;
-		public static double TimeScale = 1;
-		// Password of a dedicated match server's login ("<room>_<port>"); see MatchServerArgs.
+		// Password of a dedicated match server's login ("<room>_<port>").
 		public static string MatchServerSecret = "stand-in-secret";
 		public static Random Rng = new Random();
 
 		static readonly Dictionary<int, SfsServer> servers = new Dictionary<int, SfsServer>();
 		static readonly Stopwatch watch = Stopwatch.StartNew();
-		static double lastWall, scaled;
 
-		public static double Now
-		{
-			get
-			{
-				if (Clock != null) return Clock();
-				double w = watch.Elapsed.TotalSeconds;
-				scaled += (w - lastWall) * TimeScale;
-				lastWall = w;
-				return scaled;
-			}
-		}
+		public static double Now { get { return Clock != null ? Clock() : watch.Elapsed.TotalSeconds; } }
 
 		public static SfsServer GetOrStart(int port)
 		{

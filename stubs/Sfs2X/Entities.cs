@@ -32,15 +32,12 @@ namespace Sfs2X.Entities
 		List<User> PlayerList { get; }
 		RoomVariable GetVariable(string name);
 		bool ContainsVariable(string name);
-		List<RoomVariable> GetVariables();
 		User GetUserByName(string name);
 	}
 
 	public interface Buddy
 	{
 		string Name { get; }
-		string NickName { get; }
-		bool IsOnline { get; }
 		BuddyVariable GetVariable(string varName);
 	}
 
@@ -92,7 +89,6 @@ namespace Sfs2X.Entities
 
 		public RoomVariable GetVariable(string name) { sr.Vars.TryGetValue(name, out SFSRoomVariable v); return v; }
 		public bool ContainsVariable(string name) { return sr.Vars.ContainsKey(name); }
-		public List<RoomVariable> GetVariables() { return new List<RoomVariable>(sr.Vars.Values); }
 
 		public User GetUserByName(string name)
 		{
@@ -111,8 +107,6 @@ namespace Sfs2X.Entities
 
 		public string Name { get; private set; }
 		BuddyState State { get { return owner.Server?.Buddies(Name); } }
-		public bool IsOnline { get { return owner.Server?.FindUser(Name) != null && State.Online; } }
-		public string NickName { get { return GetVariable(BuddyState.NICKNAME)?.GetStringValue(); } }
 		public BuddyVariable GetVariable(string varName) { SFSBuddyVariable v = null; State?.Vars.TryGetValue(varName, out v); return v; }
 
 		public override string ToString() { return "[Buddy: " + Name + "]"; }
@@ -124,15 +118,12 @@ namespace Sfs2X.Entities.Managers
 	public interface IRoomManager
 	{
 		Room GetRoomByName(string name);
-		Room GetRoomById(int id);
-		List<Room> GetRoomList();
 	}
 
 	public interface IUserManager
 	{
 		User GetUserByName(string userName);
 		bool ContainsUser(User user);
-		List<User> GetUserList();
 	}
 
 	public interface IBuddyManager
@@ -140,7 +131,6 @@ namespace Sfs2X.Entities.Managers
 		bool IsInited { get; }
 		bool MyOnlineState { get; }
 		string MyNickName { get; }
-		List<Buddy> BuddyList { get; }
 		Buddy GetBuddyByName(string name);
 	}
 
@@ -160,8 +150,6 @@ namespace Sfs2X.Entities.Managers
 		}
 
 		public Room GetRoomByName(string name) { return GetRoomList().Find(r => r.Name == name); }
-
-		public Room GetRoomById(int id) { return GetRoomList().Find(r => r.Id == id); }
 	}
 
 	// The users a client knows: itself and everyone in a room it joined.

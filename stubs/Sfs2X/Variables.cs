@@ -15,28 +15,15 @@ namespace Sfs2X.Entities.Variables
 		object Value { get; }
 		bool GetBoolValue();
 		int GetIntValue();
-		double GetDoubleValue();
 		string GetStringValue();
-		ISFSObject GetSFSObjectValue();
 		ISFSArray GetSFSArrayValue();
-		bool IsNull();
 	}
 
-	public interface UserVariable : Variable
-	{
-		bool IsPrivate { get; set; }
-	}
+	public interface UserVariable : Variable { }
 
-	public interface RoomVariable : Variable
-	{
-		bool IsPrivate { get; set; }
-		bool IsPersistent { get; set; }
-	}
+	public interface RoomVariable : Variable { }
 
-	public interface BuddyVariable : Variable
-	{
-		bool IsOffline { get; }
-	}
+	public interface BuddyVariable : Variable { }
 
 	public class BaseVariable : Variable
 	{
@@ -60,11 +47,8 @@ namespace Sfs2X.Entities.Variables
 
 		public bool GetBoolValue() { return Value is bool b && b; }
 		public int GetIntValue() { return Value == null ? 0 : Convert.ToInt32(Value, CultureInfo.InvariantCulture); }
-		public double GetDoubleValue() { return Value == null ? 0 : Convert.ToDouble(Value, CultureInfo.InvariantCulture); }
 		public string GetStringValue() { return Value as string; }
-		public ISFSObject GetSFSObjectValue() { return Value as ISFSObject; }
 		public ISFSArray GetSFSArrayValue() { return Value as ISFSArray; }
-		public bool IsNull() { return Type == VariableType.NULL; }
 
 		public override string ToString() { return "[Var: " + Name + ", type: " + Type + ", value: " + Value + "]"; }
 	}
@@ -72,21 +56,15 @@ namespace Sfs2X.Entities.Variables
 	public class SFSUserVariable : BaseVariable, UserVariable
 	{
 		public SFSUserVariable(string name, object val) : base(name, val) { }
-		public bool IsPrivate { get; set; }
 	}
 
 	public class SFSRoomVariable : BaseVariable, RoomVariable
 	{
 		public SFSRoomVariable(string name, object val) : base(name, val) { }
-		public bool IsPrivate { get; set; }
-		public bool IsPersistent { get; set; }
 	}
 
 	public class SFSBuddyVariable : BaseVariable, BuddyVariable
 	{
-		public static readonly string OFFLINE_PREFIX = "$";
-
 		public SFSBuddyVariable(string name, object val) : base(name, val) { }
-		public bool IsOffline { get { return Name.StartsWith(OFFLINE_PREFIX); } }
 	}
 }

@@ -11,7 +11,6 @@ namespace UnityEngine.Networking
 	{
 		static NetworkConnection s_ReadyConnection;
 		static bool s_IsReady;
-		static readonly Dictionary<string, GameObject> s_Prefabs = new Dictionary<string, GameObject>();
 		static readonly Dictionary<string, SpawnDelegate> s_SpawnHandlers = new Dictionary<string, SpawnDelegate>();
 		static readonly Dictionary<string, UnSpawnDelegate> s_UnspawnHandlers = new Dictionary<string, UnSpawnDelegate>();
 
@@ -35,8 +34,6 @@ namespace UnityEngine.Networking
 			return true;
 		}
 
-		public static bool AddPlayer(short playerControllerId) { return AddPlayer(s_ReadyConnection, playerControllerId); }
-
 		// AddPlayer: the playerControllerId as a short.
 		public static bool AddPlayer(NetworkConnection readyConn, short playerControllerId)
 		{
@@ -48,18 +45,11 @@ namespace UnityEngine.Networking
 			return readyConn.Send(MsgType.AddPlayer, new AddPlayerMessage { playerControllerId = playerControllerId });
 		}
 
-		public static void RegisterPrefab(GameObject prefab)
-		{
-			s_Prefabs[prefab.GetComponent<NetworkIdentity>().assetId.ToString()] = prefab;
-		}
-
 		public static void RegisterSpawnHandler(NetworkHash128 assetId, SpawnDelegate spawnHandler, UnSpawnDelegate unspawnHandler)
 		{
 			s_SpawnHandlers[assetId.ToString()] = spawnHandler;
 			s_UnspawnHandlers[assetId.ToString()] = unspawnHandler;
 		}
-
-		public static GameObject FindLocalObject(NetworkInstanceId netId) { return NetworkServer.FindLocalObject(netId); }
 
 		internal static void Forget(NetworkConnection conn)
 		{
@@ -72,7 +62,6 @@ namespace UnityEngine.Networking
 		{
 			s_ReadyConnection = null;
 			s_IsReady = false;
-			s_Prefabs.Clear();
 			s_SpawnHandlers.Clear();
 			s_UnspawnHandlers.Clear();
 		}

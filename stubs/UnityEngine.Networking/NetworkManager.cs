@@ -2,7 +2,7 @@
 // and stops the in-process server and the game's client and calls its overridable callbacks at
 // UNet's moments: OnStartServer, OnServerConnect, OnServerReady, OnServerAddPlayer,
 // OnServerDisconnect on the server; OnStartClient, OnClientConnect (Ready + AddPlayer by default),
-// OnClientDisconnect (StopClient by default) on the client; OnStartHost/OnStopHost and the stops.
+// OnClientDisconnect (StopClient by default) on the client; OnStopHost and the stops.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -73,16 +73,6 @@ namespace UnityEngine.Networking
 			client.Connect(networkAddress, networkPort);
 			OnStartClient(client);
 			return client;
-		}
-
-		// Server and the game's client in this process (the client is the host's local client).
-		public NetworkClient StartHost()
-		{
-			OnStartHost();
-			if (!StartServer()) return null;
-			NetworkClient started = StartClient();
-			isNetworkActive = true;
-			return started;
 		}
 
 		public void StopHost()
@@ -172,7 +162,6 @@ namespace UnityEngine.Networking
 
 		public virtual void OnStartServer() { }
 		public virtual void OnStopServer() { }
-		public virtual void OnStartHost() { }
 		public virtual void OnStopHost() { }
 
 		// ---- client callbacks ----
@@ -187,8 +176,6 @@ namespace UnityEngine.Networking
 		{
 			StopClient();
 		}
-
-		public virtual void OnClientError(NetworkConnection conn, int errorCode) { }
 
 		public virtual void OnStartClient(NetworkClient client) { }
 		public virtual void OnStopClient() { }

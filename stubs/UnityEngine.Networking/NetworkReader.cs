@@ -35,17 +35,10 @@ namespace UnityEngine.Networking
 		}
 
 		public byte ReadByte() { return Take(); }
-		public sbyte ReadSByte() { return (sbyte)Take(); }
-		public char ReadChar() { return (char)TakeLE(2); }
 		public bool ReadBoolean() { return Take() != 0; }
 		public short ReadInt16() { return (short)TakeLE(2); }
 		public ushort ReadUInt16() { return (ushort)TakeLE(2); }
-		public int ReadInt32() { return (int)TakeLE(4); }
-		public uint ReadUInt32() { return (uint)TakeLE(4); }
-		public long ReadInt64() { return (long)TakeLE(8); }
-		public ulong ReadUInt64() { return TakeLE(8); }
 		public float ReadSingle() { return BitConverter.Int32BitsToSingle((int)TakeLE(4)); }
-		public double ReadDouble() { return BitConverter.Int64BitsToDouble((long)TakeLE(8)); }
 
 		public string ReadString()
 		{
@@ -62,13 +55,7 @@ namespace UnityEngine.Networking
 			return result;
 		}
 
-		public byte[] ReadBytesAndSize()
-		{
-			int count = ReadUInt16();
-			return count == 0 ? new byte[0] : ReadBytes(count);
-		}
-
-		// The packed forms written by NetworkWriter.WritePackedUInt32/UInt64.
+		// The packed form written by NetworkWriter.WritePackedUInt32.
 		public uint ReadPackedUInt32()
 		{
 			ulong value = ReadPackedUInt64();
@@ -90,36 +77,6 @@ namespace UnityEngine.Networking
 
 		public NetworkInstanceId ReadNetworkId() { return new NetworkInstanceId(ReadPackedUInt32()); }
 
-		public NetworkHash128 ReadNetworkHash128()
-		{
-			NetworkHash128 hash;
-			hash.i0 = Take(); hash.i1 = Take(); hash.i2 = Take(); hash.i3 = Take();
-			hash.i4 = Take(); hash.i5 = Take(); hash.i6 = Take(); hash.i7 = Take();
-			hash.i8 = Take(); hash.i9 = Take(); hash.i10 = Take(); hash.i11 = Take();
-			hash.i12 = Take(); hash.i13 = Take(); hash.i14 = Take(); hash.i15 = Take();
-			return hash;
-		}
-
-		public Vector2 ReadVector2() { return new Vector2(ReadSingle(), ReadSingle()); }
 		public Vector3 ReadVector3() { return new Vector3(ReadSingle(), ReadSingle(), ReadSingle()); }
-		public Vector4 ReadVector4() { return new Vector4(ReadSingle(), ReadSingle(), ReadSingle(), ReadSingle()); }
-		public Quaternion ReadQuaternion() { return new Quaternion(ReadSingle(), ReadSingle(), ReadSingle(), ReadSingle()); }
-		public Color ReadColor() { return new Color(ReadSingle(), ReadSingle(), ReadSingle(), ReadSingle()); }
-
-		// A reference is a netId; it is looked up among the spawned objects of this process.
-		public NetworkIdentity ReadNetworkIdentity()
-		{
-			uint netId = ReadPackedUInt32();
-			if (netId == 0) return null;
-			NetworkIdentity identity = NetworkServer.FindSpawned(netId);
-			if (identity == null) Debug.LogWarning("ReadNetworkIdentity netId:" + netId + " not found");
-			return identity;
-		}
-
-		public GameObject ReadGameObject()
-		{
-			NetworkIdentity identity = ReadNetworkIdentity();
-			return identity == null ? null : identity.gameObject;
-		}
 	}
 }

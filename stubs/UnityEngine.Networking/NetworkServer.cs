@@ -6,7 +6,6 @@
 // The host's own client (the local connection) shares the server's objects, as UNet host mode does.
 using System;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using UnityEngine;
 
 namespace UnityEngine.Networking
@@ -28,7 +27,6 @@ namespace UnityEngine.Networking
 		public static int listenPort { get { return s_ListenPort; } }
 
 		// Indexed by connectionId (0 is the host's local client); closed connections leave null.
-		public static ReadOnlyCollection<NetworkConnection> connections { get { return s_Connections.AsReadOnly(); } }
 
 		public static bool Listen(int serverPort)
 		{
@@ -93,14 +91,6 @@ namespace UnityEngine.Networking
 				return;
 			}
 			s_Connections[connectionId].Send(msgType, msg);
-		}
-
-		public static bool SendToAll(short msgType, MessageBase msg)
-		{
-			bool result = true;
-			foreach (NetworkConnection conn in s_Connections.ToArray())
-				if (conn != null && conn.m_Connected) result &= conn.Send(msgType, msg);
-			return result;
 		}
 
 		// Sends a finished message to the ready clients (the local one too when includeLocal).

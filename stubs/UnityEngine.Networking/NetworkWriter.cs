@@ -55,17 +55,10 @@ namespace UnityEngine.Networking
 		}
 
 		public void Write(byte value) { Put(value); }
-		public void Write(sbyte value) { Put((byte)value); }
-		public void Write(char value) { PutLE(value, 2); }
 		public void Write(bool value) { Put(value ? (byte)1 : (byte)0); }
 		public void Write(short value) { PutLE((ushort)value, 2); }
 		public void Write(ushort value) { PutLE(value, 2); }
-		public void Write(int value) { PutLE((uint)value, 4); }
-		public void Write(uint value) { PutLE(value, 4); }
-		public void Write(long value) { PutLE((ulong)value, 8); }
-		public void Write(ulong value) { PutLE(value, 8); }
 		public void Write(float value) { PutLE((uint)BitConverter.SingleToInt32Bits(value), 4); }
-		public void Write(double value) { PutLE((ulong)BitConverter.DoubleToInt64Bits(value), 8); }
 
 		// A string is its UTF-8 byte count as ushort, then the bytes; null goes out as "".
 		public void Write(string value)
@@ -120,21 +113,6 @@ namespace UnityEngine.Networking
 			PutLE(value, 4);
 		}
 
-		// Packed UInt64: as the UInt32 form, and 251-255 lead 4 to 8 little-endian bytes.
-		public void WritePackedUInt64(ulong value)
-		{
-			if (value <= 16777215) { WritePackedUInt32((uint)value); return; }
-			for (int n = 4; n <= 8; n++)
-			{
-				if (n == 8 || value < (1UL << (8 * n)))
-				{
-					Put((byte)(247 + n));
-					PutLE(value, n);
-					return;
-				}
-			}
-		}
-
 		public void Write(NetworkInstanceId value) { WritePackedUInt32(value.Value); }
 
 		public void Write(NetworkHash128 value)
@@ -145,21 +123,7 @@ namespace UnityEngine.Networking
 			Put(value.i12); Put(value.i13); Put(value.i14); Put(value.i15);
 		}
 
-		public void Write(Vector2 value) { Write(value.x); Write(value.y); }
 		public void Write(Vector3 value) { Write(value.x); Write(value.y); Write(value.z); }
-		public void Write(Vector4 value) { Write(value.x); Write(value.y); Write(value.z); Write(value.w); }
 		public void Write(Quaternion value) { Write(value.x); Write(value.y); Write(value.z); Write(value.w); }
-		public void Write(Color value) { Write(value.r); Write(value.g); Write(value.b); Write(value.a); }
-
-		// Object references go out as the netId of their NetworkIdentity (0 for none).
-		public void Write(NetworkIdentity value)
-		{
-			WritePackedUInt32(value == null ? 0u : value.netId.Value);
-		}
-
-		public void Write(GameObject value)
-		{
-			Write(value == null ? null : value.GetComponent<NetworkIdentity>());
-		}
 	}
 }

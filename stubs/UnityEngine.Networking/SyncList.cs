@@ -9,7 +9,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine.Networking
 {
-	public abstract class SyncList<T> : IList<T>
+	public abstract class SyncList<T> : IEnumerable<T>
 	{
 		public delegate void SyncListChanged(Operation op, int itemIndex);
 
@@ -31,7 +31,6 @@ namespace UnityEngine.Networking
 		public SyncListChanged Callback { get; set; }
 
 		public int Count { get { return m_Objects.Count; } }
-		public bool IsReadOnly { get { return false; } }
 
 		public abstract void SerializeItem(NetworkWriter writer, T item);
 		public abstract T DeserializeItem(NetworkReader reader);
@@ -65,37 +64,13 @@ namespace UnityEngine.Networking
 			SendMsg(Operation.OP_CLEAR, 0, default(T));
 		}
 
-		public void Insert(int index, T item)
-		{
-			m_Objects.Insert(index, item);
-			SendMsg(Operation.OP_INSERT, index, item);
-		}
-
-		public bool Remove(T item)
-		{
-			int index = m_Objects.IndexOf(item);
-			if (index < 0) return false;
-			m_Objects.RemoveAt(index);
-			SendMsg(Operation.OP_REMOVE, index, item);
-			return true;
-		}
-
-		public void RemoveAt(int index)
-		{
-			m_Objects.RemoveAt(index);
-			SendMsg(Operation.OP_REMOVEAT, index, default(T));
-		}
-
 		// Sends the item at index again, unchanged.
 		public void Dirty(int index) { SendMsg(Operation.OP_DIRTY, index, m_Objects[index]); }
 
-		public bool Contains(T item) { return m_Objects.Contains(item); }
-		public int IndexOf(T item) { return m_Objects.IndexOf(item); }
-		public void CopyTo(T[] array, int index) { m_Objects.CopyTo(array, index); }
 		public IEnumerator<T> GetEnumerator() { return m_Objects.GetEnumerator(); }
 		IEnumerator IEnumerable.GetEnumerator() { return m_Objects.GetEnumerator(); }
 
-		static bool HasItem(Operation op) { return op == Operation.OP_ADD || op == Operation.OP_INSERT || op == Operation.OP_SET || op == Operation.OP_DIRTY || op == Operation.OP_REMOVE; }
+		static bool HasItem(Operation op) { return op == Operation.OP_ADD || op == Operation.OP_SET || op == Operation.OP_DIRTY; }
 
 		void SendMsg(Operation op, int itemIndex, T item)
 		{
@@ -124,9 +99,6 @@ namespace UnityEngine.Networking
 			{
 				case Operation.OP_ADD: m_Objects.Add(item); break;
 				case Operation.OP_CLEAR: m_Objects.Clear(); break;
-				case Operation.OP_INSERT: m_Objects.Insert(itemIndex, item); break;
-				case Operation.OP_REMOVE: m_Objects.Remove(item); break;
-				case Operation.OP_REMOVEAT: m_Objects.RemoveAt(itemIndex); break;
 				case Operation.OP_SET:
 				case Operation.OP_DIRTY: m_Objects[itemIndex] = item; break;
 			}

@@ -111,12 +111,8 @@ namespace UnityEngine
 			return default(T);
 		}
 
-		public void SendMessage(string methodName) { Host.SendMessage(this, methodName, null, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, object value) { Host.SendMessage(this, methodName, value, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options) { Host.SendMessage(this, methodName, value, options); }
-		public void BroadcastMessage(string methodName) { Host.BroadcastMessage(this, methodName, null, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, object parameter) { Host.BroadcastMessage(this, methodName, parameter, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) { Host.BroadcastMessage(this, methodName, parameter, options); }
 
 		public static GameObject Find(string name)
 		{

@@ -245,15 +245,6 @@ namespace UnityEngine
 				Debug.LogError("SendMessage " + name + " has no receiver!");
 		}
 
-		internal static void BroadcastMessage(GameObject go, string name, object value, SendMessageOptions options)
-		{
-			bool received = false;
-			foreach (MonoBehaviour mb in go.GetComponentsInChildren<MonoBehaviour>(false))
-				if (Send(mb, name, value, value != null)) received = true;
-			if (!received && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("BroadcastMessage " + name + " has no receiver!");
-		}
-
 		// ---- destroy ----
 
 		internal static void DestroyLater(Object obj, float t)

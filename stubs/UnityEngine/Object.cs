@@ -51,11 +51,7 @@ namespace UnityEngine
 
 		public static Object Instantiate(Object original) { return Host.Clone(original, null, false, null); }
 		public static T Instantiate<T>(T original) where T : Object { return (T)Host.Clone(original, null, false, null); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Host.Clone(original, null, false, Tuple.Create(position, rotation)); }
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Host.Clone(original, null, false, Tuple.Create(position, rotation)); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Host.Clone(original, parent, false, Tuple.Create(position, rotation)); }
-		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Host.Clone(original, parent, false, null); }
-		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Host.Clone(original, parent, worldPositionStays, null); }
 
 		public static void Destroy(Object obj) { Host.DestroyLater(obj, 0f); }
 		public static void Destroy(Object obj, float t) { Host.DestroyLater(obj, t); }
