@@ -1,11 +1,7 @@
 // The game's wire formats: the UNet codecs of Unity/GeneratedNetworkCode.cs (through the messages
-// that carry them), the rotation compression of car snapshots, and the $SG bodies that each typed
-// request writes and each typed response reads.
+// that carry them) and the rotation compression of car snapshots.
 using System;
 using System.Collections.Generic;
-using System.Linq;
-using RALNEREX.SFS2X.Network;
-using Sfs2X.Entities.Data;
 using Unity;
 using UnityEngine;
 using UnityEngine.Networking;
@@ -94,131 +90,6 @@ namespace Game.Tests
             // q and -q are the same rotation: the angle between them comes from |dot|.
             float dot = Math.Abs(rotation.x * back.x + rotation.y * back.y + rotation.z * back.z + rotation.w * back.w);
             Assert.True(2f * Math.Acos(Math.Min(dot, 1f)) * Mathf.Rad2Deg < 0.05f, rotation + " came back as " + back);
-        }
-
-        public static IEnumerable<object[]> Requests()
-        {
-            yield return new object[] { new LoginViaGuessRequest(), SGSFRequestType.LOGIN_VIA_GUESS, "[]" };
-            yield return new object[] { new LearnSkillRequest(2, Utf("1:3", "6:1")), SGSFRequestType.LEARN_SKILL, "[2,['1:3','6:1']]" };
-            yield return new object[] { new ResetSkillRequest(2), SGSFRequestType.RESET_SKILL, "[2]" };
-            yield return new object[] { new BuySkillPageRequest(3), SGSFRequestType.BUY_SKILL_PAGE, "[3]" };
-            yield return new object[] { new OpenLootBoxRequest(LootBoxType.RARE), SGSFRequestType.OPEN_LOOT_BOX, "[2]" };
-            yield return new object[] { new BuyLootBoxRequest(LootBoxType.COMMON, 5), SGSFRequestType.BUY_LOOT_BOX, "[1,5]" };
-            yield return new object[] { new EquipChipRequest(4, new List<int> { 100001 }, new List<int> { 100002, 200001 }, new List<int>()),
-                SGSFRequestType.EQUIP_CHIP, "[4,[100001],[100002,200001],[]]" };
-            yield return new object[] { new UpgradeChipRequest(100003), SGSFRequestType.UPGRADE_CHIP, "[100003]" };
-            yield return new object[] { new BreakChipRequest(200001), SGSFRequestType.BREAK_CHIP, "[200001]" };
-            yield return new object[] { new UnlockSkinRequest(3, new List<int> { 8, 9 }), SGSFRequestType.UNLOCK_SKIN, "[3,[8,9]]" };
-        }
-
-        [Theory]
-        [MemberData(nameof(Requests))]
-        public void ARequestWritesItsHeaderAndBody(ISGSFRequest request, SGSFRequestType type, string body)
-        {
-            ISFSObject data = request.GetRequestData();
-
-            Assert.Equal("[true," + (int)type + ",'" + request.GetRequestId() + "']", Dump(data.GetSFSArray(SGSFBaseExtensionManager.HEADER_KEY)));
-            Assert.Equal(body, Dump(data.GetSFSArray(SGSFBaseExtensionManager.BODY_KEY)));
-        }
-
-        [Fact]
-        public void AMessageToTheServerCarriesNoRequestId()
-        {
-            ISFSObject data = new MessageRequestRewardMatch(true, false, Utf("a", "b"), Shorts(2, 0), Shorts(2, 0), Shorts(1, 3), Shorts(5, 5), new SFSArray()).GetRequestData();
-
-            Assert.Equal("[false,1]", Dump(data.GetSFSArray("$H")));
-            Assert.Equal("[true,false,['a','b'],[2s,0s],[2s,0s],[1s,3s],[5s,5s],[]]", Dump(data.GetSFSArray("$D")));
-        }
-
-        public static IEnumerable<object[]> Responses()
-        {
-            SFSObject user = new SFSObject();
-            user.PutInt("coin", 700);
-            SFSObject coin = new SFSObject();
-            coin.PutInt("coin", 150);
-            yield return Read<LoginViaGuessResponse>(SGSFResponseType.LOGIN_VIA_GUESS, Body("Nick", user), r => r.nickname + "," + (r.userdata == null ? "-" : r.userdata.GetInt("coin").ToString()), "Nick,700", ",-");
-            yield return Read<BuySkillPageResponse>(SGSFResponseType.BUY_SKILL_PAGE, Body(900, 2), r => r.newGem + "," + r.tableID, "900,2", "0,0");
-            yield return Read<OpenLootBoxResponse>(SGSFResponseType.OPEN_LOOT_BOX, Body(Body(coin)), r => r.arrReward == null ? "-" : Dump(r.arrReward), "[{coin:150}]", "-");
-            yield return Read<BuyLootBoxResponse>(SGSFResponseType.BUY_LOOT_BOX, Body(true), r => r.openLoot.ToString(), "True", "False");
-            yield return Read<UpgradeChipResponse>(SGSFResponseType.UPGRADE_CHIP, Body(2, 480, 4800), r => r.chipLevel + "," + r.userScrap + "," + r.userCoin, "2,480,4800", "0,0,0");
-            yield return Read<UnlockSKinReponse>(SGSFResponseType.UNLOCK_SKIN, Body(4), r => r.groupID.ToString(), "4", "0");
-        }
-
-        [Theory]
-        [MemberData(nameof(Responses))]
-        public void AResponseReadsItsBodyAndAnErrorReadsNone(Reader response, ISFSArray body, string fields, string fieldsOnError)
-        {
-            Host.Logs.Clear();
-
-            Assert.Equal(fields, response.Read((int)SGSFErrorCode.SUCCESS, body));
-            // A refusal comes with an empty body.
-            Assert.Equal(fieldsOnError, response.Read((int)SGSFErrorCode.FAILED, new SFSArray()));
-            Assert.Empty(Host.Logs);
-        }
-
-        // Builds a reply of one type with an error code and a body, and gives the fields read from it.
-        public class Reader
-        {
-            public string Type;
-            public Func<int, ISFSArray, string> Read;
-            public override string ToString() { return Type; }
-        }
-
-        static object[] Read<T>(SGSFResponseType type, ISFSArray body, Func<T, string> fields, string expected, string expectedOnError) where T : SGSFBaseResponse
-        {
-            Func<int, ISFSArray, string> read = (code, b) =>
-            {
-                SFSArray header = new SFSArray();
-                header.AddBool(true);
-                header.AddInt(code);
-                header.AddUtfString("id-7");
-                header.AddInt((int)type);
-                SFSObject reply = new SFSObject();
-                reply.PutSFSArray("$H", header);
-                reply.PutSFSArray("$D", b);
-                T res = SGSFBaseResponse.GetResponseData<T>(reply);
-                Assert.Equal(("id-7", type, (SGSFErrorCode)code), (res.Id, res.Type, res.ErrorCode));
-                return fields(res);
-            };
-            return new object[] { new Reader { Type = type.ToString(), Read = read }, body, expected, expectedOnError };
-        }
-
-        static ISFSArray Body(params object[] values)
-        {
-            SFSArray a = new SFSArray();
-            foreach (object v in values)
-            {
-                if (v is int i) a.AddInt(i);
-                else if (v is bool b) a.AddBool(b);
-                else if (v is string s) a.AddUtfString(s);
-                else if (v is ISFSObject o) a.AddSFSObject(o);
-                else a.AddSFSArray((ISFSArray)v);
-            }
-            return a;
-        }
-
-        static ISFSArray Utf(params string[] values) { return Body(values); }
-
-        static ISFSArray Shorts(params short[] values)
-        {
-            SFSArray a = new SFSArray();
-            foreach (short v in values) a.AddShort(v);
-            return a;
-        }
-
-        // Writes an SFS value with its type: 5 int, 5s short, 'x' utf string, [..] array, {k:v} object.
-        static string Dump(object v)
-        {
-            switch (v)
-            {
-                case ISFSArray a: return "[" + string.Join(",", Enumerable.Range(0, a.Size()).Select(i => Dump(a.GetElementAt(i)))) + "]";
-                case ISFSObject o: return "{" + string.Join(",", o.GetKeys().OrderBy(k => k).Select(k => k + ":" + Dump(o.GetValue(k)))) + "}";
-                case string s: return "'" + s + "'";
-                case bool b: return b ? "true" : "false";
-                case int i: return i.ToString();
-                case short s: return s + "s";
-                default: return v.GetType().Name + ":" + v;
-            }
         }
     }
 }

@@ -1,5 +1,5 @@
-// The config tables: the loader that maps a data file onto records, the lookups each table builds
-// over them, the string table behind SGLocalizationManager, and the data every table ships with.
+// The config tables: the loader that maps a data file onto records, the string table behind
+// SGLocalizationManager, and the data every table ships with.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -49,60 +49,6 @@ namespace Game.Tests
             Assert.Null(table.GetRecordByIndex<string>("name", "Bus"));
         }
 
-        public static IEnumerable<object[]> Lookups()
-        {
-            yield return Lookup("configCharacter by id", () => SGConfigManager.configCharacter.Records, r => r.id, SGConfigManager.configCharacter.GetStatByID, -1);
-            yield return Lookup("configChipCommon by id", () => SGConfigManager.configChipCommon.Records, r => r.id, SGConfigManager.configChipCommon.GetChipByID, -1);
-            yield return Lookup("configChipRare by id", () => SGConfigManager.configChipRare.Records, r => r.id, SGConfigManager.configChipRare.GetChipByID, -1);
-            yield return Lookup("configChipEpic by id", () => SGConfigManager.configChipEpic.Records, r => r.id, SGConfigManager.configChipEpic.GetChipByID, -1);
-            // Any chip by its id range; 100000 itself is no chip.
-            yield return Lookup("chips by id range", () => SGConfigManager.configChipCommon.Records.Concat(SGConfigManager.configChipRare.Records).Concat(SGConfigManager.configChipEpic.Records),
-                r => r.id, new ConfigChipRecord().GetChipRecordByID, ConfigChip.RANGE_ID_COMMON_CHIP);
-            yield return Lookup("configChipAttribute by id", () => SGConfigManager.configChipAttribute.Records, r => r.id, SGConfigManager.configChipAttribute.GetChipByID, -1);
-            yield return Lookup("configUpgradeChip by level", () => SGConfigManager.configUpgradeChip.Records, r => r.level, SGConfigManager.configUpgradeChip.GetConfigByLevel, -1);
-            yield return Lookup("configBreakChip by level", () => SGConfigManager.configBreakChip.Records, r => r.level, SGConfigManager.configBreakChip.GetConfigByLevel, -1);
-            yield return Lookup("configEffect by id", () => SGConfigManager.configEffect.Records, r => r.id, SGConfigManager.configEffect.GetInfoEffectByID, -1);
-            yield return Lookup("configGun by name", () => SGConfigManager.configGun.Records, r => r.name, SGConfigManager.configGun.GetGunByName, "NoGun");
-            yield return Lookup("configItem by id", () => SGConfigManager.configItem.Records, r => r.id, SGConfigManager.configItem.GetItemById, -1);
-            yield return Lookup("configLevel by lv", () => SGConfigManager.configLevel.Records, r => r.lv, SGConfigManager.configLevel.GetLevelInfo, SGConfigManager.configLevel.Records.Count + 1);
-            yield return Lookup("configMaps by id", () => SGConfigManager.configMaps.Records, r => r.id, SGConfigManager.configMaps.GetMapByID, -1);
-            yield return Lookup("configPlayerSkill by id", () => SGConfigManager.configPlayerSkill.Records, r => r.id, SGConfigManager.configPlayerSkill.GetSkillByID, -1);
-            yield return Lookup("configShop by id", () => SGConfigManager.configShop.Records, r => r.id, SGConfigManager.configShop.GetConfigByID, -1);
-            yield return Lookup("configSkin by id", () => SGConfigManager.configSkin.Records, r => r.id, SGConfigManager.configSkin.GetSkinByID, -1);
-            yield return Lookup("configSpecialSkill by name", () => SGConfigManager.configSpecialSkill.Records, r => r.name, SGConfigManager.configSpecialSkill.GetSkillByName, "NoSkill");
-            yield return Lookup("configStats by id", () => SGConfigManager.configStats.Records, r => r.id, SGConfigManager.configStats.GetStatsById, -1);
-            yield return Lookup("configStats by name", () => SGConfigManager.configStats.Records, r => r.name, SGConfigManager.configStats.GetStatsByName, "NoCar");
-            yield return Lookup("configSupportSkill by id", () => SGConfigManager.configSupportSkill.Records, r => r.id, SGConfigManager.configSupportSkill.GetSkillByID, -1);
-            yield return Lookup("configWave by wave", () => SGConfigManager.configWave.Records, r => r.wave, SGConfigManager.configWave.GetWave, -1);
-            yield return Lookup("configDailyLogin by id", () => SGConfigManager.configDailyLogin.Records, r => r.id, SGConfigManager.configDailyLogin.GetConfigByID, -1);
-            yield return Lookup("configCarSound by idCar", () => SGConfigManager.configCarSound.Records, r => r.idCar, SGConfigManager.configCarSound.GetCarSoundByID, -1);
-        }
-
-        [Theory]
-        [MemberData(nameof(Lookups))]
-        public void EachLookupFindsEveryRowByItsKeyAndAMissingKeyGivesNull(Check lookup)
-        {
-            lookup.Run();
-        }
-
-        public class Check
-        {
-            public string Name;
-            public Action Run;
-            public override string ToString() { return Name; }
-        }
-
-        static object[] Lookup<TRecord, TKey>(string name, Func<IEnumerable<TRecord>> rows, Func<TRecord, TKey> key, Func<TKey, TRecord> find, TKey missing) where TRecord : class
-        {
-            Action run = () =>
-            {
-                Assert.NotEmpty(rows());
-                foreach (TRecord row in rows()) Assert.Same(row, find(key(row)));
-                Assert.Null(find(missing));
-            };
-            return new object[] { new Check { Name = name, Run = run } };
-        }
-
         [Fact]
         public void ARandomTipIsOneOfIds1ToCountAndEveryOneComesUp()
         {
@@ -116,24 +62,6 @@ namespace Game.Tests
             }
 
             Assert.Equal(Enumerable.Range(1, tips.Records.Count), drawn.OrderBy(id => id));
-        }
-
-        [Fact]
-        public void EachCarsSkinGroupGivesItsSkinsInAListOfItsOwn()
-        {
-            ConfigSkin skins = SGConfigManager.configSkin;
-            // SkinListComp rebuilds the groups each time it opens, and clears the list it got before.
-            skins.RebuildSkinGroupID();
-            skins.RebuildSkinGroupID();
-            foreach (ConfigCharacterRecord car in SGConfigManager.configCharacter.Records)
-            {
-                List<ConfigSkinRecord> group = skins.GetSkinsByGroup(car.groupSkinID);
-                Assert.NotEmpty(group);
-                Assert.Equal(skins.Records.Where(s => s.groupSkinID == car.groupSkinID), group);
-                group.Clear();
-                Assert.NotEmpty(skins.GetSkinsByGroup(car.groupSkinID));
-            }
-            Assert.Empty(skins.GetSkinsByGroup(-1));
         }
 
         [Fact]

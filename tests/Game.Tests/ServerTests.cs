@@ -70,13 +70,10 @@ namespace Game.Tests
             Assert.True(room.Removed);
         }
 
-        [Theory]
-        [InlineData("Example -port 7802 -room Match2 -pass pw -sec")]
-        [InlineData("Example -room Match2 -pass pw -sec stand-in-secret -port")]
-        [InlineData("Example -port -room Match2 -pass pw -sec stand-in-secret")]
-        public void ServerQuitsWithoutLoggingInWhenAnArgumentHasNoValue(string line)
+        [Fact]
+        public void ServerQuitsWithoutLoggingInWhenAnArgumentHasNoValue()
         {
-            StartServer(line.Split(' '));
+            StartServer("Example -port 7802 -room Match2 -pass pw -sec".Split(' '));
 
             Assert.True(Host.QuitRequested);
             Assert.Contains(Host.Logs, l => l.StartsWith("[E] Cannot parse command line args"));

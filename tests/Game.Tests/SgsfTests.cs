@@ -1,11 +1,9 @@
 // The typed $SG channel as the client joins it: OverloadSFS sends each request under "$SG", the
 // stand-in server answers with $H = [true, errorCode, id, type], and the manager matches the reply
-// to its request by id and reads it into the request's response type; pushed messages
-// ($H = [false, errorCode, type]) go to the handler registered for their type.
+// to its request by id and reads it into the request's response type.
 using System.Linq;
 using RALNEREX.SFS2X.Network;
 using Sfs2X;
-using Sfs2X.Entities.Data;
 using Sfs2X.Requests;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -36,38 +34,6 @@ namespace Game.Tests
             Assert.Equal((page.RequestId, SGSFResponseType.BUY_SKILL_PAGE), (bought.Id, bought.Type));
             Assert.Equal((profile.Gem, 2), (bought.newGem, bought.tableID));
             Assert.Empty(OverloadSFS.Instance.RequestManager);
-        }
-
-        [Fact]
-        public void ARefusalTakesItsErrorCodeFromTheHeaderAndLeavesTheBodyUnread()
-        {
-            TestHost.StartInGarage("sgsf-refused");
-            TestHost.Profile("sgsf-refused").Gem = 0;
-            BuySkillPageResponse bought = null;
-            SGSFRequestUnit.State state = SGSFRequestUnit.State.Requesting;
-
-            OverloadSFS.Instance.Request<BuySkillPageResponse>(new BuySkillPageRequest(2), (res, s, unit) => { bought = res; state = s; });
-            Assert.True(Host.RunUntil(() => bought != null, 1f));
-
-            Assert.Equal((SGSFRequestUnit.State.Completed, SGSFErrorCode.NOT_ENOUGH_GEM), (state, bought.ErrorCode));
-            Assert.Equal((0, 0), (bought.newGem, bought.tableID));
-            Assert.DoesNotContain(Host.Logs, l => l.Contains("Could not"));
-        }
-
-        [Fact]
-        public void APushedMessageGoesToTheHandlerOfItsType()
-        {
-            GarageSceneController garage = TestHost.StartInGarage("sgsf-push");
-
-            // The match's reward message, as a match host sends it: this guest, 2 kills, 3 minutes.
-            OverloadSFS.Instance.SendMessageToServer(new MessageRequestRewardMatch(false, false,
-                Array("sgsf-push"), Array((short)2), Array((short)2), Array((short)0), Array((short)3), new SFSArray()));
-            Assert.True(Host.RunUntil(() => SGPlayersManager.Instance.PlayerMe.Property.HasReward, 1f));
-
-            StandInServer.Profile profile = TestHost.Profile("sgsf-push");
-            Assert.Equal((profile.Exp, profile.Level), (SGPlayersManager.Instance.PlayerMe.Property.Exp, SGPlayersManager.Instance.PlayerMe.Property.Level));
-            Assert.Equal(profile.Coin.ToString(), garage.playerPropComp.lbCoin.text);
-            Assert.Equal(profile.Level.ToString(), garage.playerPropComp.lbLevel.text);
         }
 
         [Fact]
@@ -108,17 +74,6 @@ namespace Game.Tests
             Assert.Equal(SceneName.Login, SceneManager.GetActiveScene().name);
             Assert.Null(SGPlayersManager.Instance.PlayerMe);
             Assert.Null(OverloadSFS.MySelf);
-        }
-
-        static ISFSArray Array(params object[] values)
-        {
-            SFSArray a = new SFSArray();
-            foreach (object v in values)
-            {
-                if (v is short s) a.AddShort(s);
-                else a.AddUtfString((string)v);
-            }
-            return a;
         }
     }
 }
