@@ -363,18 +363,6 @@ public class AIController : BaseController
         }
     }
 
-    protected override void OnTakeDamageAOE(BaseProjectile projectile)
-    {		
-        if (guard > 0)
-        {
-            OnShieldDamageByBullet(projectile);
-        }
-        else
-        {
-            OnCarDamageByBullet(projectile, true);
-        }
-    }
-
     public override void OnTakeForceImpact(short damage, float powerImpact, float radiusImpact, float upwardsModifier, uint ownerId)
     {
         base.OnTakeForceImpact(damage, powerImpact, radiusImpact, upwardsModifier, ownerId);

@@ -141,7 +141,15 @@ public class BaseController : MonoBehaviour
 	}
 
 	protected virtual void OnTakeDamageAOE(BaseProjectile projectile)
-	{
+	{		
+        if (guard > 0)
+        {
+            OnShieldDamageByBullet(projectile);
+        }
+        else
+        {
+            OnCarDamageByBullet(projectile, true);
+        }
 	}
 
 	protected virtual void OnGetItem(BaseItem item)
