@@ -174,7 +174,7 @@ namespace Example
     /// flies to its body and hits it (the car gets OnCollisionEnter, then the projectile); a flame or a laser beam gets
     /// OnTriggerEnter/Exit with the cars in its box; a car that comes within reach of a pickup gets
     /// OnTriggerEnter with it; a thrown spider mine lands on the ground; a trap's plate (ItemTrigger) gets OnTriggerEnter with a car's body on it. A
-    /// contact begins once and ends when either side goes away. It answers the physics queries too
+    /// contact begins once and ends when either side goes away or the pair is ignored (Physics.IgnoreCollision). It answers the physics queries too
     /// (Physics.Sweep), with the live colliders' boxes; a chained Tesla bolt hits the first car on its line.
     /// </summary>
     public class PracticeContacts : MonoBehaviour
@@ -236,7 +236,7 @@ namespace Example
                     && Physics.Raycast(p.transform.position, p.transform.forward, out RaycastHit hit, 100f, 1 << 15))
                     aim = hit.transform;
                 CarProperties target = aim == null ? null : aim.root.GetComponent<CarProperties>();
-                if (target == null || !Live(p.Collider) || !Live(target.refColliders) || !fired.Add(p)) continue;
+                if (target == null || !Live(p.Collider) || !Live(target.refColliders) || Physics.Ignored(p.Collider, target.refColliders) || !fired.Add(p)) continue;
                 // It has flown to the target's body.
                 p.transform.position = target.refColliders.bounds.center;
                 ContactPoint[] contact = { new ContactPoint { normal = -p.transform.forward } };
@@ -274,6 +274,7 @@ namespace Example
         void Touch(GameObject receiver, Collider self, Collider other, bool inside)
         {
             if (!Live(self) || !Live(other)) return;
+            inside &= !Physics.Ignored(self, other);
             if (inside && touching.Add((self, other)))
                 receiver.SendMessage("OnTriggerEnter", other, SendMessageOptions.DontRequireReceiver);
             else if (!inside && touching.Remove((self, other)))

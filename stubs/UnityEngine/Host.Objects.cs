@@ -127,6 +127,7 @@ namespace UnityEngine
 			if (go.m_IsAsset) return;
 			foreach (Component c in go.m_Components.ToArray())
 			{
+				if (!nowActive && c is Collider collider) Physics.Forget(collider);
 				if (!(c is MonoBehaviour mb) || mb.m_Destroyed) continue;
 				if (nowActive) Activate(mb);
 				else

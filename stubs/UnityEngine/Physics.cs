@@ -1,14 +1,19 @@
 // Stand-in for UnityEngine's physics (Unity is not available here): there is no physics engine.
 // Colliders and Rigidbody keep the values set on them; collisions and triggers happen only where
 // the game or the host calls OnTriggerEnter/OnCollisionEnter. Queries find nothing unless the host,
-// standing for the engine, answers them through Physics.Sweep.
+// standing for the engine, answers them through Physics.Sweep; the host leaves out the contacts of
+// the pairs that Physics.IgnoreCollision keeps (Physics.Ignored).
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
 	public class Collider : Component
 	{
-		public bool enabled { get; set; } = true;
+		bool m_Enabled = true;
+
+		// As in Unity, a collider that is disabled loses the pairs it ignores.
+		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; if (!value) Physics.Forget(this); } }
 		public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
 	}
 
@@ -48,8 +53,16 @@ namespace UnityEngine
 	{
 		public Collider collider { get; set; }
 		public ContactPoint[] contacts { get; set; } = new ContactPoint[0];
-		public Transform transform { get { return collider?.transform; } }
-		public GameObject gameObject { get { return collider?.gameObject; } }
+		// As in Unity: the object of the rigidbody hit (a car's root), else the collider's.
+		public Transform transform { get { return Body(collider); } }
+		public GameObject gameObject { get { return collider == null ? null : Body(collider).gameObject; } }
+
+		internal static Transform Body(Collider collider)
+		{
+			if (collider == null) return null;
+			Rigidbody body = collider.GetComponentInParent<Rigidbody>();
+			return body != null ? body.transform : collider.transform;
+		}
 	}
 
 	public struct ContactPoint
@@ -63,15 +76,7 @@ namespace UnityEngine
 		public Collider collider { get; set; }
 
 		// As in Unity: the transform of the rigidbody that the collider belongs to, else the collider's.
-		public Transform transform
-		{
-			get
-			{
-				if (collider == null) return null;
-				Rigidbody body = collider.GetComponentInParent<Rigidbody>();
-				return body != null ? body.transform : collider.transform;
-			}
-		}
+		public Transform transform { get { return Collision.Body(collider); } }
 	}
 
 	public struct LayerMask
@@ -150,8 +155,38 @@ namespace UnityEngine
 			return count;
 		}
 
-		public static void IgnoreCollision(Collider collider1, Collider collider2) { }
+		// The pairs of colliders that do not touch, each both ways.
+		static readonly HashSet<(Collider, Collider)> s_Ignored = new HashSet<(Collider, Collider)>();
 
-		public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore) { }
+		/// <summary>Whether the two colliders do not touch (the host, standing for the engine, asks).</summary>
+		public static bool Ignored(Collider collider1, Collider collider2)
+		{
+			return s_Ignored.Contains((collider1, collider2));
+		}
+
+		public static void IgnoreCollision(Collider collider1, Collider collider2)
+		{
+			IgnoreCollision(collider1, collider2, true);
+		}
+
+		public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore)
+		{
+			if (ignore)
+			{
+				s_Ignored.Add((collider1, collider2));
+				s_Ignored.Add((collider2, collider1));
+			}
+			else
+			{
+				s_Ignored.Remove((collider1, collider2));
+				s_Ignored.Remove((collider2, collider1));
+			}
+		}
+
+		// As in Unity, a collider disabled or deactivated loses the pairs it ignores.
+		internal static void Forget(Collider collider)
+		{
+			s_Ignored.RemoveWhere(p => ReferenceEquals(p.Item1, collider) || ReferenceEquals(p.Item2, collider));
+		}
 	}
 }

@@ -242,6 +242,8 @@ namespace Game.Tests
             Host.Run(0.5f);
             if (damage > 0) Assert.Equal(1000 - damage, beside.CurrentHP);
             if (effect != 0) Assert.True(beside.carProps.statusEffectManager.dictEffects.ContainsKey((int)effect));
+            // and leaves out the car hit: the ice sphere freezes it, it does not slow it too.
+            if (effect == StatusEffectsID.Slow) Assert.False(target.carProps.statusEffectManager.dictEffects.ContainsKey((int)effect));
         }
 
         [Fact]
@@ -265,6 +267,9 @@ namespace Game.Tests
             Host.Step();
             Assert.False(player.carProps.isInvisible);
             Assert.False(EffectIcon.Instance.dictEffectIcons.ContainsKey((int)EFFECT_ICON_ENUM.STEALTH_SKILL));
+            // and the enemy's radar finds it again.
+            Host.Step();
+            Assert.Contains(player.transform, enemy.carProps.listRadarTarget);
         }
 
         // ---- status effects ----
