@@ -193,7 +193,18 @@ namespace Example
         /// <summary>Stands for the player driving (there is no vehicle physics): puts the player's car on the named object.</summary>
         public void DriveTo(string name)
         {
-            GameObject.FindGameObjectWithTag("Player").transform.position = GameObject.Find(name).transform.position;
+            DriveTo(name, 0f);
+        }
+
+        /// <summary>Stands for the player driving up to the named object: the car, facing it, stops distance metres short of it.</summary>
+        public void DriveTo(string name, float distance)
+        {
+            Transform car = GameObject.FindGameObjectWithTag("Player").transform;
+            Vector3 point = GameObject.Find(name).transform.position;
+            Vector3 way = point - car.position;
+            way.y = 0f;
+            if (way != Vector3.zero) car.rotation = Quaternion.LookRotation(way);
+            car.position = point - way.normalized * distance;
         }
 
         // The live colliders on the mask's layers whose boxes lie within radius of the segment, nearest first.
