@@ -68,8 +68,8 @@ namespace Example
     /// <summary>
     /// The stand-in second player of a match: a UNet client of the host's (bytes only, as a player in
     /// another process). It is the other user of the room when there is one (its uid, team and seat),
-    /// else "stand-in" on the other team. It answers the prefab request, keeps its car alive, and
-    /// respawns it after a death; hits between it and the player and the capture zone's triggers,
+    /// else "stand-in" on the other team. It answers the prefab request, gives each new car its max HP,
+    /// keeps its car alive, and respawns it after a death; hits between it and the player and the capture zone's triggers,
     /// which physics would deliver, are typed or called (TakeHit, HitPlayer, EnterCapturePoint,
     /// PlayerEntersCapturePoint).
     /// </summary>
@@ -111,7 +111,11 @@ namespace Example
                 ClientScene.Ready(msg.conn);
                 ClientScene.AddPlayer(msg.conn, 0);
             });
-            client.RegisterHandler(MsgType.Owner, msg => carNetId = msg.reader.ReadNetworkId().Value);
+            client.RegisterHandler(MsgType.Owner, msg =>
+            {
+                carNetId = msg.reader.ReadNetworkId().Value;
+                SendMaxHP();
+            });
             client.RegisterHandler((short)MsgTypes.customMsgType.Prefab, OnRequestPrefab);
             client.Connect("127.0.0.1", port);
             InvokeRepeating("SendHeartBeat", 0.1f, 0.5f);
@@ -126,6 +130,12 @@ namespace Example
                 nickname = uid, idSkillSupport = 1, skinId = 1, playerSkill = string.Empty };
             msg.playerReconnectData = new PlayerReconnectData();
             client.Send((short)MsgTypes.customMsgType.Prefab, msg);
+        }
+
+        // PlayerControllerNetwork's CmdUpdateHP: a new car starts with its max HP (configStats), as the game's client sends it.
+        void SendMaxHP()
+        {
+            SendCommand(-454568734, w => w.WritePackedUInt32((uint)SGConfigManager.configStats.GetStatsById(carIndex).maxHP));
         }
 
         // PlayerControllerNetwork's CmdUpdateHeartBeat: the server drops a car silent for 3 seconds.
