@@ -103,6 +103,8 @@ namespace Example
             point.AddComponent<NetworkIdentity>();
             point.AddComponent<SpriteRenderer>();
             point.AddComponent<CaptureThePoint>();
+            // Its zone: a trigger box that the cars drive into.
+            point.AddComponent<BoxCollider>().size = new Vector3(16f, 6f, 16f);
             return point;
         }
 

@@ -173,7 +173,7 @@ namespace Example
     /// another car's body comes inside it and OnTriggerExit when it leaves; a projectile fired at a target
     /// flies to its body and hits it (the car gets OnCollisionEnter, then the projectile); a flame or a laser beam gets
     /// OnTriggerEnter/Exit with the cars in its box; a car that comes within reach of a pickup gets
-    /// OnTriggerEnter with it; a thrown spider mine lands on the ground; a trap's plate (ItemTrigger) gets OnTriggerEnter with a car's body on it. A
+    /// OnTriggerEnter with it; a thrown spider mine lands on the ground; a trap's plate (ItemTrigger) or the capture zone gets OnTriggerEnter/Exit with a car's body on it. A
     /// contact begins once and ends when either side goes away or the pair is ignored (Physics.IgnoreCollision). It answers the physics queries too
     /// (Physics.Sweep), with the live colliders' boxes; a chained Tesla bolt hits the first car on its line.
     /// </summary>
@@ -266,6 +266,8 @@ namespace Example
                 if (area is FlameThrower || area is LaserBeam) TouchCarsInside(area.Collider, cars);
             foreach (ItemTrigger plate in FindObjectsOfType<ItemTrigger>())
                 TouchCarsInside(plate.GetComponent<Collider>(), cars);
+            foreach (CaptureThePoint zone in FindObjectsOfType<CaptureThePoint>())
+                TouchCarsInside(zone.GetComponent<Collider>(), cars);
 
             foreach (BaseItem item in FindObjectsOfType<BaseItem>())
                 if (item.CompareTag("Item"))
