@@ -173,8 +173,8 @@ namespace Example
     /// another car's body comes inside it and OnTriggerExit when it leaves; a projectile fired at a target
     /// flies to its body and hits it (the car gets OnCollisionEnter, then the projectile); a flame or a laser beam gets
     /// OnTriggerEnter/Exit with the cars in its box; a car that comes within reach of a pickup gets
-    /// OnTriggerEnter with it; a thrown spider mine lands on the ground; a trap's plate (ItemTrigger) gets OnTriggerEnter with a car's body on it. A
-    /// contact begins once and ends when either side goes away. It answers the physics queries too
+    /// OnTriggerEnter with it; a thrown spider mine lands on the ground; a trap's plate (ItemTrigger) or the capture zone gets OnTriggerEnter/Exit with a car's body on it. A
+    /// contact begins once and ends when either side goes away or the pair is ignored (Physics.IgnoreCollision). It answers the physics queries too
     /// (Physics.Sweep), with the live colliders' boxes; a chained Tesla bolt hits the first car on its line.
     /// </summary>
     public class PracticeContacts : MonoBehaviour
@@ -193,7 +193,18 @@ namespace Example
         /// <summary>Stands for the player driving (there is no vehicle physics): puts the player's car on the named object.</summary>
         public void DriveTo(string name)
         {
-            GameObject.FindGameObjectWithTag("Player").transform.position = GameObject.Find(name).transform.position;
+            DriveTo(name, 0f);
+        }
+
+        /// <summary>Stands for the player driving up to the named object: the car, facing it, stops distance metres short of it.</summary>
+        public void DriveTo(string name, float distance)
+        {
+            Transform car = GameObject.FindGameObjectWithTag("Player").transform;
+            Vector3 point = GameObject.Find(name).transform.position;
+            Vector3 way = point - car.position;
+            way.y = 0f;
+            if (way != Vector3.zero) car.rotation = Quaternion.LookRotation(way);
+            car.position = point - way.normalized * distance;
         }
 
         // The live colliders on the mask's layers whose boxes lie within radius of the segment, nearest first.
@@ -236,7 +247,7 @@ namespace Example
                     && Physics.Raycast(p.transform.position, p.transform.forward, out RaycastHit hit, 100f, 1 << 15))
                     aim = hit.transform;
                 CarProperties target = aim == null ? null : aim.root.GetComponent<CarProperties>();
-                if (target == null || !Live(p.Collider) || !Live(target.refColliders) || !fired.Add(p)) continue;
+                if (target == null || !Live(p.Collider) || !Live(target.refColliders) || Physics.Ignored(p.Collider, target.refColliders) || !fired.Add(p)) continue;
                 // It has flown to the target's body.
                 p.transform.position = target.refColliders.bounds.center;
                 ContactPoint[] contact = { new ContactPoint { normal = -p.transform.forward } };
@@ -255,6 +266,8 @@ namespace Example
                 if (area is FlameThrower || area is LaserBeam) TouchCarsInside(area.Collider, cars);
             foreach (ItemTrigger plate in FindObjectsOfType<ItemTrigger>())
                 TouchCarsInside(plate.GetComponent<Collider>(), cars);
+            foreach (CaptureThePoint zone in FindObjectsOfType<CaptureThePoint>())
+                TouchCarsInside(zone.GetComponent<Collider>(), cars);
 
             foreach (BaseItem item in FindObjectsOfType<BaseItem>())
                 if (item.CompareTag("Item"))
@@ -274,6 +287,7 @@ namespace Example
         void Touch(GameObject receiver, Collider self, Collider other, bool inside)
         {
             if (!Live(self) || !Live(other)) return;
+            inside &= !Physics.Ignored(self, other);
             if (inside && touching.Add((self, other)))
                 receiver.SendMessage("OnTriggerEnter", other, SendMessageOptions.DontRequireReceiver);
             else if (!inside && touching.Remove((self, other)))
