@@ -30,6 +30,8 @@ public class TestNetwork : MonoBehaviour
 
 	// Use this for initialization
 	void Start () {
+		// Back from the garage the client is still connected: a fresh connection logs in again.
+		OverloadSFS.Instance.Disconnect();
 		OverloadSFS.Instance.Connect();
 		sfs = OverloadSFS.Instance.SFS;
 

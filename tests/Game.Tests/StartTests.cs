@@ -17,5 +17,23 @@ namespace Game.Tests
             Assert.Equal(profile.Nickname, garage.lbPlayerName.text);
             Assert.Equal((uint)profile.UnetId, SGPlayersManager.Instance.PlayerMe.UnetId);
         }
+
+        /// <summary>Runs until a new garage (not the given one) is back in the lobby.</summary>
+        public static GarageSceneController NextGarage(GarageSceneController old)
+        {
+            Assert.True(Host.RunUntil(() => old == null && GarageSceneController.Instance != null
+                && GarageSceneController.Instance.lbCountPlayers.text.StartsWith("Online"), 10f), string.Join("\n", Host.Logs));
+            return GarageSceneController.Instance;
+        }
+
+        [Fact]
+        public void BackToTheLoginSceneLogsInAgain()
+        {
+            GarageSceneController garage = TestHost.StartInGarage("start-back");
+            garage.OnClickedExitOffline();
+
+            Assert.Equal(TestHost.Profile("start-back").Nickname, NextGarage(garage).lbPlayerName.text);
+            Assert.Single(StandInServer.SfsServer.Find(9933).Users, u => u.Name == "start-back");
+        }
     }
 }
