@@ -3,6 +3,7 @@
 // player's clicks (see README.md).
 //   dotnet run --project example                 the client, from the login scene
 //   dotnet run --project example -- -uid <uid>   the same, logging in as another guest
+//   dotnet run --project example -- -offline     the garage offline (practice only), connecting nothing
 //   -log                                          also prints the game's Debug log to stderr
 //   dotnet run --project example -- -port <port> -room <room> -pass <password> -sec <secret>
 //                                                 the dedicated match server (scene_server_only)
@@ -24,9 +25,16 @@ namespace Example
                 if (args[i] == "-uid") Scenes.Uid = args[i + 1];
             }
             Host.Echo = Array.IndexOf(args, "-log") >= 0;
+            Scenes.Offline = Array.IndexOf(args, "-offline") >= 0;
             if (Array.TrueForAll(new[] { "-port", "-room", "-pass", "-sec" }, a => Array.IndexOf(args, a) >= 0))
                 return RunServer(args);
             Start(SceneName.Login);
+            if (Scenes.Offline)
+            {
+                // The login screen's offline choice: the garage without a connection.
+                SGSceneManager.LoadLevel(SceneName.Garage);
+                Host.Run(3f);
+            }
             Console.WriteLine("scene: " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
             string line;
             while ((line = Console.ReadLine()) != null)

@@ -63,6 +63,12 @@ namespace Example
             btnMenu.onClick.AddListener(() => menu.gameObject.SetActive(true));
             btnMenu.onClick.AddListener(() => btnMenu.gameObject.SetActive(false));
             garage.btnExitOffline = Obj("BtnExitOffline", root);
+            // The profile bar (hidden offline) and the offline label (shown only offline).
+            garage.playerProperties = Obj("PlayerProperties", root);
+            garage.playerPropComp = garage.playerProperties.AddComponent<PlayerPropComp>();
+            garage.lbOffline = Obj("lbOffline", root).AddComponent<Text>();
+            garage.lbOffline.text = "OFFLINE";
+            garage.lbOffline.gameObject.SetActive(false);
 
             // The lobby chat: hidden until the chat button; a badge tells of unread lines.
             garage.btnChat = Obj("BtnChat", root);

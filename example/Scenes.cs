@@ -11,6 +11,8 @@ namespace Example
     {
         /// <summary>The guest uid the login scene's TestNetwork logs in with (an inspector value).</summary>
         public static string Uid = "00000000-0000-0000-0000-000000000000";
+        /// <summary>-offline: the login scene connects nothing (no TestNetwork).</summary>
+        public static bool Offline;
 
         public static void Register()
         {
@@ -55,7 +57,7 @@ namespace Example
             BuildExpUI(uiManager.uiDialogManager.transform);
             uiManager.uiNotificationManager = Obj("UINotification", ui.transform).AddComponent<UINotification>();
 
-            Obj("Login").AddComponent<TestNetwork>().uid = Uid;
+            if (!Offline) Obj("Login").AddComponent<TestNetwork>().uid = Uid;
         }
 
         /// <summary>The message box panel: Buttons/Btn01..Btn03, each a Button with its label first.</summary>
