@@ -31,6 +31,10 @@ public class BuddyController : MonoBehaviour
         sfs.AddEventListener(SFSBuddyEvent.BUDDY_BLOCK, OnBuddyListUpdate);
         sfs.AddEventListener(SFSBuddyEvent.BUDDY_MESSAGE, OnBuddyMessage);
         sfs.AddEventListener(SFSBuddyEvent.BUDDY_VARIABLES_UPDATE, OnBuddyVarUpdate);
+
+        // Once a login: the buddy list comes with BUDDY_LIST_INIT.
+        if (!sfs.BuddyManager.Inited)
+            sfs.Send(new InitBuddyListRequest());
     }
 
     void OnBuddyError(BaseEvent evt)

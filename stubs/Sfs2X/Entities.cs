@@ -137,7 +137,7 @@ namespace Sfs2X.Entities.Managers
 
 	public interface IBuddyManager
 	{
-		bool IsInited { get; }
+		bool Inited { get; }
 		bool MyOnlineState { get; }
 		string MyNickName { get; }
 		List<Buddy> BuddyList { get; }
@@ -191,19 +191,12 @@ namespace Sfs2X.Entities.Managers
 
 		BuddyState Mine { get { return owner.Me != null ? owner.Server?.Buddies(owner.Me.Name) : null; } }
 
-		public bool IsInited { get; internal set; }
+		public bool Inited { get; internal set; }
 		public bool MyOnlineState { get { return Mine != null && Mine.Online; } }
 		public string MyNickName { get { SFSBuddyVariable v = null; Mine?.Vars.TryGetValue(BuddyState.NICKNAME, out v); return v?.GetStringValue(); } }
 
-		public List<Buddy> BuddyList
-		{
-			get
-			{
-				List<Buddy> l = new List<Buddy>();
-				if (Mine != null) foreach (string n in Mine.Buddies) l.Add(owner.ViewBuddy(n));
-				return l;
-			}
-		}
+		// The client's own list: what BUDDY_LIST_INIT brought, then each BUDDY_ADD.
+		public List<Buddy> BuddyList { get; internal set; } = new List<Buddy>();
 
 		public Buddy GetBuddyByName(string name) { return BuddyList.Find(b => b.Name == name); }
 	}

@@ -113,7 +113,8 @@ namespace Sfs2X
 			userViews.Clear();
 			roomViews.Clear();
 			buddyViews.Clear();
-			((SFSBuddyManager)BuddyManager).IsInited = false;
+			((SFSBuddyManager)BuddyManager).Inited = false;
+			((SFSBuddyManager)BuddyManager).BuddyList = new List<Buddy>();
 		}
 
 		public void Send(IRequest request)
@@ -170,7 +171,12 @@ namespace Sfs2X
 			else if (evt.Type == SFSEvent.USER_EXIT_ROOM && p["user"] is User u && u.IsItMe)
 				joinedRooms.Remove((Room)p["room"]);
 			else if (evt.Type == SFSBuddyEvent.BUDDY_LIST_INIT)
-				((SFSBuddyManager)BuddyManager).IsInited = true;
+			{
+				((SFSBuddyManager)BuddyManager).Inited = true;
+				((SFSBuddyManager)BuddyManager).BuddyList = new List<Buddy>((List<Buddy>)p["buddyList"]);
+			}
+			else if (evt.Type == SFSBuddyEvent.BUDDY_ADD)
+				BuddyManager.BuddyList.Add((Buddy)p["buddy"]);
 		}
 
 		public void AddEventListener(string eventType, EventListenerDelegate listener)
