@@ -1,5 +1,6 @@
 // Typed commands that stand for a player's clicks and reads of the screen:
-//   call <Component>.<Method> [args...]   clicks: calls the method on the first live component
+//   call <Component>.<Method> [args...]   clicks: calls the method on the first live component (a last text
+//                                          argument takes the rest of the line)
 //                                          (<Component>[n] picks the n-th live one, from 0)
 //   click <Component>.<field>[i]           clicks the Button or Toggle held in that field (the i-th of an array)
 //   click <GameObject path>                clicks the Button or Toggle on that object (e.g. GarageUI/ChipTabs/Weapon)
@@ -71,8 +72,16 @@ namespace Example
             int dot = target.LastIndexOf('.');
             Component c = Find(target.Substring(0, dot));
             string name = target.Substring(dot + 1);
-            MethodInfo m = c.GetType().GetMethods(Members | BindingFlags.Static)
-                .FirstOrDefault(x => x.Name == name && x.GetParameters().Length == args.Length);
+            MethodInfo[] named = c.GetType().GetMethods(Members | BindingFlags.Static).Where(x => x.Name == name).ToArray();
+            MethodInfo m = named.FirstOrDefault(x => x.GetParameters().Length == args.Length);
+            // Else a last text argument takes the rest of the line (call ServerOperator.AdminMessage Server restarts soon).
+            MethodInfo text = named.FirstOrDefault(x => x.GetParameters().Length is int n && n > 0 && n < args.Length && x.GetParameters()[n - 1].ParameterType == typeof(string));
+            if (m == null && text != null)
+            {
+                m = text;
+                int k = m.GetParameters().Length - 1;
+                args = args.Take(k).Append(string.Join(" ", args.Skip(k))).ToArray();
+            }
             if (m == null) throw new ArgumentException("no method " + target + " with " + args.Length + " argument(s)");
             object[] values = m.GetParameters().Select((p, i) => Convert(args[i], p.ParameterType)).ToArray();
             object result = m.Invoke(m.IsStatic ? null : c, values);

@@ -61,6 +61,7 @@ namespace Example
 				lbInvitation.text = ((User)e.Params["invitee"]).Name + " replied " + e.Params["reply"]);
 			Sfs.AddEventListener(SFSEvent.PUBLIC_MESSAGE, e =>
 				lbReply.text = ((User)e.Params["sender"]).Name + ": " + e.Params["message"]);
+			Sfs.AddEventListener(SFSEvent.ADMIN_MESSAGE, e => lbReply.text = "admin: " + e.Params["message"]);
 			Sfs.Connect("127.0.0.1", 9933);
 		}
 

@@ -58,9 +58,11 @@ namespace Example
             uiManager.uiNotificationManager = Obj("UINotification", ui.transform).AddComponent<UINotification>();
 
             if (!Offline) Obj("Login").AddComponent<TestNetwork>().uid = Uid;
+            // The stand-in server's operator (call ServerOperator.Kick <uid> <reason>, ...), kept across scenes.
+            if (Object.FindObjectOfType<ServerOperator>() == null) Object.DontDestroyOnLoad(Obj("ServerOperator").AddComponent<ServerOperator>());
         }
 
-        /// <summary>The message box panel: Buttons/Btn01..Btn03, each a Button with its label first.</summary>
+        /// <summary>The message box panel: Buttons/Btn01..Btn03, each a Button (clicked, it answers the box) with its label first.</summary>
         static void BuildMessageBox(Transform parent)
         {
             UIMessageBox box = Obj("UIMessageBox", parent).AddComponent<UIMessageBox>();
@@ -69,7 +71,7 @@ namespace Example
             for (int i = 1; i <= 3; i++)
             {
                 GameObject btn = Obj("Btn0" + i, buttons);
-                btn.AddComponent<Button>();
+                btn.AddComponent<Button>().onClick.AddListener(() => box.OnClickedByName(btn.name));
                 Obj("Label", btn.transform).AddComponent<Text>();
             }
         }

@@ -1,7 +1,7 @@
 // Stand-in for the game's SmartFox server (not available here; this is not that server): one zone per
 // port in this process, with users, rooms and groups, room and user variables, public and private messages,
-// invitations and buddies. Clients (Sfs2X.SmartFox) reach it in-process; each request is handled inside
-// SmartFox.Send and its answers are queued on the clients. There is no thread: timers advance on the
+// invitations and buddies, and its operator's actions (drop a user, admin message). Clients (Sfs2X.SmartFox)
+// reach it in-process; each request is handled inside SmartFox.Send and its answers are queued on the clients. There is no thread: timers advance on the
 // server's clock whenever a client sends or processes events. The game's extension is in GameRooms.cs
 // (plain commands) and GameAccount.cs ($SG requests and messages); a match server's room in MatchServer.cs.
 using System;
@@ -250,6 +250,20 @@ namespace StandInServer
 			clients.Remove(client);
 			ServerUser u = Users.Find(x => x.Client == client);
 			if (u != null) RemoveUser(u);
+		}
+
+		// The operator's actions: drop a user's connection with a reason ("kick", "idle"), and tell every user a message.
+		public void Kick(string userName, string reason)
+		{
+			SmartFox c = FindUser(userName)?.Client;
+			if (c == null) return;
+			Disconnect(c);
+			c.Lost(reason);
+		}
+
+		public void AdminMessage(string message)
+		{
+			foreach (ServerUser x in Users) Push(x, SFSEvent.ADMIN_MESSAGE, "sender", null, "message", message, "data", new SFSObject());
 		}
 
 		void RemoveUser(ServerUser u)

@@ -35,5 +35,20 @@ namespace Game.Tests
             Assert.Equal(TestHost.Profile("start-back").Nickname, NextGarage(garage).lbPlayerName.text);
             Assert.Single(StandInServer.SfsServer.Find(9933).Users, u => u.Name == "start-back");
         }
+
+        [Fact]
+        public void TheServerTellsEveryoneAndDropsAnIdlePlayerWhoLogsInAgain()
+        {
+            GarageSceneController garage = TestHost.StartInGarage("start-idle");
+            StandInServer.SfsServer.Find(9933).AdminMessage("Server restarts soon");
+            Host.Run(0.1f);
+            Assert.Equal("Server restarts soon", UIManager.Instance.uiNotificationManager.lblMessageHorizontal.text);
+
+            StandInServer.SfsServer.Find(9933).Kick("start-idle", "idle");
+            Host.Run(0.1f);
+            Assert.Equal("You're idle for too long!\nPlease login again", UIManager.messageBox.contentMessage.text);
+            UIManager.messageBox.OnBtnClick(0);
+            Assert.Equal("start-idle", NextGarage(garage).lbPlayerName.text);
+        }
     }
 }
