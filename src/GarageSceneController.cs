@@ -85,7 +85,8 @@ public class GarageSceneController : ManualSingletonMono<GarageSceneController>
     private StringBuilder sbChatLobby = new StringBuilder();
 
     private bool isReConnect = false;
-    private int lastRoomId = -1;
+    // The game room joined last, kept across scenes for a rejoin after a lost connection.
+    private static int lastRoomId = -1;
 
     private IEnumerator Start()
     {
@@ -122,7 +123,9 @@ public class GarageSceneController : ManualSingletonMono<GarageSceneController>
 
             SubscribeDelegates(false);
 
-            // Join to the room first.
+            // Join to the room first (back after a lost connection, the lobby join rejoins the last room).
+            isReConnect = OverloadSFS.isRelogin;
+            OverloadSFS.isRelogin = false;
             isJoinedLobbyRoom = false;
             sfs.Send(new JoinRoomRequest("The Lobby"));
             while (!isJoinedLobbyRoom)
@@ -542,6 +545,7 @@ public class GarageSceneController : ManualSingletonMono<GarageSceneController>
     void OnRoomJoin(BaseEvent evt)
     {
         Sfs2X.Entities.Room room = (Room)evt.Params["room"];
+        if (room.IsGame) lastRoomId = room.Id;
 
         switch (room.GroupId)
         {
@@ -670,6 +674,7 @@ public class GarageSceneController : ManualSingletonMono<GarageSceneController>
 
         if (user.IsItMe)
         {
+            if (room.Id == lastRoomId) lastRoomId = -1;
             if (sfs.LastJoinedRoom == room)
             {
                 sfs.RemoveJoinedRoom(room);

@@ -117,6 +117,7 @@ public class OverloadSFS : SGSFBaseExtensionManager
         {
             if (error != "manual")// no dialog for manual lost
             {
+                isRelogin = true;// the next garage rejoins the last room
                 string err = "Oops! Network error";
                 if (error == "idle") err = "You're idle for too long!\nPlease login again";
                 UIManager.ShowMessage(err, "Error", (MessageBox.DialogResult call) =>

@@ -392,6 +392,34 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AfterADropTheNextGarageRejoinsTheRoomButNotOnceLeft()
+        {
+            GarageSceneController garage = TestHost.StartInGarage("room-rejoin");
+            CreateRoom(garage, 1);
+            GuestClient mate = Guest("rejoin-mate");
+            Object.DontDestroyOnLoad(mate);
+            mate.JoinCustomRoom();
+            Host.Run(0.2f);
+
+            Server.Kick("room-rejoin", "kick");
+            Host.Run(0.1f);
+            UIManager.messageBox.OnBtnClick(0);
+            garage = StartTests.NextGarage(garage);
+            Assert.True(Host.RunUntil(() => garage.customRoomUI.gameObject.activeSelf, 5f), string.Join("\n", Host.Logs));
+            Assert.Equal("TEAM DEATHMATCH", garage.lbGameMode.text);
+            Assert.Equal(new[] { "room-rejoin", "rejoin-mate" }, new[] { garage.customRoomUI.teamA[0].lbName.text, garage.customRoomUI.teamB[0].lbName.text });
+
+            garage.customRoomUI.OnCloseCustomGame();
+            Host.Run(0.2f);
+            Server.Kick("room-rejoin", "kick");
+            Host.Run(0.1f);
+            UIManager.messageBox.OnBtnClick(0);
+            StartTests.NextGarage(garage);
+            Host.Run(1f);
+            Assert.Null(MyGameRoom);
+        }
+
+        [Fact]
         public void ThePrepareScreenShowsTheTeamTheCountdownChatAndAsksBeforeQuitting()
         {
             GarageSceneController garage = TestHost.StartInGarage("room-prepare");
