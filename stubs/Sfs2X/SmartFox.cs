@@ -176,7 +176,7 @@ namespace Sfs2X
 				((SFSBuddyManager)BuddyManager).BuddyList = new List<Buddy>((List<Buddy>)p["buddyList"]);
 			}
 			else if (evt.Type == SFSBuddyEvent.BUDDY_ADD)
-				BuddyManager.BuddyList.Add((Buddy)p["buddy"]);
+				((SFSBuddyManager)BuddyManager).BuddyList.Add((Buddy)p["buddy"]);
 		}
 
 		public void AddEventListener(string eventType, EventListenerDelegate listener)

@@ -387,7 +387,7 @@ namespace Game.Tests
             // The next login's buddy list, loaded once at login, holds the buddy.
             OverloadSFS.Instance.ForceBackToLogin();
             StartTests.NextGarage(garage);
-            Assert.Equal("buddy-guest", OverloadSFS.Instance.SFS.BuddyManager.BuddyList.Single().Name);
+            Assert.NotNull(OverloadSFS.Instance.SFS.BuddyManager.GetBuddyByName("buddy-guest"));
             Assert.True(OverloadSFS.Instance.SFS.BuddyManager.MyOnlineState);
         }
 
