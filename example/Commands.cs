@@ -5,7 +5,7 @@
 //   click <GameObject path>                clicks the Button or Toggle on that object (e.g. GarageUI/ChipTabs/Weapon)
 //   type <Component>.<field> <text>       types into an InputField (or sets a string field)
 //   wait <seconds>                         lets the game run
-//   show <Component>                       prints the component's labels (Text, InputField, Toggle) and synced lists
+//   show <Component>                       prints the component's labels (Text, InputField, Toggle; of a list, those shown) and synced lists
 //   scene                                  prints the active scene
 // After each command the game runs for a short moment, as it would between two clicks.
 using System;
@@ -138,7 +138,7 @@ namespace Example
                         : v is InputField input && input ? input.text
                         : v is Toggle toggle && toggle ? toggle.isOn.ToString()
                         : v is TMPro.TextMeshProUGUI tmp && tmp ? tmp.text : null;
-                    if (v is Text[] labels) text = string.Join(" | ", labels.Where(l => l).Select(l => l.text));
+                    if (v is Text[] labels) text = string.Join(" | ", labels.Where(l => l && l.gameObject.activeInHierarchy).Select(l => l.text));
                     if (v is UnityEngine.Networking.SyncListBool || v is UnityEngine.Networking.SyncListInt) text = string.Join(",", ((System.Collections.IEnumerable)v).Cast<object>());
                     if (text != null) output.WriteLine(f.Name + ": " + text);
                 }

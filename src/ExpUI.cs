@@ -26,6 +26,7 @@ public class ExpUI : UIDialog
 
 	private void OnEnable()
 	{
+		rewardUI.HideTabs();
 		expBarUI.RunExp(userCurrentExp, rewardEXP, userCurrentLevel);
 		if (rewardEXP > 0)
 		{

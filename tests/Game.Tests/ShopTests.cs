@@ -151,6 +151,13 @@ namespace Game.Tests
             OpenAnimationEnds(LootBoxType.LEVEL_UP);
             Assert.Equal(0, profile.LootLevelUp);
             Assert.Equal(string.Empty, Viewer.TextRemain.text);
+
+            // The next reward brings no level: the same dialog shows its exp and coin tabs only.
+            TestNetwork.instance.RewardEXP("shop-reward", 0, 0, 0, 1);
+            Assert.True(Host.RunUntil(() => SGPlayersManager.Instance.PlayerMe.Property.HasReward, 5f));
+            SGSceneManager.LoadLevel(SceneName.Garage);
+            Assert.True(Host.RunUntil(() => dialog.gameObject.activeSelf, 20f));
+            Assert.Equal(new[] { false, true, true, false }, dialog.rewardUI.Tabs.Select(t => t.activeSelf));
         }
     }
 }
