@@ -829,6 +829,7 @@ public class GarageSceneController : ManualSingletonMono<GarageSceneController>
                     }
                     if (callback == MessageBox.DialogResult.No)
                     {
+                        skillUI.ResetSkill();
                         skillUI.GetLearnedSkillData(skillUI.PageList.tableID);
                         skillUI.ButtonApply.interactable = false;
                         skillUI.ButtonAdd.interactable = false;

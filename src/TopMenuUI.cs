@@ -46,6 +46,7 @@ public class TopMenuUI : MonoBehaviour
 				}
 
 				if (callback == MessageBox.DialogResult.No) {
+					skillUI.ResetSkill();
 					skillUI.GetLearnedSkillData(skillUI.PageList.tableID);
 					skillUI.ButtonApply.interactable = false;
 					skillUI.ButtonAdd.interactable = false;

@@ -113,6 +113,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void NotSavingOnLeavingShowsOnlyTheAppliedSkills()
+        {
+            SkillTreeUI ui = Open("skill-discard");
+            Click(Skill(ui, 6));
+            ui.OnButtonLearnClicked();
+            Object.FindObjectOfType<TopMenuUI>().OnMenuChanged(0);
+            Object.FindObjectOfType<UIMessageBox>().OnBtnClick(1); // No
+            Assert.Equal("0", Skill(ui, 6).skillLevel.text);
+            Assert.Equal("1", ui.TextSkillPoint.text);
+        }
+
+        [Fact]
         public void ResetClearsThePageAndWhatIsLearnedNextIsAllThatIsSent()
         {
             SkillTreeUI ui = Relogin("skill-reset", 3, "1:2");
