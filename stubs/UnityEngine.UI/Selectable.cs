@@ -71,6 +71,7 @@ namespace UnityEngine.UI
 		}
 
 		// Setting a new value fires onValueChanged; turning on a toggle of a group turns the others off.
+		// The last toggle on in an active group stays on (and still fires) unless the group allows switching off.
 		public bool isOn
 		{
 			get { return m_IsOn; }
@@ -78,6 +79,7 @@ namespace UnityEngine.UI
 			{
 				if (m_IsOn == value) return;
 				m_IsOn = value;
+				if (!m_IsOn && m_Group != null && IsActive() && !m_Group.m_AllowSwitchOff && !m_Group.AnyTogglesOn()) m_IsOn = true;
 				if (m_IsOn && m_Group != null) m_Group.NotifyToggleOn(this);
 				onValueChanged.Invoke(m_IsOn);
 			}
@@ -102,6 +104,8 @@ namespace UnityEngine.UI
 	public class ToggleGroup : UIBehaviour
 	{
 		internal readonly List<Toggle> m_Toggles = new List<Toggle>();
+		// Unity's allowSwitchOff: off, as a new group has it, but while SetAllTogglesOff runs.
+		internal bool m_AllowSwitchOff;
 
 		internal void Register(Toggle toggle)
 		{
@@ -114,6 +118,11 @@ namespace UnityEngine.UI
 				if (t != toggle && t != null) t.isOn = false;
 		}
 
+		internal bool AnyTogglesOn()
+		{
+			return m_Toggles.Exists(t => t != null && t.isOn);
+		}
+
 		public IEnumerable<Toggle> ActiveToggles()
 		{
 			List<Toggle> on = new List<Toggle>();
@@ -124,8 +133,10 @@ namespace UnityEngine.UI
 
 		public void SetAllTogglesOff()
 		{
+			m_AllowSwitchOff = true;
 			foreach (Toggle t in m_Toggles.ToArray())
 				if (t != null) t.isOn = false;
+			m_AllowSwitchOff = false;
 		}
 	}
 
