@@ -74,23 +74,23 @@ namespace Example
             garage.bar = Obj("Scrollbar", garage.chatLobbyUI.transform).AddComponent<Scrollbar>();
             garage.chatLobbyUI.SetActive(false);
 
-            // The support skill chooser: the chosen skill's icon and name show at its top.
+            // The support skill chooser.
             SkillListComp chooser = Obj("ChooseSkillUI", root).AddComponent<SkillListComp>();
             chooser.skillContent = Obj("Content", chooser.transform);
             SkillItemComp skill = ListItemTemplate<SkillItemComp>("SkillItem", chooser.transform);
-            skill.refImgSelectedSkill = Obj("SelectedSkill", chooser.transform).AddComponent<Image>();
-            skill.refSkillName = Obj("lbSkillName", chooser.transform).AddComponent<Text>();
             chooser.skillPrefab = skill.gameObject;
             chooser.gameObject.SetActive(false);
 
             // Links to the panels the other parts made (this part runs last in BuildGarage): the car list
-            // and skins to the pre-match screen, the chooser into it, the info panel and top menu to the
-            // chip menu and skill tree.
+            // and skins to the pre-match screen, the chooser into it (its items fill the screen's chosen skill
+            // icon and name), the info panel and top menu to the chip menu and skill tree.
             PrepareBattleUI prepare = garage.prepareBattleUI;
             CarItemComp carItem = garage.carListComp.carItemPrefab.GetComponent<CarItemComp>();
             SkinItemComp skinItem = carItem.skinList.SkinItemPrefab.GetComponent<SkinItemComp>();
             garage.carListComp.prepareBattleUI = carItem.prepareBattleUI = carItem.skinList.prepareBattleUI = skinItem.prepareBattleUI = prepare;
             prepare.chooseSkillUI = chooser.gameObject;
+            skill.refImgSelectedSkill = prepare.imgIconSelectedSkill = Obj("SelectedSkill", prepare.transform).AddComponent<Image>();
+            skill.refSkillName = prepare.lbSkillSelected = Obj("lbSkillSelected", prepare.transform).AddComponent<Text>();
             InfoUIController info = skinItem.refInfoUI;
             info.chipListUI = top.chipMenuUI = garage.chipMenuUI;
             top.skillUI = garage.skillUI;
