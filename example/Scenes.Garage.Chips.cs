@@ -75,9 +75,6 @@ namespace Example
                 tab.onValueChanged.AddListener(isOn => chips.OnClickedToggleEquipment());
             }
             chips.gameObject.SetActive(false);
-
-            // The garage's test harness (the login scene's one goes with that scene); it sends nothing on its own here.
-            if (Object.FindObjectOfType<TestNetwork>() == null) Obj("TestNetwork").AddComponent<TestNetwork>();
         }
 
         static Sprite[] ChipIcons(string type)
