@@ -3,7 +3,7 @@
 //                                          (<Component>[n] picks the n-th live one, from 0)
 //   click <Component>.<field>[i]           clicks the Button or Toggle held in that field (the i-th of an array)
 //   click <GameObject path>                clicks the Button or Toggle on that object (e.g. GarageUI/ChipTabs/Weapon)
-//   type <Component>.<field> <text>       types into an InputField (or sets a string field)
+//   type <Component>.<field> <text>       types into an InputField and leaves it (onEndEdit), or sets a string field
 //   wait <seconds>                         lets the game run
 //   show <Component>                       prints the component's labels (Text, InputField, Toggle; of a list, those shown) and synced lists
 //   scene                                  prints the active scene
@@ -122,7 +122,11 @@ namespace Example
             FieldInfo f = c.GetType().GetField(target.Substring(dot + 1), Members);
             if (f == null) throw new ArgumentException("no field " + target);
             object value = f.GetValue(c);
-            if (value is InputField input) input.text = text;
+            if (value is InputField input)
+            {
+                input.text = text;
+                input.onEndEdit.Invoke(input.text); // the field loses focus: the edit ends
+            }
             else f.SetValue(c, text);
         }
 
