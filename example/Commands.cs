@@ -4,10 +4,10 @@
 //                                          (<Component>[n] picks the n-th live one, from 0)
 //   click <Component>.<field>[i]           clicks the Button or Toggle held in that field (the i-th of an array)
 //   click <GameObject path>                clicks the Button or Toggle on that object (e.g. GarageUI/ChipTabs/Weapon)
-//   type <Component>.<field> <text>       types into an InputField (or sets a string field)
+//   type <Component>.<field> <text>       types into an InputField and leaves it (onEndEdit), or sets a string field
 //   wait <seconds>                         lets the game run
 //   show <Component>                       prints the component's labels (Text, InputField, Toggle; "(hidden)" when
-//                                          not shown) and synced lists
+//                                          not shown; of a list, those shown) and synced lists
 //   scene                                  prints the active scene
 // After each command the game runs for a short moment, as it would between two clicks.
 using System;
@@ -132,7 +132,11 @@ namespace Example
             FieldInfo f = c.GetType().GetField(target.Substring(dot + 1), Members);
             if (f == null) throw new ArgumentException("no field " + target);
             object value = f.GetValue(c);
-            if (value is InputField input) input.text = text;
+            if (value is InputField input)
+            {
+                input.text = text;
+                input.onEndEdit.Invoke(input.text); // the field loses focus: the edit ends
+            }
             else f.SetValue(c, text);
         }
 
@@ -149,7 +153,7 @@ namespace Example
                         : v is Toggle toggle && toggle ? toggle.isOn.ToString()
                         : v is TMPro.TextMeshProUGUI tmp && tmp ? tmp.text : null;
                     if (text != null && !((Component)v).gameObject.activeInHierarchy) text += " (hidden)";
-                    if (v is Text[] labels) text = string.Join(" | ", labels.Where(l => l).Select(l => l.text));
+                    if (v is Text[] labels) text = string.Join(" | ", labels.Where(l => l && l.gameObject.activeInHierarchy).Select(l => l.text));
                     if (v is UnityEngine.Networking.SyncListBool || v is UnityEngine.Networking.SyncListInt) text = string.Join(",", ((System.Collections.IEnumerable)v).Cast<object>());
                     if (text != null) output.WriteLine(f.Name + ": " + text);
                 }
