@@ -1,8 +1,9 @@
 // Stand-in for the game's SmartFox server (not available here; this is not that server): one zone per
 // port in this process, with users, rooms and groups, room and user variables, public and private messages,
 // invitations and buddies, and its operator's actions (drop a user, admin message). Clients (Sfs2X.SmartFox)
-// reach it in-process; each request is handled inside SmartFox.Send and its answers are queued on the clients. There is no thread: timers advance on the
-// server's clock whenever a client sends or processes events. The game's extension is in GameRooms.cs
+// reach it in-process; each request is handled inside SmartFox.Send and its answers are queued on the
+// clients. There is no thread: timers advance on the server's clock whenever a client sends or processes
+// events. The game's extension is in GameRooms.cs
 // (plain commands) and GameAccount.cs ($SG requests and messages); a match server's room in MatchServer.cs.
 using System;
 using System.Collections;
