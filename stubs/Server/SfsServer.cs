@@ -3,8 +3,8 @@
 // invitations and buddies, and its operator's actions (drop a user, admin message). Clients (Sfs2X.SmartFox)
 // reach it in-process; each request is handled inside SmartFox.Send and its answers are queued on the
 // clients. There is no thread: timers advance on the server's clock whenever a client sends or processes
-// events. The game's extension is in GameRooms.cs
-// (plain commands) and GameAccount.cs ($SG requests and messages); a match server's room in MatchServer.cs.
+// events. The game's extension is in GameRooms.cs (plain commands) and GameAccount.cs ($SG requests and
+// messages); a match server's room in MatchServer.cs.
 using System;
 using System.Collections;
 using System.Collections.Generic;
