@@ -95,8 +95,14 @@ public class AIController : BaseController
 
         if (CompareTag("Ally"))
         {
-            carProps.healthBarImage.color = Color.green;
-            carProps.nicknameTrans.GetComponent<Text>().text = "ALLY";
+            if (carProps.healthBarTrans != null)
+            {
+                carProps.healthBarImage.color = Color.green;
+            }
+            if (carProps.nicknameTrans != null)
+            {
+                carProps.nicknameTrans.GetComponent<Text>().text = "ALLY";
+            }
             carProps.nickname = "ALLY";
         }
         else if(CompareTag("Enemy"))
@@ -135,11 +141,11 @@ public class AIController : BaseController
             bool hasTarget = false;
             for (int i = 0; i < carProps.listRadarTarget.Count; i++)
             {
-                BaseController car = carProps.listRadarTarget[i].GetComponent<BaseController>();
-                if (car.CompareTag ("Player")) {
+                BaseController car = carProps.listRadarTarget[i] == null ? null : carProps.listRadarTarget[i].GetComponent<BaseController>();
+                if (car == null || car.CompareTag ("Player")) {
                     if (car == null || car.GetCurrentHP <= 0 || carProps.radarCol.bounds.Contains(car.transform.position) == false)
                     {
-                        carProps.listRadarTarget.Remove(car.transform);
+                        carProps.listRadarTarget.RemoveAt(i--);
                         continue;
                     }
                     if (carProps.gunner != null && Vector3.Distance(carProps.gunner.transform.position, car.transform.position) < Vector3.Distance(carProps.gunner.transform.position, distance)) //and in range max of weapon
@@ -373,11 +379,11 @@ public class AIController : BaseController
     protected override void OnDie()
     {
         PlayerController mainPlayer = ManualSingletonMono<SpawnManager>.Instance.player;
-        mainPlayer.CountKilled += 1;
 
 
         if (mainPlayer != null)
         {
+            mainPlayer.CountKilled += 1;
             if (voice == null)
             {
                 voice = Resources.Load<AudioClip>(SFXPath.Paths[SFXPath.GetVoicePathList(mainPlayer.idCar)[2]]);
