@@ -107,10 +107,9 @@ public class BigFootSpecialSkill : BaseSpecialSkill
 		float jumpSpeed = Mathf.Sqrt(-2f * Physics.gravity.y * jumpForce * 2f);
 		// audio
 
-        playerObj.GetComponent<AudioSource>().mute = CustomMusicController.MuteSFX;
-
         if (playerObj.GetComponent<AudioSource>() != null)
         {
+            playerObj.GetComponent<AudioSource>().mute = CustomMusicController.MuteSFX;
             if (activeSound != null)
             {
                 playerObj.GetComponent<AudioSource>().PlayOneShot(activeSound);
@@ -134,10 +133,9 @@ public class BigFootSpecialSkill : BaseSpecialSkill
 			tsFx.position = posFx;
 		}
 
-        playerObj.GetComponent<AudioSource>().mute = CustomMusicController.MuteSFX;
-
         if (playerObj.GetComponent<AudioSource>() != null)
         {
+            playerObj.GetComponent<AudioSource>().mute = CustomMusicController.MuteSFX;
             if (hitSound != null)
             {
                 playerObj.GetComponent<AudioSource>().PlayOneShot(hitSound);
@@ -148,8 +146,8 @@ public class BigFootSpecialSkill : BaseSpecialSkill
 		// get list components of enemies/players
 		short damage = (short)((float)(int)damageImpact + (float)(int)damageImpact * extraBuffItem);
 		float _rad = radiusImpact + radiusImpact * extraRangeAOEPercent;
-		Physics.SphereCastNonAlloc(base.transform.position, _rad, base.transform.up, hit, 100f, 32768);
-		for (int i = 0; i < hit.Length; i++)
+		int count = Physics.SphereCastNonAlloc(base.transform.position, _rad, base.transform.up, hit, 100f, 32768);
+		for (int i = 0; i < count; i++)
 		{
 			if (hit[i].transform == null)
 			{
