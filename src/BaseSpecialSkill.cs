@@ -257,7 +257,7 @@ public class BaseSpecialSkill : MonoBehaviour
             m_timeStackCoolDown -= Time.deltaTime;
             if (m_timeStackCoolDown <= 0)
             {
-                m_timeStackCoolDown = timeStackCoolDown;
+                m_timeStackCoolDown = TimeStackCoolDown;
                 currentStack++;
                 if (isPlayer && !OverloadSFS.isServerHeadless)
                 {
@@ -277,11 +277,11 @@ public class BaseSpecialSkill : MonoBehaviour
         {
             currentStack--;			
 			if (m_timeStackCoolDown <= 0)
-				m_timeStackCoolDown = timeStackCoolDown;
+				m_timeStackCoolDown = TimeStackCoolDown;
             if (currentStack <= 0)
             {
                 m_timeStackCoolDown += TimeUseCoolDown;
-                m_timeStackCoolDown = Mathf.Clamp(m_timeStackCoolDown, 0, timeStackCoolDown);
+                m_timeStackCoolDown = Mathf.Clamp(m_timeStackCoolDown, 0, TimeStackCoolDown);
             }
             else
             {
