@@ -50,6 +50,13 @@ public class ColosseumTrapHandler : NetworkBehaviour {
         TrapTrigger += OnTrapTriggered;
     }
 
+    void OnDestroy()
+    {
+        TrapTrigger -= OnTrapTriggered;
+        if (MainGameObserver.Instance != null)
+            MainGameObserver.Instance.OnTimeCountdownEvent -= HandleOnTimeCountdownEvent;
+    }
+
     void OnTrapTriggered(int i) {
         StartCoroutine(TrapActivateCoroutine(i));
     }
@@ -103,6 +110,7 @@ public class ColosseumTrapHandler : NetworkBehaviour {
             yield return null;
         }
         listSyncTrapActive[index] = false;
+        StopTrapCoroutine(index);
     }
 
     private void CheckTrigger(GameObject trapObj, int index)
