@@ -4,7 +4,8 @@
  * nickname, and starts the damage coroutine on the target's own component. It also shows an icon
  * when the target is the player and loads the laser visual once. Every interval the coroutine
  * damages the car's shield or HP, scaled by the car's current speed. EndEffect clears the flag the
- * coroutine checks each loop and restores the nickname.
+ * coroutine checks before and after each wait, drops the death subscription and restores the
+ * nickname.
  */
 using System.Collections;
 using System.Collections.Generic;
@@ -33,14 +34,18 @@ public class GuiltyEffect : StatusEffect
     [SerializeField] private float xDamage = 2;
 
     /// <summary>
-    /// Loop condition of Guilty_Coroutine. EndEffect sets it false, so the next tick check leaves
-    /// the loop.
+    /// Loop condition of Guilty_Coroutine, checked again after each wait. EndEffect sets it false,
+    /// so no tick lands after the end.
     /// </summary>
     private bool isGuilty = false;
     /// <summary>
     /// Created once per effect instance, then reused and moved above the car on every tick.
     /// </summary>
     private GameObject laserFx;
+    /// <summary>
+    /// The caster's events that ApplyEffect subscribed to; EndEffect unsubscribes from them.
+    /// </summary>
+    private CarEventHandler ownerEvents;
 
     public override void ApplyEffect()
     {
@@ -52,13 +57,15 @@ public class GuiltyEffect : StatusEffect
             var owner = SpawnManager.Instance.listEnemyInScene.Find(r => r.id == ownerID);
             if (owner != null)
             {
-                owner.GetComponent<CarEventHandler>().OnDieEvent += HandleOnOwnerDieEvent;
+                ownerEvents = owner.GetComponent<CarEventHandler>();
+                ownerEvents.OnDieEvent += HandleOnOwnerDieEvent;
             }
             else
             {
                 if (SpawnManager.Instance.player.id == ownerID)
                 {
-                    SpawnManager.Instance.player.GetComponent<CarEventHandler>().OnDieEvent += HandleOnOwnerDieEvent;
+                    ownerEvents = SpawnManager.Instance.player.GetComponent<CarEventHandler>();
+                    ownerEvents.OnDieEvent += HandleOnOwnerDieEvent;
                 }
             }
         }               
@@ -67,7 +74,8 @@ public class GuiltyEffect : StatusEffect
             // Online, casters are looked up by network id in the players dictionary.
             if (SGPlayersManager.Instance.unetPlayers.ContainsKey(ownerID))
             {
-                SGPlayersManager.Instance.unetPlayers[ownerID].pNet.GetComponent<CarEventHandler>().OnDieEvent += HandleOnOwnerDieEvent;
+                ownerEvents = SGPlayersManager.Instance.unetPlayers[ownerID].pNet.GetComponent<CarEventHandler>();
+                ownerEvents.OnDieEvent += HandleOnOwnerDieEvent;
             }
             
         }
@@ -102,6 +110,11 @@ public class GuiltyEffect : StatusEffect
     {
         base.EndEffect();
         isGuilty = false;
+        if (ownerEvents != null)
+        {
+            ownerEvents.OnDieEvent -= HandleOnOwnerDieEvent;
+            ownerEvents = null;
+        }
         if (target != null && target.GetComponent<CarProperties>() != null)
         {
             CarProperties carProps = target.GetComponent<CarProperties>();
@@ -137,6 +150,8 @@ public class GuiltyEffect : StatusEffect
         while (isGuilty && !carProps.IsDie)
         {
             yield return delay;
+            if (!isGuilty || carProps.IsDie)
+                break;
             laserFx.gameObject.SetActive(true);
             laserFx.transform.position = target.transform.position + new Vector3(0, 3, 0);
             laserFx.GetComponent<ParticleSystem>().Play();
