@@ -4,27 +4,36 @@ using System.Collections;
 public class BurningEffect : StatusEffect 
 {
 	[SerializeField] public short totalDamageBurning = 0;
+	Coroutine burningCoroutine;
 	public override void ApplyEffect ()
 	{
 		base.ApplyEffect ();
 		if(pOnline != null)
 		{
-			pOnline.StartCoroutine(Burning_Coroutine());
+			burningCoroutine = pOnline.StartCoroutine(Burning_Coroutine());
 		}
 		else if(pOffline != null)
 		{
-			pOffline.StartCoroutine(Burning_Coroutine());
+			burningCoroutine = pOffline.StartCoroutine(Burning_Coroutine());
 		}
 	}
 
 	public override void EndEffect ()
 	{
 		base.EndEffect ();
-		if (pOnline != null) {
-			pOnline.StopCoroutine ("Burning_Coroutine");
+		if (burningCoroutine != null) {
+			if (pOnline != null) {
+				pOnline.StopCoroutine (burningCoroutine);
+			}
+			if (pOffline != null) {
+				pOffline.StopCoroutine (burningCoroutine);
+			}
+			burningCoroutine = null;
 		}
-		if (pOffline != null) {
-			pOffline.StopCoroutine ("Burning_Coroutine");
+		if (target != null) {
+			CarProperties carData = target.transform.root.GetComponent<CarProperties> ();
+			carData.isBurning = false;
+			carData.particleBurning.SetActive (false);
 		}
 	}
 
