@@ -67,12 +67,14 @@ public class CarEventHandler : MonoBehaviour
                 controller.carProps.IsDie = true;
             }
 
+#if UNITY_EDITOR
 			//Tesssst
-			if (Input.GetKeyDown (KeyCode.C) && CompareTag ("Player"))
+			if (Input.GetKeyDown (KeyCode.C) && CompareTag ("Player") && !controller.carProps.IsDie)
             {
 				OnDieEvent ();
 				controller.carProps.IsDie = true;
 			}
+#endif
 		}
 	}
 
