@@ -42,7 +42,10 @@ public class HummerSpecialSkill : BaseSpecialSkill
 		for (int i = 0; i < bullet.statusEffect.Count; i++)
 		{
 			bullet.statusEffect[i] = Object.Instantiate(bullet.statusEffect[i]);
-			bullet.statusEffect[i].duration = props.Value.durationEffect;
+			if (props.HasValue)
+			{
+				bullet.statusEffect[i].duration = props.Value.durationEffect;
+			}
 			bullet.statusEffect[i].ownerID = bullet.OwnerId;
 			if (bullet.statusEffect[i] is BurningEffect)
 			{
