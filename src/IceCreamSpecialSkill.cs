@@ -73,6 +73,8 @@ public class IceCreamSpecialSkill : BaseSpecialSkill
 		b.transform.position = position;
 		b.transform.rotation = transform.root.rotation;
 		b.stunDuration = ((IceProjectile)bullet).stunDuration * (1f + extraDuration);
+		b.radiusImpact = ((IceProjectile)bullet).radiusImpact;
+		b.rateItemBuffDamage = bullet.rateItemBuffDamage;
 		if (listIgnoreCols != null)
 		{
 			b.GetComponent<Collider>().enabled = true;
