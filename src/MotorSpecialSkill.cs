@@ -11,6 +11,7 @@ public class MotorSpecialSkill : BaseSpecialSkill
 	[SerializeField] private LaserBeam bullet;
 	AudioClip voice;
 	short originLaserDamage;
+	float extraBuffItem;
 
 	public override void InitSpecialSkill(SpecialSkillProperties? props)
 	{
@@ -26,6 +27,7 @@ public class MotorSpecialSkill : BaseSpecialSkill
 		if (transform.root.GetComponent<AIController> () != null) {
 			bullet.kineticDamage = (short)(bullet.kineticDamage * transform.root.GetComponent<AIController> ().damagePercent);
 		}
+		originLaserDamage = bullet.kineticDamage;
 		bullet.transform.SetParent (null);
 		rootCarEvent.OnDieEvent += () => { 
 			if(bullet != null)
@@ -37,6 +39,7 @@ public class MotorSpecialSkill : BaseSpecialSkill
 	public override void BuffDamageSpecialSkill(float _buffPercent)
 	{
 		base.BuffDamageSpecialSkill (_buffPercent);
+		extraBuffItem = _buffPercent;
 		bullet.kineticDamage = (short)(originLaserDamage + originLaserDamage * _buffPercent);
 	}
 	public override void Start ()
@@ -61,7 +64,7 @@ public class MotorSpecialSkill : BaseSpecialSkill
 		CustomMusicController.instance.Play3DSFX (activeSound, transform.position);
 		bullet.OwnerId = ownerId;
 		var _criDmg = isCriticalDamage ? bullet.CriticalDamage : 0;
-		bullet.kineticDamage = (short)(originLaserDamage * (1 + _criDmg));
+		bullet.kineticDamage = (short)(originLaserDamage * (1 + _criDmg + extraBuffItem));
 		if(listIgnoreCols != null)
 		{
 			bullet.GetComponent<Collider>().enabled = true;
