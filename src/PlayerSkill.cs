@@ -340,7 +340,7 @@ public class PlayerSkill {
 			currentPiercingDamage = maxPiercingDamage;
 		}
 
-		carProps.gunner.RatePiercingDamage += currentPiercingDamage;
+		carProps.gunner.RatePiercingDamage = currentPiercingDamage;
 	}
 
 	void ResetDamagePiercing()
