@@ -76,7 +76,7 @@ public class PoliceSpecialSkill : BaseSpecialSkill
 					audioSource.volume = CustomMusicController.VOLUME_SFX;
 					audioSource.Play();
 				}
-				StartCoroutine(GuiltyEffect_Coroutine());
+				StartCoroutine("GuiltyEffect_Coroutine");
 				Invoke("InvokeEndSkill", _duration);
 			}
 			else
@@ -104,6 +104,7 @@ public class PoliceSpecialSkill : BaseSpecialSkill
 
 	void InvokeEndSkill()
 	{
+		StopCoroutine("GuiltyEffect_Coroutine");
 		lightPolice.SetActive(false);
 		laserFx.GetComponent<ParticleSystem>().Stop();
 		laserFx.gameObject.SetActive(false);
