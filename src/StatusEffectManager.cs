@@ -30,7 +30,7 @@ public class StatusEffectManager : ScriptableObject
 
     public void Update()
     {
-        for (int i = 0; i < dictEffects.Count; i++)
+        for (int i = dictEffects.Count - 1; i >= 0; i--)
         {
             dictEffects.ElementAt(i).Value.Update();
         }
