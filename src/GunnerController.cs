@@ -327,6 +327,7 @@ public class GunnerController : MonoBehaviour
 					}
 				} else {
 					Debug.LogError ("Can't find weapon with name = " + itemName);
+					return -1;
 				}
 			} else {
 				var configGun = SGConfigManager.configGun.GetGunByName (itemName);
@@ -438,6 +439,7 @@ public class GunnerController : MonoBehaviour
 						}
 					} else {
 						Debug.LogError ("Can't find weapon with name = " + itemName);
+						return -1;
 					}
 				} else {
 					Debug.LogError ("Can't find config gun with name = " + itemName);
