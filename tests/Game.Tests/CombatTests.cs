@@ -163,6 +163,26 @@ namespace Game.Tests
             Assert.Equal(1000 - (short)(120 * 1.07f), enemy.CurrentHP);
         }
 
+        [Fact]
+        public void ThePiercingSkillAddsItsBonusOnceForEachMissileHitInARow()
+        {
+            // Piercing at its one point: +5% for each missile hit in a row, up to 25%.
+            PlayerController player = StartPractice("combat-piercing", 0, p => p.SkillPages[1] = "5:1");
+            AIController enemy = Enemy(player, 30000);
+            int slot = Pickup(player, "Item_Rocket");
+
+            List<int> hits = new List<int>();
+            for (int i = 0; i < 3; i++)
+            {
+                short hp = enemy.CurrentHP;
+                MainUI.Instance.DoFireWeaponItem(slot);
+                Assert.True(Host.RunUntil(() => enemy.CurrentHP < hp, 1f));
+                hits.Add(hp - enemy.CurrentHP);
+                Host.Run(0.7f);
+            }
+            Assert.Equal(new[] { 100, 105, 110 }, hits);
+        }
+
         // ---- special skills ----
 
         [Fact]
@@ -196,6 +216,23 @@ namespace Game.Tests
             Assert.True(player.carProps.gunner.specialSkill.isCanUse());
         }
 
+        [Fact]
+        public void TheHasteSkillShortensTheStackCooldown()
+        {
+            // Haste: stacks come back 20% sooner, after 9.6 s instead of 12 s.
+            StartPractice("combat-haste", 4, p => p.SkillPages[1] = "15:1");
+            MainUI ui = MainUI.Instance;
+
+            ui.DoFireSpecialGun();
+            Host.Step();
+
+            // The stack cooldown runs once the use cooldown is over.
+            Assert.Equal("2", ui.lbCurrentStackSpecialSkill.text);
+            Host.Run(10f);
+            Assert.Equal("2", ui.lbCurrentStackSpecialSkill.text);
+            Assert.True(Host.RunUntil(() => ui.lbCurrentStackSpecialSkill.text == "3", 1f));
+        }
+
         [Theory]
         [InlineData(0, (StatusEffectsID)0, 600)]        // Van: four missiles of 150
         [InlineData(1, StatusEffectsID.Burning, 6)]      // Ferrari: the flame burns (20 over 3 s)
@@ -218,6 +255,45 @@ namespace Game.Tests
             if (damage == 600) Assert.True(Host.RunUntil(() => enemy.CurrentHP <= 1000 - damage, 1f));
             Assert.Contains(1000 - enemy.CurrentHP, new[] { damage, damage * 3 / 2 });
             if (effect != 0) Assert.True(enemy.carProps.statusEffectManager.dictEffects.ContainsKey((int)effect));
+        }
+
+        [Fact]
+        public void TheBigFootsSecondSlamHurtsOnlyTheCarsItReaches()
+        {
+            PlayerController player = StartPractice("combat-slam-twice", 3);
+            SpawnManager.Instance.wave = 2;
+            AIController target = Enemy(player);
+            AIController beside = SpawnManager.Instance.listEnemyInScene[1];
+            beside.canFire = false;
+            beside.transform.position = player.transform.position + player.transform.forward * 6f;
+            beside.maxHP = 1000;
+            beside.CurrentHP = 1000;
+
+            MainUI.Instance.DoFireSpecialGun();
+            Assert.True(Host.RunUntil(() => target.CurrentHP < 1000 && beside.CurrentHP < 1000, 2f));
+            // The car beside drives away; the second slam reaches the target alone.
+            beside.transform.position += player.transform.right * 100f;
+            Host.Run(1.5f);
+            MainUI.Instance.DoFireSpecialGun();
+            Assert.True(Host.RunUntil(() => target.CurrentHP < 850, 2f));
+            Host.Run(0.5f);
+
+            Assert.Equal(700, target.CurrentHP);
+            Assert.Equal(850, beside.CurrentHP);
+        }
+
+        [Fact]
+        public void TheMotorsLaserKeepsThePowerUpsDamageBuff()
+        {
+            PlayerController player = StartPractice("combat-laser-buff", 8);
+            AIController enemy = Enemy(player);
+            Pickup(player, "Item_PowerUp");
+
+            MainUI.Instance.DoFireSpecialGun();
+
+            // 60 and 25% of it (a critical hit adds half of the 60 again).
+            Assert.True(Host.RunUntil(() => enemy.CurrentHP < 1000, 2f));
+            Assert.Contains(1000 - enemy.CurrentHP, new[] { 75, 105 });
         }
 
         [Theory]
@@ -319,6 +395,24 @@ namespace Game.Tests
             Assert.Equal(new short[] { 980, 960, 940, 920, 900, 900 }, ticks);
             Assert.Equal(player.maxHP - 100 + 5 * 2, player.CurrentHP);
             Assert.Empty(enemy.carProps.statusEffectManager.dictEffects);
+        }
+
+        [Fact]
+        public void TheGuiltyMarkEndsWithItsCastersDeathWithoutAnotherTick()
+        {
+            PlayerController player = StartPractice("combat-guilty-caster", 6);
+            AIController enemy = Enemy(player);
+
+            MainUI.Instance.DoFireSpecialGun();
+            Assert.True(Host.RunUntil(() => enemy.CurrentHP == 980, 1f));
+            // Between two ticks of 0.5 s, the Police car dies: the mark ends at once.
+            Host.Run(0.2f);
+            player.CurrentHP = 0;
+            Host.Step();
+            Assert.False(enemy.carProps.statusEffectManager.dictEffects.ContainsKey((int)StatusEffectsID.Guilty));
+
+            Host.Run(1f);
+            Assert.Equal(980, enemy.CurrentHP);
         }
 
         [Fact]
