@@ -202,6 +202,46 @@ namespace Game.Tests
             Assert.True(Host.RunUntil(() => !plate.TrapObj.activeSelf, GameLogic.TimeTriggerFlameTrap + 0.5f));
         }
 
+        [Fact]
+        public void AfterAWakingInVainTheTrapsNextFlameStillEndsItsWatch()
+        {
+            StartMatch("match-trap-again", Solo, new[] { "trap-again-guest" }, 60);
+            ItemTrigger plate = UnityEngine.Object.FindObjectsOfType<ItemTrigger>().Single(p => p.index == 0);
+            Vector3 center = UnityEngine.Object.FindObjectOfType<ColosseumTrapHandler>().transform.position;
+            Vector3 away = center + new Vector3(9f, 0f, 9f), inLine = Vector3.Lerp(center, plate.transform.position, 0.5f);
+
+            // The car wakes the trap and leaves before it looks: it watches its time out for nothing.
+            Me.transform.position = plate.transform.position;
+            Host.Run(0.5f);
+            Me.transform.position = away;
+            Host.Run(GameLogic.TimeDelayActiveFlameTrap + GameLogic.TimeActiveFlameTrap);
+            Assert.False(plate.TrapObj.activeSelf);
+
+            // Woken again, it lights at the car that drives into its ray, and stops watching: its flame
+            // ends and does not come back.
+            Me.transform.position = plate.transform.position;
+            Host.Run(0.5f);
+            Me.transform.position = away;
+            Host.Run(GameLogic.TimeDelayActiveFlameTrap);
+            Me.transform.position = inLine;
+            Assert.True(Host.RunUntil(() => plate.TrapObj.activeSelf, 0.5f));
+            Me.transform.position = away;
+            Assert.True(Host.RunUntil(() => !plate.TrapObj.activeSelf, GameLogic.TimeTriggerFlameTrap + 0.5f));
+            Me.transform.position = inLine;
+            Host.Run(1f);
+            Assert.False(plate.TrapObj.activeSelf);
+        }
+
+        [Fact]
+        public void LeavingTheColosseumLeavesNoTrapHandlerOnThePlates()
+        {
+            StartMatch("match-trap-quit", Solo, new[] { "trap-quit-guest" }, 180);
+            UnityEngine.Object.FindObjectOfType<GameOptionUI>().OnClickedQuit();
+
+            Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == SceneName.Garage, 20f));
+            Assert.Null(ColosseumTrapHandler.TrapTrigger);
+        }
+
         [Theory]
         [InlineData(1, 0, "VICTORY")]
         [InlineData(0, 1, "DEFEAT")]
