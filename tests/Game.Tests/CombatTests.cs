@@ -323,6 +323,34 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheIceSpheresSplashReachesAsFarAsTheSkillsRadius()
+        {
+            // A balance of 8 m for the ice sphere's splash (the data file has 2 m).
+            ConfigSpecialSkillRecord ice = SGConfigManager.configSpecialSkill.GetSkillByName("IceCreamSpecialSkill");
+            float radius = ice.radiusImpact;
+            ice.radiusImpact = 8f;
+            try
+            {
+                PlayerController player = StartPractice("combat-splash-radius", 9);
+                SpawnManager.Instance.wave = 2;
+                AIController target = Enemy(player);
+                AIController beside = SpawnManager.Instance.listEnemyInScene[1];
+                beside.canFire = false;
+                beside.transform.position = target.transform.position + player.transform.right * 6f;
+
+                MainUI.Instance.DoFireSpecialGun();
+
+                Assert.True(Host.RunUntil(() => target.CurrentHP < 1000, 1f));
+                Host.Run(0.5f);
+                Assert.True(beside.carProps.statusEffectManager.dictEffects.ContainsKey((int)StatusEffectsID.Slow));
+            }
+            finally
+            {
+                ice.radiusImpact = radius;
+            }
+        }
+
+        [Fact]
         public void TheAssassinsStealthHidesItUntilItFires()
         {
             PlayerController player = StartPractice("combat-stealth", 5);
