@@ -239,7 +239,9 @@ public class PlayerSkillCommands : NetworkBehaviour
     [Command]
     public void CmdRepairSkill(float duration, float intervalTime, short intervalRestoreHP)
     {
-        StartCoroutine(RepairSkill_Coroutine(duration, intervalTime, intervalRestoreHP));
+        // The server heals by its own Repair asset, not by the amounts the client sends.
+        Repair repair = (Repair)System.Array.Find(Resources.LoadAll<BaseSkill>("Ability/SupportSkill/"), r => r is Repair);
+        StartCoroutine(RepairSkill_Coroutine(repair.duration, repair.intervalTime, repair.hpPerInterval));
     }
 
     IEnumerator RepairSkill_Coroutine(float duration, float intervalTime, short intervalRestoreHP)
