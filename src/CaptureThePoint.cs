@@ -325,7 +325,7 @@ public class CaptureThePoint : NetworkBehaviour
         NetworksyncTeamCaptured = (sbyte)teamCaptured;
         teamCapturing = Team.None;
 
-        CallRpcCapturePoint((byte)teamCaptured);
+        CallRpcCapturePoint((sbyte)teamCaptured);
 
         if (upPointCoroutine == null)
         {
@@ -347,7 +347,7 @@ public class CaptureThePoint : NetworkBehaviour
         teamCapturing = (Team)(_teamRecapture == 0 ? 0 : 1);
         stopCapturedCoroutine = null;
 
-        CallRpcCapturePoint((byte)2);
+        CallRpcCapturePoint((sbyte)teamCaptured);
 
         if (upPointCoroutine != null)
         {
@@ -420,7 +420,7 @@ public class CaptureThePoint : NetworkBehaviour
     }
 
     [ClientRpc]
-    private void RpcCapturePoint(byte teamCaptured)
+    private void RpcCapturePoint(sbyte teamCaptured)
     {
         if (OnStopCapture != null)
             OnStopCapture((Team)teamCaptured);
@@ -545,7 +545,7 @@ public class CaptureThePoint : NetworkBehaviour
             Debug.LogError("RPC RpcCapturePoint called on server.");
             return;
         }
-        ((CaptureThePoint)(object)obj).RpcCapturePoint((byte)reader.ReadPackedUInt32());
+        ((CaptureThePoint)(object)obj).RpcCapturePoint((sbyte)reader.ReadPackedUInt32());
     }
 
     protected static void InvokeRpcRpcShowResult(NetworkBehaviour obj, NetworkReader reader)
@@ -622,7 +622,7 @@ public class CaptureThePoint : NetworkBehaviour
         base.SendRPCInternal(networkWriter, 0, "RpcNeutralCapturePoint");
     }
 
-    public void CallRpcCapturePoint(byte teamCaptured)
+    public void CallRpcCapturePoint(sbyte teamCaptured)
     {
         if (!NetworkServer.active)
         {

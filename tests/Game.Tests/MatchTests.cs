@@ -269,6 +269,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void APointLeftToTheOtherTeamTurnsNeutralBeforeItIsTakenAgain()
+        {
+            MatchGuest guest = StartMatch("match-neutral", Capture, new[] { "neutral-guest" }, 180);
+            Assert.True(Host.RunUntil(() => guest.Car != null && CaptureThePoint.Instance != null, 3f));
+            guest.EnterCapturePoint();
+            Assert.True(Host.RunUntil(() => CaptureThePoint.Instance.syncTeamCaptured == 1, 6f));
+
+            // The guest drives off and the player stays on the point: after timeStopCaptured (10 s) it is nobody's.
+            CaptureThePoint.Instance.SendMessage("OnTriggerExit", guest.Car.carProps.refColliders);
+            guest.PlayerEntersCapturePoint();
+            Assert.True(Host.RunUntil(() => CaptureThePoint.Instance.syncTeamCaptured == -1, 11f));
+            Host.Run(0.2f);
+            Assert.Equal(new Color(0.5137255f, 0.5137255f, 0.5137255f), CaptureThePoint.Instance.GetComponent<SpriteRenderer>().color);
+        }
+
+        [Fact]
         public void ADeadPlayerSeesTheKillFeedAndTheCountdownThenRespawnsAtItsStartPoint()
         {
             // The player takes the second seat of team B; the guest moves over to team A.
