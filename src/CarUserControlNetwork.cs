@@ -121,9 +121,14 @@ public class CarUserControlNetwork : NetworkBehaviour {
                         Quaternion.Angle(_results.rotation, curRot) > 0f) {
                         _results.timeStamp = _inputs.timeStamp;
 
+                        CompressedRotation compressedRotation = DataCompression.WriteCompressedRotation(_results.rotation);
                         if(!isServer && NetworkClient.active) {
-                            CompressedRotation compressedRotation = DataCompression.WriteCompressedRotation(_results.rotation);
                             CmdSendSyncResult(_results.position, compressedRotation, _results.timeStamp, (sbyte)(_inputs.forward * 127), (sbyte)(_inputs.sides * 127));
+                        }
+                        else if(isServer) {
+                            // The host drives its own car: it sets the results that the clients follow.
+                            syncResults = new SyncResults { position = _results.position, compressedRotation = compressedRotation,
+                                forward = (sbyte)(_inputs.forward * 127), sides = (sbyte)(_inputs.sides * 127), timeStamp = _results.timeStamp };
                         }
                     }
                     _dataStep = 0f;
