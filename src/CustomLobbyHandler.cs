@@ -437,7 +437,7 @@ public class CustomLobbyHandler : MonoBehaviour {
 		if (!isMeHoster)
 			return;
 		
-		if (currentRoom.UserCount<1) {
+		if (currentRoom.UserCount<2) {
 			UIManager.ShowMessage ("Require at least 2 users to start game", "Error");
 			return;
 		}

@@ -276,7 +276,7 @@ namespace Game.Tests
             room.OnClickStartGame();
             Host.Run(0.5f);
 
-            Assert.Equal("Not enough players", Message);
+            Assert.Equal("Require at least 2 users to start game", Message);
             Assert.False(MyGameRoom.GetVariable("gameStarted").GetBoolValue());
             Assert.False(garage.prepareBattleUI.gameObject.activeSelf);
         }
