@@ -2497,11 +2497,11 @@ public class PlayerControllerNetwork : BaseControllerNetwork
 
         if (Singleton<SGPlayersManager>.Instance.unetPlayers.ContainsKey(killerId))
         {
-            if (this.unetId != killerId)
+            if (_pNet.unetId != killerId)
             {
                 if (_pNet.unetId == Singleton<SGPlayersManager>.Instance.PlayerMe.UnetId)
                 {
-                    this.killerTrans = Singleton<SGPlayersManager>.Instance.unetPlayers[killerId].pNet.transform;
+                    _pNet.killerTrans = Singleton<SGPlayersManager>.Instance.unetPlayers[killerId].pNet.transform;
                 }
             }
         }
