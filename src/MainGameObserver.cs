@@ -460,11 +460,12 @@ public class MainGameObserver : NetworkBehaviour {
     }
 
     /// <summary>
-    /// Drops the matching netId entry from listItems, then returns the object to the ITEM pool.
+    /// Drops the object's entry from listItems (found by its item: SpawnHandler runs before the
+    /// netId is set), then returns the object to the ITEM pool.
     /// </summary>
     private static void UnSpawnHandler(GameObject gameObject) {
         if (gameObject.GetComponent<NetworkIdentity>() != null) {
-            ItemSpawn itemSpawn = listItems.Find(r => r.uid == gameObject.GetComponent<NetworkIdentity>().netId.Value);
+            ItemSpawn itemSpawn = listItems.Find(r => r.item == gameObject.GetComponent<BaseItem>());
             if (itemSpawn != null) {
                 listItems.Remove(itemSpawn);
             }
