@@ -44,7 +44,7 @@ public sealed class SFSUtils
                     {
                         long ticks = Math.Max(DateTime.Now.Ticks, _lastGeneratedTicks + 1);
                         _lastGeneratedTicks = ticks;
-                        _cacheGeneratedId.Enqueue(Convert.ToBase64String(BitConverter.GetBytes(ticks)).Replace("+", string.Empty).Replace("/", string.Empty).TrimEnd('='));
+                        _cacheGeneratedId.Enqueue(Convert.ToBase64String(BitConverter.GetBytes(ticks)).Replace("+", "-").Replace("/", "_").TrimEnd('='));
                     }
                 }
 

@@ -37,6 +37,15 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void RequestsMadeInARowEachGetTheirOwnId()
+        {
+            // Ids are drawn from consecutive clock ticks; a run of them passes every value of the low byte.
+            string[] ids = Enumerable.Range(0, 1000).Select(i => new BuySkillPageRequest(2).RequestId).ToArray();
+
+            Assert.Equal(ids.Length, ids.Distinct().Count());
+        }
+
+        [Fact]
         public void ARequestLeftUnansweredTimesOutOnTheFrameLoopAfterItsTimeout()
         {
             TestHost.StartInGarage("sgsf-timeout");
