@@ -392,6 +392,25 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AFriendRequestFromTheNextGarageIsAnsweredOnce()
+        {
+            GarageSceneController garage = TestHost.StartInGarage("room-buddy-again");
+            OverloadSFS.Instance.ForceBackToLogin();
+            garage = StartTests.NextGarage(garage);
+            GuestClient guest = Guest("buddy-again-guest");
+            CustomLobbyHandler room = CreateRoom(garage, 1);
+            room.contentInvitee.GetComponentsInChildren<InviteCustomRoomItem>().Single().OnSendInvite();
+            Assert.True(Host.RunUntil(() => guest.Invitations.Count == 1, 5f));
+
+            // Only the live garage asks the server for the buddy: a second request would be refused.
+            guest.AcceptAsFriend();
+            Host.Run(0.2f);
+
+            Assert.NotNull(OverloadSFS.Instance.SFS.BuddyManager.GetBuddyByName("buddy-again-guest"));
+            Assert.DoesNotContain(Host.Logs, l => l.Contains("BuddyError"));
+        }
+
+        [Fact]
         public void AfterADropTheNextGarageRejoinsTheRoomButNotOnceLeft()
         {
             GarageSceneController garage = TestHost.StartInGarage("room-rejoin");
