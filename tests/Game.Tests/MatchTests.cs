@@ -110,6 +110,13 @@ namespace Game.Tests
             Assert.Equal("100001:1;", Me.strCarChips);
             Assert.Equal("<color=#FFFFFF>1350/<size=32>1350</size></color>", Me.playerMeInfoUI.lbHP.text);
             Assert.True(Host.RunUntil(() => MainUI.Instance.lbTime.text == "2:58", 3f));
+            // The host's car, driven on, gives the clients where it is (its sync results).
+            for (int i = 0; i < 10; i++)
+            {
+                Me.transform.position += Me.transform.forward * 0.1f;
+                Host.Step();
+            }
+            Assert.InRange(Vector3.Distance(Me.transform.position, Me.GetComponent<CarUserControlNetwork>().syncResults.position), 0f, 0.5f);
             Assert.True(Ranking.scoreTeamObj.activeSelf);
             Assert.Equal("0", Ranking.lbScoreTeamA.text);
         }
