@@ -110,6 +110,13 @@ namespace Game.Tests
             Assert.Equal("100001:1;", Me.strCarChips);
             Assert.Equal("<color=#FFFFFF>1350/<size=32>1350</size></color>", Me.playerMeInfoUI.lbHP.text);
             Assert.True(Host.RunUntil(() => MainUI.Instance.lbTime.text == "2:58", 3f));
+            // The host's car, driven on, gives the clients where it is (its sync results).
+            for (int i = 0; i < 10; i++)
+            {
+                Me.transform.position += Me.transform.forward * 0.1f;
+                Host.Step();
+            }
+            Assert.InRange(Vector3.Distance(Me.transform.position, Me.GetComponent<CarUserControlNetwork>().syncResults.position), 0f, 0.5f);
             Assert.True(Ranking.scoreTeamObj.activeSelf);
             Assert.Equal("0", Ranking.lbScoreTeamA.text);
         }
@@ -306,6 +313,22 @@ namespace Game.Tests
             int minutes = (Me.timeStart + 10) / 60;
             Assert.Equal(minutes * StandInServer.SfsServer.ExpPerMinute, TestHost.Profile("match-capture").Exp);
             Assert.Equal(minutes * StandInServer.SfsServer.ExpPerMinute + StandInServer.SfsServer.ExpWinBonus, TestHost.Profile("capture-guest").Exp);
+        }
+
+        [Fact]
+        public void APointLeftToTheOtherTeamTurnsNeutralBeforeItIsTakenAgain()
+        {
+            MatchGuest guest = StartMatch("match-neutral", Capture, new[] { "neutral-guest" }, 180);
+            Assert.True(Host.RunUntil(() => guest.Car != null && CaptureThePoint.Instance != null, 3f));
+            guest.EnterCapturePoint();
+            Assert.True(Host.RunUntil(() => CaptureThePoint.Instance.syncTeamCaptured == 1, 6f));
+
+            // The guest drives off and the player stays on the point: after timeStopCaptured (10 s) it is nobody's.
+            CaptureThePoint.Instance.SendMessage("OnTriggerExit", guest.Car.carProps.refColliders);
+            guest.PlayerEntersCapturePoint();
+            Assert.True(Host.RunUntil(() => CaptureThePoint.Instance.syncTeamCaptured == -1, 11f));
+            Host.Run(0.2f);
+            Assert.Equal(new Color(0.5137255f, 0.5137255f, 0.5137255f), CaptureThePoint.Instance.GetComponent<SpriteRenderer>().color);
         }
 
         [Fact]

@@ -276,7 +276,7 @@ namespace Game.Tests
             room.OnClickStartGame();
             Host.Run(0.5f);
 
-            Assert.Equal("Not enough players", Message);
+            Assert.Equal("Require at least 2 users to start game", Message);
             Assert.False(MyGameRoom.GetVariable("gameStarted").GetBoolValue());
             Assert.False(garage.prepareBattleUI.gameObject.activeSelf);
         }
@@ -389,6 +389,25 @@ namespace Game.Tests
             StartTests.NextGarage(garage);
             Assert.NotNull(OverloadSFS.Instance.SFS.BuddyManager.GetBuddyByName("buddy-guest"));
             Assert.True(OverloadSFS.Instance.SFS.BuddyManager.MyOnlineState);
+        }
+
+        [Fact]
+        public void AFriendRequestFromTheNextGarageIsAnsweredOnce()
+        {
+            GarageSceneController garage = TestHost.StartInGarage("room-buddy-again");
+            OverloadSFS.Instance.ForceBackToLogin();
+            garage = StartTests.NextGarage(garage);
+            GuestClient guest = Guest("buddy-again-guest");
+            CustomLobbyHandler room = CreateRoom(garage, 1);
+            room.contentInvitee.GetComponentsInChildren<InviteCustomRoomItem>().Single().OnSendInvite();
+            Assert.True(Host.RunUntil(() => guest.Invitations.Count == 1, 5f));
+
+            // Only the live garage asks the server for the buddy: a second request would be refused.
+            guest.AcceptAsFriend();
+            Host.Run(0.2f);
+
+            Assert.NotNull(OverloadSFS.Instance.SFS.BuddyManager.GetBuddyByName("buddy-again-guest"));
+            Assert.DoesNotContain(Host.Logs, l => l.Contains("BuddyError"));
         }
 
         [Fact]
