@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine.UI;
 
 public class CarListComp : MonoBehaviour {
@@ -58,7 +59,7 @@ public class CarListComp : MonoBehaviour {
                     string[] listPositions = listCars[i].carPosition.Split(';');
                     if (listPositions.Length == 3)
                     {
-                        newInstanceCarModel.transform.position = new Vector3(float.Parse(listPositions[0]), float.Parse(listPositions[1]), float.Parse(listPositions[2]));
+                        newInstanceCarModel.transform.position = new Vector3(float.Parse(listPositions[0], CultureInfo.InvariantCulture), float.Parse(listPositions[1], CultureInfo.InvariantCulture), float.Parse(listPositions[2], CultureInfo.InvariantCulture));
                     }
                     else
                     {

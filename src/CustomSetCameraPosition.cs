@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 
 public class CustomSetCameraPosition : MonoBehaviour
@@ -8,7 +9,7 @@ public class CustomSetCameraPosition : MonoBehaviour
     public float Distance43 = 4;
     public float Distance32 = 4;
     public float Distance1610 = 0.5f;
-    void Start()
+    void OnEnable()
     {
         CarItemComp.OnCarSelected -= OnCharacterSelect;
         CarItemComp.OnCarSelected += OnCharacterSelect;
@@ -22,7 +23,7 @@ public class CustomSetCameraPosition : MonoBehaviour
     {
         Transform refTrans = ListPositions[carID];
         Vector3 shootDir = Vector3.zero;
-        string SSR = (1f * Screen.width / Screen.height).ToString();
+        string SSR = (1f * Screen.width / Screen.height).ToString(CultureInfo.InvariantCulture);
         if (SSR.Contains("1.3"))
         {
             shootDir = refTrans.forward * Distance43;
