@@ -634,6 +634,10 @@ public class GarageSceneController : ManualSingletonMono<GarageSceneController>
             if (SGPlayersManager.Instance != null) SGPlayersManager.Instance.ClearPlayerMe();
             SceneManager.LoadScene("scene_login");
         }
+        else
+        {
+            isJoinedLobbyRoom = true;
+        }
         UIManager.HideLoading();
     }
 
@@ -1001,8 +1005,8 @@ public class GarageSceneController : ManualSingletonMono<GarageSceneController>
     void OnApplicationPause(bool pauseStatus)
     {
         Debug.Log("Paused = " + pauseStatus);
-        /// Go back to login when the application resumes without a connection
-        if (!pauseStatus)
+        /// Go back to login when the application resumes online without a connection
+        if (!pauseStatus && !isOfflineMode)
         {
             if (sfs == null || !sfs.IsConnected)
             {
