@@ -377,7 +377,7 @@ public class MainUI : ManualSingletonMono<MainUI> {
         h = _h;
         if(h == 1) {
             rightImg.color = Color.white;
-        } else {
+        } else if(h == -1) {
             leftImg.color = Color.white;
         }
     }
@@ -396,7 +396,7 @@ public class MainUI : ManualSingletonMono<MainUI> {
         v = _v;
         if(v == 1) {
             upImg.color = Color.white;
-        } else {
+        } else if(v == -1) {
             downImg.color = Color.white;
             curTimeAutoMove = 0;
             autoMove = false;
