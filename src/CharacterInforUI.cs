@@ -95,6 +95,10 @@ public class CharacterInforUI : MonoBehaviour
 
 	private void UpdateChipInfor()
 	{
+		foreach (var slot in weaponSlotInfor) slot.gameObject.SetActive(false);
+		foreach (var slot in bodySlotInfor) slot.gameObject.SetActive(false);
+		foreach (var slot in specialSlotInfor) slot.gameObject.SetActive(false);
+
 		for (int i = 0; i < listCarChipWeapon.Count; i++)
 		{
 			weaponSlotInfor[i].sprite = GetIconByTypeAndRarity(listCarChipWeapon[i].ChipType, listCarChipWeapon[i].ChipRarity);

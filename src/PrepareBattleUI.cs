@@ -355,6 +355,9 @@ public class PrepareBattleUI : MonoBehaviour {
 						countSlotOfTeam++;
 				}
 			}
+			for (int i = countSlotOfTeam; i < teamSlots.Length; i++) {
+				teamSlots[i].gameObject.SetActive(false);
+			}
 		}
 	}
     

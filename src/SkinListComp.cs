@@ -52,6 +52,8 @@ public class SkinListComp : MonoBehaviour
             if (i != selectedIdxSkin)
             {
                 // Default appearance
+                item.glow.SetActive(false);
+                item.selectBorder.SetActive(false);
                 item.skinIcon.color = new Color(0.5f, 0.5f, 0.5f, 1);
                 item.transform.localScale = new Vector3(0.8f, 0.8f, 1);
             }
@@ -59,6 +61,8 @@ public class SkinListComp : MonoBehaviour
             {
                 item.glow.SetActive(true);
                 item.selectBorder.SetActive(true);
+                item.skinIcon.color = Color.white;
+                item.transform.localScale = Vector3.one;
             }
             if (makeItem)
             {
