@@ -4,8 +4,8 @@
  * Update pins the label to the on-screen position of targetObj. For 3D text,
  * AnimateVertexFadeScale edits the cached mesh vertices and colours directly: it starts a
  * fade-and-scale coroutine for each character, last character first, then hands over to a
- * coroutine that fades and lifts every character. Start always runs the UI sequence once, and
- * later enables choose a sequence by which text component is present.
+ * coroutine that fades and lifts every character. Start and later enables choose a sequence by
+ * which text component is present.
  */
 using System.Collections;
 using System.Collections.Generic;
@@ -51,7 +51,14 @@ public class TextMeshAnim : MonoBehaviour {
     }
 
 	void Start () {
-        Timing.RunCoroutine(TextUGUIAnim());
+        if (tmp != null)
+        {
+            StartCoroutine(AnimateVertexFadeScale());
+        }
+        else if (tmpUGUI != null)
+        {
+            Timing.RunCoroutine(TextUGUIAnim());
+        }
         firstSpawn = false;
     }
 
@@ -153,13 +160,14 @@ public class TextMeshAnim : MonoBehaviour {
         }
 
         yield return new WaitForSeconds(0.5f);
-        StopCoroutine("RunVerticesFadeInScale");
+        StopAllCoroutines();
         StartCoroutine(RunVerticesFadeOutMove());
     }
 
     IEnumerator RunVerticesFadeInScale(int charIndex, Color32 c0)
     {
         float scale = 0.7f;
+        Vector3[] origin = (Vector3[])vertices.Clone();
         Color32[] newVertexColors = tmp.textInfo.meshInfo[0].colors32;
         byte alphaValue = 0;
 
@@ -167,14 +175,14 @@ public class TextMeshAnim : MonoBehaviour {
         {
             int vertexIndex = tmp.textInfo.characterInfo[charIndex].vertexIndex;
 
-            // Scales x and y about the mesh's local origin, applied to the vertices as the
-            // previous frame left them.
+            // Scales x and y about the mesh's local origin, applied to the character's vertices as
+            // they were when its coroutine started.
             matrix = Matrix4x4.Scale(new Vector3(scale, scale, 1));
 
-            vertices[vertexIndex + 0] = matrix.MultiplyPoint3x4(vertices[vertexIndex + 0]);
-            vertices[vertexIndex + 1] = matrix.MultiplyPoint3x4(vertices[vertexIndex + 1]);
-            vertices[vertexIndex + 2] = matrix.MultiplyPoint3x4(vertices[vertexIndex + 2]);
-            vertices[vertexIndex + 3] = matrix.MultiplyPoint3x4(vertices[vertexIndex + 3]);
+            vertices[vertexIndex + 0] = matrix.MultiplyPoint3x4(origin[vertexIndex + 0]);
+            vertices[vertexIndex + 1] = matrix.MultiplyPoint3x4(origin[vertexIndex + 1]);
+            vertices[vertexIndex + 2] = matrix.MultiplyPoint3x4(origin[vertexIndex + 2]);
+            vertices[vertexIndex + 3] = matrix.MultiplyPoint3x4(origin[vertexIndex + 3]);
 
             tmp.mesh.vertices = vertices;
 
@@ -246,6 +254,7 @@ public class TextMeshAnim : MonoBehaviour {
                 vertices[vertexIndex + 3] += offset;
             }
 
+            tmp.mesh.vertices = vertices;
             yield return null;
         }
     }
