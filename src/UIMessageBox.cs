@@ -116,17 +116,18 @@ public class UIMessageBox : MonoBehaviour
     public void OnBtnClick(int i)
     {
         bool result = true;
-        // A callback result of true closes the top message, while false leaves it on screen
+        MessageItem answered = items[items.Count - 1];
+        // A callback result of true closes the answered message, while false leaves it on screen
         // unchanged. A message with no callback closes on any click.
-        if (items[items.Count - 1].callback != null)
+        if (answered.callback != null)
         {
-            result = items[items.Count - 1].callback(btnDialog[i].result);
+            result = answered.callback(btnDialog[i].result);
         }
         if (!result)
         {
             return;
         }
-        items.RemoveAt(items.Count - 1);
+        items.Remove(answered);
         // After removal, the next older pending message is shown if there is one; otherwise the
         // panel hides.
         if (result && !CheckShowMessageDialog())

@@ -29,11 +29,15 @@ public class UISingleton<T> : MonoBehaviour where T : MonoBehaviour
 	void Awake()
 	{
         DontDestroyOnLoad(this);
-		// The first object to wake up is registered; later copies are still kept across loads but
-		// never replace it.
+		// The first object to wake up is registered; a later copy (the scene loaded again) is
+		// destroyed.
 		if(instance == null)
 		{
 			instance = this as T;
+		}
+		else if(instance != this)
+		{
+			Destroy(gameObject);
 		}
 	}
 }
