@@ -59,6 +59,7 @@ public class MenuUIController : MonoBehaviour
 
 	IEnumerator OpenFacebookPage()
 	{
+		leftApp = false;
 		Application.OpenURL("fb://profile/000000000000000");
 		yield return new WaitForSeconds(1.0f);
 		if (leftApp)

@@ -269,7 +269,13 @@ public class OpenCubeUI : MonoBehaviour {
 				else
 				{
 					UIManager.ShowMessage("Network error! Error code: " + res.ErrorCode);
+					CheckRemainBox();
 				}
+			}
+			else
+			{
+				UIManager.ShowMessage("Network error!");
+				CheckRemainBox();
 			}
 		});
 	}

@@ -57,7 +57,8 @@ public class UIWrapScrollRect : MonoBehaviour
 
     /// <summary>
     /// Bounds come from the viewport width: Left is minus half the width and Right is one and a
-    /// half widths. OnScrolling compares slot positions against them.
+    /// half widths. OnScrolling compares slot positions, taken into the scroll rect's local space,
+    /// against them.
     /// </summary>
     public float Left
     {
@@ -146,7 +147,7 @@ public class UIWrapScrollRect : MonoBehaviour
                 {
                     if (FirstItem)
                     {
-                        Vector3 firstPos = FirstItem.position;
+                        Vector3 firstPos = scrollRect.transform.InverseTransformPoint(FirstItem.position);
                         if (firstPos.x < Left)
                         {
                             for (int i = 0; i < maxPerLine; i++)
@@ -160,7 +161,7 @@ public class UIWrapScrollRect : MonoBehaviour
                 {
                     if (LastItem)
                     {
-                        Vector3 lastPos = LastItem.position;
+                        Vector3 lastPos = scrollRect.transform.InverseTransformPoint(LastItem.position);
                         if (lastPos.x > Right)
                         {
                             for (int i = 0; i < maxPerLine; i++)
@@ -189,9 +190,9 @@ public class UIWrapScrollRect : MonoBehaviour
         }
 
         first.realIndex = last.realIndex + 1;
-        // Column is realIndex / maxPerLine in integer division: realIndex 5, maxPerLine 2,
-        // itemSize 100 and gap.x 10 give column 2 and x = 220 + 50 = 270.
-        Vector2 position = new Vector2(Mathf.FloorToInt(first.realIndex / maxPerLine) * (itemSize + gap.x) + itemSize * 0.5f, 0);
+        // Column is realIndex / maxPerLine rounded down: realIndex 5, maxPerLine 2, itemSize 100
+        // and gap.x 10 give column 2 and x = 220 + 50 = 270; realIndex -1 gives column -1.
+        Vector2 position = new Vector2(Mathf.FloorToInt((float)first.realIndex / maxPerLine) * (itemSize + gap.x) + itemSize * 0.5f, 0);
         position.y = (first.DataIndex % maxPerLine) * -(itemSize + gap.y);
         first.transform.localPosition = position;
         first.transform.SetSiblingIndex(last.transform.GetSiblingIndex());
@@ -211,7 +212,7 @@ public class UIWrapScrollRect : MonoBehaviour
         }
 
         last.realIndex = first.realIndex - 1;
-        Vector2 position = new Vector2(Mathf.FloorToInt(last.realIndex / maxPerLine) * (itemSize + gap.x) + itemSize * 0.5f, 0);
+        Vector2 position = new Vector2(Mathf.FloorToInt((float)last.realIndex / maxPerLine) * (itemSize + gap.x) + itemSize * 0.5f, 0);
         position.y = (last.DataIndex % maxPerLine) * -(itemSize + gap.y);
         last.transform.localPosition = position;
         last.transform.SetSiblingIndex(first.transform.GetSiblingIndex());
