@@ -99,6 +99,12 @@ namespace UnityEngine
 			}
 		}
 
+		// The application goes to the background (true) or comes back (false): OnApplicationPause.
+		public static void Pause(bool paused)
+		{
+			CallAllActive("OnApplicationPause", paused);
+		}
+
 		// Destroys every object (DontDestroyOnLoad ones too, without messages) and clears the scene
 		// and prefab tables, PlayerPrefs, the log, the clock and the stand-ins' static state.
 		public static void Reset()

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Sfs2X;
 using Sfs2X.Core;
@@ -40,6 +41,58 @@ namespace Game.Tests
             Assert.False(cars.Single(c => c.idxCar == 0).carModel.activeSelf);
         }
 
+        /// <summary>Runs the test where the decimal separator is a comma (a German device).</summary>
+        static void WithCommaDecimals(Action test)
+        {
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try { test(); }
+            finally { CultureInfo.CurrentCulture = culture; }
+        }
+
+        [Fact]
+        public void ACarModelStandsAtItsConfiguredPositionWithCommaDecimals()
+        {
+            WithCommaDecimals(() =>
+            {
+                GarageSceneController garage = TestHost.StartInGarage("garage-car-position");
+                SGConfigManager.configCharacter.GetAllChars()[0].carPosition = "1.5;0;-2.25";
+                SceneManager.LoadScene(SceneName.Garage);
+                StartTests.NextGarage(garage);
+
+                Assert.Equal(new Vector3(1.5f, 0, -2.25f), Live<CarItemComp>().Single(c => c.idxCar == 0).carModel.transform.position);
+            });
+        }
+
+        [Fact]
+        public void TheCameraStandsBackFromTheChosenCarOnA4To3ScreenWithCommaDecimalsAndOnceReenabled()
+        {
+            WithCommaDecimals(() =>
+            {
+                TestHost.StartInGarage("garage-camera");
+                GameObject go = new GameObject("CameraPosition");
+                go.SetActive(false);
+                CustomSetCameraPosition setter = go.AddComponent<CustomSetCameraPosition>();
+                setter.Camera = new GameObject("Camera").transform;
+                setter.ListPositions = Enumerable.Range(0, 10).Select(i => new GameObject("CarView" + i).transform).ToArray();
+                setter.ListPositions[2].position = new Vector3(10, 0, 0);
+                int width = Screen.width, height = Screen.height;
+                Screen.width = 1024;
+                Screen.height = 768;
+                try
+                {
+                    go.SetActive(true);
+                    Host.Run(0.1f);
+                    go.SetActive(false);
+                    go.SetActive(true);
+                    Live<CarItemComp>().Single(c => c.idxCar == 2).OnItemClick();
+                }
+                finally { Screen.width = width; Screen.height = height; }
+
+                Assert.Equal(new Vector3(10, 0, -4), setter.Camera.position);
+            });
+        }
+
         [Fact]
         public void ALockedSkinShowsTheUnlockPanelAndTheMatchKeepsTheDefaultSkin()
         {
@@ -75,6 +128,23 @@ namespace Game.Tests
             Assert.Equal(3, PrepareBattleUI.skinId);
             Assert.StartsWith("0,2;", PlayerPrefs.GetString("CarSkin"));
             Assert.Equal("van_body3", chrome.carModel.transform.Find("Mesh/body").GetComponent<MeshRenderer>().material.mainTexture.name);
+        }
+
+        [Fact]
+        public void TheSkinListShownForAnotherCarMarksOnlyThatCarsSkin()
+        {
+            GarageSceneController garage = TestHost.StartInGarage("garage-skin-marks");
+            OpenInfo();
+            garage.carListComp.ButtonShowSkinList();
+            Live<SkinItemComp>()[1].OnItemClick();
+            Live<CarItemComp>().Single(c => c.idxCar == 2).OnItemClick();
+            garage.carListComp.ButtonShowSkinList();
+
+            SkinItemComp[] skins = Live<SkinItemComp>();
+            Assert.True(skins[0].glow.activeSelf);
+            Assert.Equal(Color.white, skins[0].skinIcon.color);
+            Assert.Equal(Vector3.one, skins[0].transform.localScale);
+            Assert.False(skins[1].glow.activeSelf || skins[1].selectBorder.activeSelf);
         }
 
         [Fact]
@@ -178,6 +248,27 @@ namespace Game.Tests
 
             garage.OnClickedExitOffline();
             Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == SceneName.Login, 5f));
+        }
+
+        [Fact]
+        public void ResumingTheAppOfflineStaysInTheGarage()
+        {
+            Example.Scenes.Offline = true;
+            try
+            {
+                TestHost.StartClient("garage-offline-pause");
+                SGPlayersManager.Instance.ClearPlayerMe(); // no guest of an earlier start
+                SGSceneManager.LoadLevel(SceneName.Garage); // the login screen's offline choice
+                Assert.True(Host.RunUntil(() => GarageSceneController.Instance != null && GarageSceneController.Instance.lbOffline.gameObject.activeSelf, 10f));
+                GarageSceneController garage = GarageSceneController.Instance;
+                Host.Pause(true);
+                Host.Pause(false);
+                Host.Run(3f);
+
+                Assert.Equal(SceneName.Garage, SceneManager.GetActiveScene().name);
+                Assert.Same(garage, GarageSceneController.Instance);
+            }
+            finally { Example.Scenes.Offline = false; }
         }
 
         [Fact]
