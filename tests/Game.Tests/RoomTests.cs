@@ -425,7 +425,8 @@ namespace Game.Tests
             GarageSceneController garage = TestHost.StartInGarage("room-prepare");
             CustomLobbyHandler room = CreateRoom(garage, 1);
             Guest("prep-b1").JoinCustomRoom();
-            Guest("prep-mate").JoinCustomRoom();
+            GuestClient mate = Guest("prep-mate");
+            mate.JoinCustomRoom();
             Guest("prep-b2").JoinCustomRoom();
             Assert.True(Host.RunUntil(() => room.teamB[1].lbName.text == "prep-b2", 5f));
             room.OnClickStartGame();
@@ -436,6 +437,9 @@ namespace Game.Tests
             Assert.Equal(new[] { "room-prepare", "prep-mate" }, prepare.teamSlots.Take(2).Select(s => s.lbNickname.text));
             Assert.True(prepare.bgTeamA.activeSelf);
             Assert.Equal("00:13", prepare.lbTimeCountdown.text);
+            mate.Leave();
+            Host.Run(1.1f);
+            Assert.False(prepare.teamSlots[1].gameObject.activeSelf);
             prepare.inputChat.text = "gl";
             prepare.OnSendChat();
             Host.Run(0.1f);

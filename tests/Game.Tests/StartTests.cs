@@ -34,6 +34,23 @@ namespace Game.Tests
 
             Assert.Equal(TestHost.Profile("start-back").Nickname, NextGarage(garage).lbPlayerName.text);
             Assert.Single(StandInServer.SfsServer.Find(9933).Users, u => u.Name == "start-back");
+            Assert.Single(Object.FindObjectsOfType<UIManager>());
+        }
+
+        [Fact]
+        public void AnAnswerThatShowsAnotherMessageClosesTheAnsweredOne()
+        {
+            TestHost.StartInGarage("start-message");
+            UIManager.ShowMessage("Sure?", "Confirm", MessageBox.Buttons.YesNo, call =>
+            {
+                UIManager.ShowMessage("Done");
+                return true;
+            });
+            UIManager.messageBox.OnBtnClick(0);
+            Assert.Equal("Done", UIManager.messageBox.contentMessage.text);
+
+            UIManager.messageBox.OnBtnClick(0);
+            Assert.False(UIManager.messageBox.guiControlLocation.activeSelf);
         }
 
         [Fact]
