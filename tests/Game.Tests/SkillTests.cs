@@ -165,6 +165,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ANewPageHoldsOnlyWhatIsLearnedOnIt()
+        {
+            SkillTreeUI ui = Relogin("skill-new-page", 3, "1:2");
+            ui.PageList.AddNewPage();
+            Run();
+            ui.PageList.skillPageList[1].ButtonSelectPage.isOn = true;
+            Run();
+            Click(Skill(ui, 6));
+            ui.OnButtonLearnClicked();
+            ui.OnButtonApplyClicked();
+            Run();
+
+            Assert.Equal("6:1", TestHost.Profile("skill-new-page").SkillPages[2]);
+        }
+
+        [Fact]
         public void BuyingAPageWithoutGemsShowsNotEnoughGem()
         {
             SkillTreeUI ui = Relogin("skill-nogem", p => p.Gem = StandInServer.SfsServer.SkillPageGemCost - 1);
