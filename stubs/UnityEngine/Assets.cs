@@ -65,9 +65,13 @@ namespace UnityEngine
 		public void SetTexture(string name, Texture value) { if (name == "_MainTex") mainTexture = value; }
 	}
 
+	// As in Unity, vertices and colors32 are copied in and out: a change shows once assigned back.
 	public class Mesh : Object
 	{
-		public Vector3[] vertices { get; set; } = new Vector3[0];
-		public Color32[] colors32 { get; set; } = new Color32[0];
+		private Vector3[] m_Vertices = new Vector3[0];
+		private Color32[] m_Colors32 = new Color32[0];
+
+		public Vector3[] vertices { get { return (Vector3[])m_Vertices.Clone(); } set { m_Vertices = (Vector3[])value.Clone(); } }
+		public Color32[] colors32 { get { return (Color32[])m_Colors32.Clone(); } set { m_Colors32 = (Color32[])value.Clone(); } }
 	}
 }

@@ -357,6 +357,25 @@ namespace Game.Tests
             car.gameObject.SendMessage("OnCollisionEnter", new Collision { collider = bolt.Collider });
         }
 
+        [Fact]
+        public void A3DLabelFadesInAtFullSizeThenRises()
+        {
+            TestHost.StartClient("combat-3d-label");
+            GameObject label = new GameObject("Label3D");
+            TMPro.TextMeshPro text = label.AddComponent<TMPro.TextMeshPro>();
+            // The character's quad, as TextMesh Pro lays it out.
+            text.textInfo.characterInfo = new[] { new TMPro.TMP_CharacterInfo { character = 'A', vertexIndex = 0 } };
+            text.textInfo.meshInfo[0].colors32 = new Color32[4];
+            text.mesh.vertices = new[] { new Vector3(-1, -1, 0), new Vector3(-1, 1, 0), new Vector3(1, 1, 0), new Vector3(1, -1, 0) };
+            text.textInfo.characterCount = 1;
+            label.AddComponent<TextMeshAnim>();
+            Host.Run(1f); // 0.6 s of fade-in, then the fade-out rises 0.05 a frame
+
+            Vector3 corner = text.mesh.vertices[2];
+            Assert.Equal(1f, corner.x, 2);
+            Assert.True(corner.y > 1.5f, corner.ToString());
+        }
+
         // ---- passive and support skills, pickups ----
 
         [Fact]
