@@ -61,6 +61,8 @@ namespace Example
 
             TotalBonusUI bonus = Obj("TotalBonusUI", panel).AddComponent<TotalBonusUI>();
             bonus.chipListUI = chips;
+            // The car info's chip template takes its icons from the menu, as the chip list's items do.
+            garage.GetComponentInChildren<CharacterInforUI>(true).chipUI.ListChip = chips;
             // The break popup shows what a chip would give (BreakChipUI.GetScrapChipValueByRarity); it has no button.
             BreakChipUI breakUI = Obj("BreakChipUI", panel).AddComponent<BreakChipUI>();
             breakUI.Stars = Stars(breakUI.transform);

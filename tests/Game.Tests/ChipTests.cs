@@ -120,6 +120,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheCarInfoReloadedAfterAChipComesOffHidesItsSlot()
+        {
+            ChipListUI menu = OpenChipMenu("chips-info");
+            Click(Chip(menu, 100001).ToggleButton);
+            Click(menu.ButtonEquip);
+            Click(menu.ButtonApply);
+            CharacterInforUI info = CharacterInforUI.Instance;
+            info.LoadBackCarChip();
+            Assert.True(info.bodySlotInfor[0].gameObject.activeSelf);
+
+            Click(menu.EquipSlots[ChipType.Body].ToggleSlots[0]);
+            Click(menu.ButtonRemove);
+            Click(menu.ButtonApply);
+            info.LoadBackCarChip();
+            Assert.False(info.bodySlotInfor[0].gameObject.activeSelf);
+        }
+
+        [Fact]
         public void ARefusedApplyTakesTheChipOffAgainWithTheErrorCode()
         {
             ChipListUI menu = OpenChipMenu("chips-refused");
