@@ -202,6 +202,12 @@ namespace Game.Tests
             Host.Step();
             Assert.True(ui.cooldownSupportSkill.gameObject.activeSelf);
             Assert.True(ui.cooldownSupportSkill.fillAmount > 0.9f);
+
+            // Held forward, the car drives on by itself; the joystick pushed sideways keeps it so.
+            ui.OnMoveVertical(1);
+            Assert.True(Host.RunUntil(() => ui.autoMove, 5f));
+            ui.joystick.OnControllerMoved(new Vector3(1, 0, 0));
+            Assert.True(ui.autoMove);
         }
 
         [Theory]
