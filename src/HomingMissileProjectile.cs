@@ -19,6 +19,7 @@ public class HomingMissileProjectile : BaseProjectile {
 	private BaseController refPlayer;
 	private Collider targetCollider;
 	private bool isDestroyed;
+	private IEnumerator<float> destroyCoroutine;
 
 	protected override void Awake(){
 		base.Awake();
@@ -36,6 +37,8 @@ public class HomingMissileProjectile : BaseProjectile {
 			rigid.AddForce(trans.forward * speed);
 		}
 		else {
+			refPlayer = null;
+			refPlayerOnline = null;
 			if(target.root.GetComponent<BaseController>() != null){
 				refPlayer = target.root.GetComponent<BaseController>();
 			}else if(target.root.GetComponent<PlayerControllerNetwork>() != null){
@@ -51,7 +54,7 @@ public class HomingMissileProjectile : BaseProjectile {
 			trailRenderer.gameObject.SetActive(true);
 		if(tail != null)
 			tail.gameObject.SetActive(true);
-		Timing.RunCoroutine(Destroy_Coroutine(timeDestroy));
+		destroyCoroutine = Timing.RunCoroutine(Destroy_Coroutine(timeDestroy));
 	}
 
 	protected override void DoBulletUpdate()
@@ -87,7 +90,8 @@ public class HomingMissileProjectile : BaseProjectile {
 		if(tail != null)
 			tail.gameObject.SetActive(false);
 		StopAllCoroutines();
-		Timing.RunCoroutine(Destroy_Coroutine(1f));
+		Timing.KillCoroutine(destroyCoroutine);
+		destroyCoroutine = Timing.RunCoroutine(Destroy_Coroutine(1f));
 	}
 
 	private IEnumerator<float> Destroy_Coroutine(float _timeDestroy){

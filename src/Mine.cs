@@ -12,6 +12,7 @@ public class Mine : BaseProjectile
 	private GameObject body;
     public static byte incrementMine = 0;
     private byte idxMine;
+    private IEnumerator<float> destroyCoroutine;
     public override void DoAfterFire()
 	{
         base.DoAfterFire();
@@ -45,7 +46,7 @@ public class Mine : BaseProjectile
 
         body.SetActive(true);
 
-        Timing.RunCoroutine(OnDestroyMine_Coroutine());
+        destroyCoroutine = Timing.RunCoroutine(OnDestroyMine_Coroutine());
 	}
 
     protected override void DoBulletUpdate ()
@@ -103,6 +104,7 @@ public class Mine : BaseProjectile
         t.rotation = Quaternion.Euler(-90, 0, 0);
 
         StopAllCoroutines();
+        Timing.KillCoroutine(destroyCoroutine);
 
 		SpawnPool sp = PoolManager.Pools[DefinedPoolName.PROJECTILES];
 		sp.Despawn(transform);

@@ -26,6 +26,7 @@ public class MortarProjectile : BaseProjectile
 
     private float Vx;
     private float Vy;
+    private IEnumerator<float> destroyCoroutine;
 
     protected override void Awake()
     {
@@ -64,7 +65,7 @@ public class MortarProjectile : BaseProjectile
 
         CalculateDistance();
 
-        Timing.RunCoroutine(Destroy_Coroutine(timeDestroy));
+        destroyCoroutine = Timing.RunCoroutine(Destroy_Coroutine(timeDestroy));
     }
 
 
@@ -175,7 +176,7 @@ public class MortarProjectile : BaseProjectile
                         }
                     }
                 }
-                if (SGPlayersManager.Instance.unetPlayers[ownerId].pNet.CompareTag("Enemy"))
+                else if (SGPlayersManager.Instance.unetPlayers[ownerId].pNet.CompareTag("Enemy"))
                 {
                     if (!objectAroud.transform.root.CompareTag("Enemy"))
                     {
@@ -186,8 +187,8 @@ public class MortarProjectile : BaseProjectile
 
         }
 
-        Timing.KillCoroutine(Destroy_Coroutine(1));
-        Timing.RunCoroutine(Destroy_Coroutine(1));
+        Timing.KillCoroutine(destroyCoroutine);
+        destroyCoroutine = Timing.RunCoroutine(Destroy_Coroutine(1));
     }
 
     IEnumerator<float> Destroy_Coroutine(float _timeDestroy)

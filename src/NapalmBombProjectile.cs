@@ -10,6 +10,7 @@ public class NapalmBombProjectile : BaseProjectile {
     public GameObject playerParticle;
     public static byte incrementMine = 0;
     private byte idxMine;
+    private IEnumerator<float> destroyCoroutine;
     public override void DoAfterFire()
     {
         base.DoAfterFire();
@@ -23,7 +24,7 @@ public class NapalmBombProjectile : BaseProjectile {
         idxMine = incrementMine;
         name = "NapalmBomb_" + ownerId + "_" + idxMine;
 
-        Timing.RunCoroutine(OnDestroyMine_Coroutine());
+        destroyCoroutine = Timing.RunCoroutine(OnDestroyMine_Coroutine());
     }
 
     protected override void DoBulletUpdate()
@@ -91,6 +92,7 @@ public class NapalmBombProjectile : BaseProjectile {
         ExplosionAOE(other);
 
         StopAllCoroutines();
+        Timing.KillCoroutine(destroyCoroutine);
 
         SpawnPool sp = PoolManager.Pools[DefinedPoolName.PROJECTILES];
         sp.Despawn(trans);
@@ -113,7 +115,7 @@ public class NapalmBombProjectile : BaseProjectile {
 
             if (other != null && objectAroud.transform.root == other.transform.root)
             {
-                return;
+                continue;
             }
             if (objectAroud.transform.root.GetComponent<BaseController>() != null)
             {

@@ -22,6 +22,7 @@ public class NapalmMissileProjectile : BaseProjectile
 
     private Collider targetCollider;
 	private bool isDestroyed;
+	private IEnumerator<float> destroyCoroutine;
 
 	public override void DoAfterFire()
 	{
@@ -60,7 +61,7 @@ public class NapalmMissileProjectile : BaseProjectile
 			tail.gameObject.SetActive(true);
 		}
 
-        Timing.RunCoroutine(Destroy_Coroutine(timeDestroy));
+        destroyCoroutine = Timing.RunCoroutine(Destroy_Coroutine(timeDestroy));
     }
 
     protected override void DoBulletUpdate()
@@ -94,8 +95,8 @@ public class NapalmMissileProjectile : BaseProjectile
 		if(tail != null)
 			tail.gameObject.SetActive(false);
 
-        Timing.KillCoroutine(Destroy_Coroutine(1));
-        Timing.RunCoroutine(Destroy_Coroutine(1));
+        Timing.KillCoroutine(destroyCoroutine);
+        destroyCoroutine = Timing.RunCoroutine(Destroy_Coroutine(1));
     }
 
     IEnumerator<float> Destroy_Coroutine(float _timeDestroy)

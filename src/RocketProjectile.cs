@@ -22,6 +22,7 @@ public class RocketProjectile : BaseProjectile
     private BaseController refPlayer;
 
     private Collider targetCollider;
+    private IEnumerator<float> destroyCoroutine;
 
 	public override void DoAfterFire()
 	{
@@ -56,7 +57,7 @@ public class RocketProjectile : BaseProjectile
 			tail.gameObject.SetActive(true);
 		}
 
-        Timing.RunCoroutine(Destroy_Coroutine(timeDestroy));
+        destroyCoroutine = Timing.RunCoroutine(Destroy_Coroutine(timeDestroy));
     }
 
     protected override void DoBulletUpdate()
@@ -88,8 +89,8 @@ public class RocketProjectile : BaseProjectile
 		if(tail != null)
 			tail.gameObject.SetActive(false);
 
-        Timing.KillCoroutine(Destroy_Coroutine(1));
-        Timing.RunCoroutine(Destroy_Coroutine(1));
+        Timing.KillCoroutine(destroyCoroutine);
+        destroyCoroutine = Timing.RunCoroutine(Destroy_Coroutine(1));
     }
 
     IEnumerator<float> Destroy_Coroutine(float _timeDestroy)

@@ -15,6 +15,7 @@ public class RollingBombProjectile : BaseProjectile {
     MeshRenderer bodyMesh;
     [SerializeField]
     float forceImpact = 3000.0f;
+    IEnumerator<float> destroyCoroutine;
 
     public override void DoAfterFire() {
         base.DoAfterFire();
@@ -39,7 +40,7 @@ public class RollingBombProjectile : BaseProjectile {
 
         rigid.velocity = trans.forward;
         rigid.velocity = speed / 10.0f * rigid.velocity.normalized;
-        Timing.RunCoroutine(Destroy_Coroutine(timeDestroy));
+        destroyCoroutine = Timing.RunCoroutine(Destroy_Coroutine(timeDestroy));
     }
 
     protected override void DoBulletUpdate() {
@@ -100,14 +101,14 @@ public class RollingBombProjectile : BaseProjectile {
                 && carProps.immuneShock == false) {
 
                 Vector3 direction = trans.position - other.transform.position;
-                Vector3 refPos = carProps.com.localPosition;
+                Vector3 refPos = carProps.com.position;
 
                 other.transform.root.GetComponent<RCCCarControllerV2>().rigid.AddForceAtPosition (forceImpact * direction, refPos, ForceMode.Impulse);
             }		
         }
 
-        Timing.KillCoroutine (Destroy_Coroutine (1.0f));
-        Timing.RunCoroutine(Destroy_Coroutine(1.0f, false));
+        Timing.KillCoroutine (destroyCoroutine);
+        destroyCoroutine = Timing.RunCoroutine(Destroy_Coroutine(1.0f, false));
     }
 
     private void DestroyProjectile(bool explosiveFx = true) {

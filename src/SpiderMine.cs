@@ -47,6 +47,8 @@ public class SpiderMine : BaseProjectile {
 
     RaycastHit[] hit = new RaycastHit[6];
 
+    IEnumerator<float> destroyCoroutine;
+
     protected override void Awake(){
         base.Awake ();
         awakenClip = Resources.Load("Audio/CarSFX/Humvee/" + awakenSound, typeof(AudioClip)) as AudioClip;
@@ -78,7 +80,7 @@ public class SpiderMine : BaseProjectile {
         anim.Play ("awake");
 
         timeStartFindTarget = 10.0f;
-        Timing.RunCoroutine (OnDestroy_Coroutine ());
+        destroyCoroutine = Timing.RunCoroutine (OnDestroy_Coroutine ());
     }
 
     protected override void DoBulletUpdate() {
@@ -95,8 +97,8 @@ public class SpiderMine : BaseProjectile {
 
                         float minTargetDist = targetRange;
                         Transform targetTransform = null;
-                        Physics.SphereCastNonAlloc (this.trans.position, targetRange, trans.up, hit, 100.0f, 32768);
-                        for (int i = 0; i < hit.Length; i++) {
+                        int count = Physics.SphereCastNonAlloc (this.trans.position, targetRange, trans.up, hit, 100.0f, 32768);
+                        for (int i = 0; i < count; i++) {
                             if (hit [i].transform == null) {
                                 continue;
                             }
@@ -137,8 +139,8 @@ public class SpiderMine : BaseProjectile {
 
                     float minTargetDist = targetRange;
                     Transform targetTransform = null;
-                    Physics.SphereCastNonAlloc (this.trans.position, targetRange, trans.up, hit, 100.0f, 32768);
-                    for (int i = 0; i < hit.Length; i++) {
+                    int count = Physics.SphereCastNonAlloc (this.trans.position, targetRange, trans.up, hit, 100.0f, 32768);
+                    for (int i = 0; i < count; i++) {
                         if (hit [i].transform == null) {
                             continue;
                         }
@@ -305,7 +307,7 @@ public class SpiderMine : BaseProjectile {
         trans.GetChild (0).gameObject.SetActive (false);
         anim.gameObject.SetActive (false);
 
-        base.StopCoroutine ("OnDestroy_Coroutine");
+        Timing.KillCoroutine (destroyCoroutine);
 
         SpawnPool sp = PoolManager.Pools [DefinedPoolName.PROJECTILES];
         sp.Despawn (transform);
