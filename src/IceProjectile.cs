@@ -34,6 +34,8 @@ public class IceProjectile : BaseProjectile {
 		if(target == null){
 			rigid.AddForce(transform.forward * speed);
 		}else {
+			refPlayer = null;
+			refPlayerOnline = null;
 			if(target.root.GetComponent<BaseController>() != null){
 				refPlayer = target.root.GetComponent<BaseController>();
 			}else if(target.root.GetComponent<PlayerControllerNetwork>() != null){
@@ -89,9 +91,9 @@ public class IceProjectile : BaseProjectile {
 
 		int num = 0;
 
-		Physics.SphereCastNonAlloc(trans.position, radiusImpact, trans.up, hit, 100f, 1 << 15);
+		int count = Physics.SphereCastNonAlloc(trans.position, radiusImpact, trans.up, hit, 100f, 1 << 15);
 		
-		for(int i=0;i<hit.Length;i++){
+		for(int i=0;i<count;i++){
 			if(hit[i].transform == null) continue;
 			else{
 				RaycastHit square = hit[i];

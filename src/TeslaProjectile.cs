@@ -78,9 +78,9 @@ public class TeslaProjectile : BaseProjectile {
                 playerMe = GameObject.FindGameObjectWithTag ("Player");
             }
 
-            Physics.SphereCastNonAlloc (base.transform.position, radiusImpact, base.transform.up, hit, 100.0f, 32768);
+            int count = Physics.SphereCastNonAlloc (base.transform.position, radiusImpact, base.transform.up, hit, 100.0f, 32768);
 
-            for (int i = 0; i < hit.Length; i++) {
+            for (int i = 0; i < count; i++) {
                 if (hit [i].transform == null) {
                     continue;
                 }
@@ -116,7 +116,8 @@ public class TeslaProjectile : BaseProjectile {
                             tslProj.statusEffect.Add(se);
                         }
 
-                        if (other.transform.root.GetComponent<BaseController>().carProps.listIgnoreCol != null) {
+                        if (other.transform.root.GetComponent<BaseController>() != null
+                            && other.transform.root.GetComponent<BaseController>().carProps.listIgnoreCol != null) {
                             BaseController parentProjOwner = other.transform.root.GetComponent<BaseController>();
                             tslProj.GetComponent<Collider>().enabled = true;
                             for (int j = 0; j < parentProjOwner.carProps.listIgnoreCol.Count; j++) {
@@ -129,7 +130,8 @@ public class TeslaProjectile : BaseProjectile {
                             }
                         }
 
-                        if (playerMe && playerMe.transform.root.GetComponent<BaseController>().carProps.listIgnoreCol != null) {
+                        if (playerMe && playerMe.transform.root.GetComponent<BaseController>() != null
+                            && playerMe.transform.root.GetComponent<BaseController>().carProps.listIgnoreCol != null) {
                             BaseController playerOwner = playerMe.transform.root.GetComponent<BaseController>();
                             tslProj.GetComponent<Collider>().enabled = true;
                             for (int j = 0; j < playerOwner.carProps.listIgnoreCol.Count; j++) {
@@ -149,7 +151,7 @@ public class TeslaProjectile : BaseProjectile {
                 } else if (h.transform.root.GetComponent<PlayerControllerNetwork> () != null) { /* other online player */
                     PlayerControllerNetwork player = h.transform.root.GetComponent<PlayerControllerNetwork> ();
                     /* if projectile hit same target with a parent projectile dont generate child projectile */
-                    if (player.unetId == other.transform.root.GetComponent<PlayerControllerNetwork> ().unetId
+                    if (h.transform.root == other.transform.root
                         || this.ownerId == player.unetId) {
                         continue;
                     }
@@ -166,7 +168,7 @@ public class TeslaProjectile : BaseProjectile {
 
                     PlayerControllerNetwork parentProjOwner = other.transform.root.GetComponent<PlayerControllerNetwork> ();
 
-                    if (parentProjOwner.carProps.listIgnoreCol != null) {
+                    if (parentProjOwner != null && parentProjOwner.carProps.listIgnoreCol != null) {
                         for (int j = 0; j < parentProjOwner.carProps.listIgnoreCol.Count; j++) {
                             tslProj.GetComponent<Collider>().enabled = true;
                             Physics.IgnoreCollision(tslProj.GetComponent<Collider>(), parentProjOwner.carProps.listIgnoreCol [j]);
