@@ -120,6 +120,7 @@ public class BaseGun : MonoBehaviour
         if (m_timeCoolDownMuzzle <= 0f && muzzle != null)
         {
             muzzle.SetActive(true);
+            m_timeCoolDownMuzzle = timeCoolDownMuzzle;
         }
 
         if (m_timeCoolDownBullet <= 0f && bullet != null)

@@ -16,7 +16,7 @@ public class BezierCurve : MonoBehaviour
 
 	public Vector3 GetVelocity (float t)
 	{
-        return Bezier.GetFirstDerivative (points[0], points[1], points[2], points[3], t) - transform.position;
+        return Bezier.GetFirstDerivative (points[0], points[1], points[2], points[3], t);
 	}
 
 	public Vector3 GetDirection (float t)

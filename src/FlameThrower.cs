@@ -45,6 +45,7 @@ public class FlameThrower : BaseProjectile {
 				GameObject o = listTriggerObjects[i];
 				if(o == null){
 					listTriggerObjects.Remove(o);
+					i--;
 				}else{
 					if(o.GetComponent<BaseController>() != null){
 						if(o.CompareTag("Enemy")){

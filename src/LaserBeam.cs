@@ -150,7 +150,8 @@ public class LaserBeam : BaseProjectile {
 						t.position = pNet.transform.position;
 					}
 				}
-				ManualSingletonMono<SGHUDTextManager>.Instance.AddText((_kineticDamage).ToString(), pNet.carProps.refColliders.transform, Color.red);
+				if(takeFirstDamage)
+					ManualSingletonMono<SGHUDTextManager>.Instance.AddText((_kineticDamage).ToString(), pNet.carProps.refColliders.transform, Color.red);
 			}
 		}else if(col.transform.root.GetComponent<BaseController>() != null ){
 			BaseController controller = col.transform.root.GetComponent<BaseController>();

@@ -73,7 +73,7 @@ public class MachineGun : BaseGun
             // The caller's position is replaced by a point half a unit in front of the muzzle
             // along the gun's forward axis.
             position = muzzle.transform.position + trans.forward * .5f;
-            base.Fire(position, dir, target, listIgnoreCols);
+            base.Fire(position, dir, target, listIgnoreCols, isCriticalDamage);
             // Example: with a bullet cooldown of 0.1 and timeFire of 4, the 41st shot in a row
             // brings the total to 4.1, which locks the gun.
             currentTimeFire += timeCoolDownBullet;

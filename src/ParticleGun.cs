@@ -125,7 +125,8 @@ public class ParticleGun : BaseGun
                             }
                         }
                     }
-                    particle.gameObject.SetActive(true);
+                    if (particle != null)
+                        particle.gameObject.SetActive(true);
                 }
                 bullet.gameObject.SetActive(true);
                 // isPlayParticle stops Play from being called again on every tick while the beam
