@@ -543,6 +543,27 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void OnlineTheGuestsMortarShellHurtsThePlayerOnce()
+        {
+            MatchGuest guest = StartMatch("combat-online-mortar");
+            Assert.True(Host.RunUntil(() => Me.guard == 0, 4f));
+            Host.Run(0.5f);
+
+            // A shell of the guest's lands beside the player's car, as the physics engine reports it.
+            MortarProjectile shell = PoolManager.Pools[DefinedPoolName.PROJECTILES].Spawn("MortarProjectile").GetComponent<MortarProjectile>();
+            shell.OwnerId = guest.unetId;
+            shell.kineticDamage = 0;
+            shell.explosiveDamage = 150;
+            shell.transform.position = Me.transform.position;
+            shell.DoAfterFire();
+            shell.gameObject.SendMessage("OnCollisionEnter", new Collision { collider = GameObject.FindGameObjectWithTag("Ground").GetComponent<Collider>(), contacts = new ContactPoint[1] });
+
+            Assert.True(Host.RunUntil(() => Me.currentHP < 1300, 2f));
+            Host.Run(0.5f);
+            Assert.Equal(1300 - 150, Me.currentHP);
+        }
+
+        [Fact]
         public void OnlineThePlayersSpecialSkillGoesThroughTheServerAndSpendsAStack()
         {
             MatchGuest guest = StartMatch("combat-online-special");
