@@ -84,6 +84,11 @@ namespace Game.Tests
             return slot >= 0 ? slot : 2 + car.carProps.gunner.ListGrenadeItem.Keys.ToList().IndexOf(gun);
         }
 
+        static int Explosions()
+        {
+            return Object.FindObjectsOfType<ParticleSystem>().Count(p => p.name.StartsWith("Hit_Explosion"));
+        }
+
         static int HpShown(PlayerController player)
         {
             return int.Parse(player.playerMeInfoUI.lbHP.text.Split('>')[1].Split('/')[0]);
@@ -145,6 +150,9 @@ namespace Game.Tests
             }
             Assert.True(Host.RunUntil(() => enemy.CurrentHP < 1000, 1f));
             Assert.Equal(1000 - damage, enemy.CurrentHP);
+            // It explodes once: its lifetime's timer ends with the hit.
+            Host.Run(1.2f);
+            Assert.Equal(1, Explosions());
         }
 
         [Fact]
@@ -218,6 +226,21 @@ namespace Game.Tests
             if (damage == 600) Assert.True(Host.RunUntil(() => enemy.CurrentHP <= 1000 - damage, 1f));
             Assert.Contains(1000 - enemy.CurrentHP, new[] { damage, damage * 3 / 2 });
             if (effect != 0) Assert.True(enemy.carProps.statusEffectManager.dictEffects.ContainsKey((int)effect));
+        }
+
+        [Fact]
+        public void TheHummersSpiderMinesExplodeOnceOnTheEnemy()
+        {
+            PlayerController player = StartPractice("combat-mines-once", 2);
+            AIController enemy = Enemy(player);
+
+            MainUI.Instance.DoFireSpecialGun();
+
+            // The three mines burst on the enemy; their lifetime's timers end with the burst.
+            Assert.True(Host.RunUntil(() => enemy.CurrentHP <= 1000 - 360, 2f));
+            Assert.Equal(3, Explosions());
+            Host.Run(1f);
+            Assert.Equal(3, Explosions());
         }
 
         [Theory]
