@@ -269,6 +269,30 @@ namespace Game.Tests
             if (effect == StatusEffectsID.Slow) Assert.False(target.carProps.statusEffectManager.dictEffects.ContainsKey((int)effect));
         }
 
+        [Theory]
+        [InlineData(4, StatusEffectsID.Stun)]   // the Tesla bolt's chain
+        [InlineData(9, StatusEffectsID.Slow)]   // the ice sphere's splash
+        public void ALaterHitsSplashLeavesOutTheCarThatDroveAway(int car, StatusEffectsID effect)
+        {
+            PlayerController player = StartPractice("combat-splash-again-" + car, car);
+            SpawnManager.Instance.wave = 2;
+            AIController target = Enemy(player);
+            AIController beside = SpawnManager.Instance.listEnemyInScene[1];
+            beside.canFire = false;
+            beside.transform.position = target.transform.position + player.transform.right * 3f;
+            MainUI.Instance.DoFireSpecialGun();
+            Assert.True(Host.RunUntil(() => beside.carProps.statusEffectManager.dictEffects.ContainsKey((int)effect), 1f));
+
+            // The car beside drives away; once its effect has ended, the next hit's splash leaves it out.
+            beside.transform.position = target.transform.position + player.transform.right * 30f;
+            Assert.True(Host.RunUntil(() => !beside.carProps.statusEffectManager.dictEffects.ContainsKey((int)effect), 4f));
+            short hp = target.CurrentHP;
+            MainUI.Instance.DoFireSpecialGun();
+            Assert.True(Host.RunUntil(() => target.CurrentHP < hp, 1f));
+            Host.Run(0.5f);
+            Assert.False(beside.carProps.statusEffectManager.dictEffects.ContainsKey((int)effect));
+        }
+
         [Fact]
         public void TheAssassinsStealthHidesItUntilItFires()
         {
