@@ -243,6 +243,22 @@ namespace Game.Tests
             Assert.Equal(3, Explosions());
         }
 
+        [Fact]
+        public void TheHummersSpiderMinesLeaveAnEnemyThatDroveOutOfTheirRange()
+        {
+            PlayerController player = StartPractice("combat-mines-range", 2);
+            AIController enemy = Enemy(player);
+            MainUI.Instance.DoFireSpecialGun();
+            Assert.True(Host.RunUntil(() => enemy.CurrentHP <= 1000 - 360, 2f));
+
+            // The enemy drives 30 m away: the next mines land and find no target in their 10 m.
+            enemy.transform.position = player.transform.position + player.transform.forward * 30f;
+            Host.Run(1f);
+            MainUI.Instance.DoFireSpecialGun();
+            Host.Run(0.8f);
+            Assert.Equal(3, Object.FindObjectsOfType<SpiderMine>().Count(m => m.Target == null));
+        }
+
         [Theory]
         [InlineData(0, "Item_Mortar", (StatusEffectsID)0, 150)]   // the mortar's blast
         [InlineData(4, null, StatusEffectsID.Stun, 0)]             // the Tesla bolt chains to it
