@@ -653,6 +653,13 @@ namespace Game.Tests
             MainUI.Instance.DoFireSpecialGun();
             Assert.True(Host.RunUntil(() => Object.FindObjectsOfType<SpiderMine>().Length == 3
                 && Object.FindObjectsOfType<SpiderMine>().All(m => m.Target != null && m.Target.root == guest.Car.transform), 1.5f));
+
+            // The guest drives 30 m away: the next mines find no target in their 10 m.
+            guest.Car.transform.position = Me.transform.position + Me.transform.forward * 30f;
+            Host.Run(1.5f);
+            MainUI.Instance.DoFireSpecialGun();
+            Host.Run(0.8f);
+            Assert.Equal(3, Object.FindObjectsOfType<SpiderMine>().Count(m => m.Target == null));
         }
 
         [Fact]
