@@ -229,6 +229,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheVansMissilesFlyTheirLifetimeAfterAnEarlierSalvoHit()
+        {
+            PlayerController player = StartPractice("combat-missiles-lifetime", 0);
+            AIController enemy = Enemy(player);
+            MainUI.Instance.DoFireSpecialGun();
+            Assert.True(Host.RunUntil(() => enemy.CurrentHP <= 1000 - 600, 2f));
+
+            // With the enemy gone from the radar, the next salvo flies on for its 5 s: the first
+            // salvo's timers (5 s from its fire) do not despawn the missiles the pool gave again.
+            enemy.transform.position = player.transform.position + player.transform.forward * 100f;
+            Host.Run(1.5f);
+            MainUI.Instance.DoFireSpecialGun();
+            Host.Run(4f);
+            Assert.Equal(4, Object.FindObjectsOfType<HomingMissileProjectile>().Length);
+        }
+
+        [Fact]
         public void TheHummersSpiderMinesExplodeOnceOnTheEnemy()
         {
             PlayerController player = StartPractice("combat-mines-once", 2);
