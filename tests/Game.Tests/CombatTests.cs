@@ -84,6 +84,11 @@ namespace Game.Tests
             return slot >= 0 ? slot : 2 + car.carProps.gunner.ListGrenadeItem.Keys.ToList().IndexOf(gun);
         }
 
+        static int Explosions()
+        {
+            return Object.FindObjectsOfType<ParticleSystem>().Count(p => p.name.StartsWith("Hit_Explosion"));
+        }
+
         static int HpShown(PlayerController player)
         {
             return int.Parse(player.playerMeInfoUI.lbHP.text.Split('>')[1].Split('/')[0]);
@@ -145,6 +150,9 @@ namespace Game.Tests
             }
             Assert.True(Host.RunUntil(() => enemy.CurrentHP < 1000, 1f));
             Assert.Equal(1000 - damage, enemy.CurrentHP);
+            // It explodes once: its lifetime's timer ends with the hit.
+            Host.Run(1.2f);
+            Assert.Equal(1, Explosions());
         }
 
         [Fact]
@@ -296,6 +304,54 @@ namespace Game.Tests
             Assert.Contains(1000 - enemy.CurrentHP, new[] { 75, 105 });
         }
 
+        [Fact]
+        public void TheVansMissilesFlyTheirLifetimeAfterAnEarlierSalvoHit()
+        {
+            PlayerController player = StartPractice("combat-missiles-lifetime", 0);
+            AIController enemy = Enemy(player);
+            MainUI.Instance.DoFireSpecialGun();
+            Assert.True(Host.RunUntil(() => enemy.CurrentHP <= 1000 - 600, 2f));
+
+            // With the enemy gone from the radar, the next salvo flies on for its 5 s: the first
+            // salvo's timers (5 s from its fire) do not despawn the missiles the pool gave again.
+            enemy.transform.position = player.transform.position + player.transform.forward * 100f;
+            Host.Run(1.5f);
+            MainUI.Instance.DoFireSpecialGun();
+            Host.Run(4f);
+            Assert.Equal(4, Object.FindObjectsOfType<HomingMissileProjectile>().Length);
+        }
+
+        [Fact]
+        public void TheHummersSpiderMinesExplodeOnceOnTheEnemy()
+        {
+            PlayerController player = StartPractice("combat-mines-once", 2);
+            AIController enemy = Enemy(player);
+
+            MainUI.Instance.DoFireSpecialGun();
+
+            // The three mines burst on the enemy; their lifetime's timers end with the burst.
+            Assert.True(Host.RunUntil(() => enemy.CurrentHP <= 1000 - 360, 2f));
+            Assert.Equal(3, Explosions());
+            Host.Run(1f);
+            Assert.Equal(3, Explosions());
+        }
+
+        [Fact]
+        public void TheHummersSpiderMinesLeaveAnEnemyThatDroveOutOfTheirRange()
+        {
+            PlayerController player = StartPractice("combat-mines-range", 2);
+            AIController enemy = Enemy(player);
+            MainUI.Instance.DoFireSpecialGun();
+            Assert.True(Host.RunUntil(() => enemy.CurrentHP <= 1000 - 360, 2f));
+
+            // The enemy drives 30 m away: the next mines land and find no target in their 10 m.
+            enemy.transform.position = player.transform.position + player.transform.forward * 30f;
+            Host.Run(1f);
+            MainUI.Instance.DoFireSpecialGun();
+            Host.Run(0.8f);
+            Assert.Equal(3, Object.FindObjectsOfType<SpiderMine>().Count(m => m.Target == null));
+        }
+
         [Theory]
         [InlineData(0, "Item_Mortar", (StatusEffectsID)0, 150)]   // the mortar's blast
         [InlineData(4, null, StatusEffectsID.Stun, 0)]             // the Tesla bolt chains to it
@@ -320,6 +376,30 @@ namespace Game.Tests
             if (effect != 0) Assert.True(beside.carProps.statusEffectManager.dictEffects.ContainsKey((int)effect));
             // and leaves out the car hit: the ice sphere freezes it, it does not slow it too.
             if (effect == StatusEffectsID.Slow) Assert.False(target.carProps.statusEffectManager.dictEffects.ContainsKey((int)effect));
+        }
+
+        [Theory]
+        [InlineData(4, StatusEffectsID.Stun)]   // the Tesla bolt's chain
+        [InlineData(9, StatusEffectsID.Slow)]   // the ice sphere's splash
+        public void ALaterHitsSplashLeavesOutTheCarThatDroveAway(int car, StatusEffectsID effect)
+        {
+            PlayerController player = StartPractice("combat-splash-again-" + car, car);
+            SpawnManager.Instance.wave = 2;
+            AIController target = Enemy(player);
+            AIController beside = SpawnManager.Instance.listEnemyInScene[1];
+            beside.canFire = false;
+            beside.transform.position = target.transform.position + player.transform.right * 3f;
+            MainUI.Instance.DoFireSpecialGun();
+            Assert.True(Host.RunUntil(() => beside.carProps.statusEffectManager.dictEffects.ContainsKey((int)effect), 1f));
+
+            // The car beside drives away; once its effect has ended, the next hit's splash leaves it out.
+            beside.transform.position = target.transform.position + player.transform.right * 30f;
+            Assert.True(Host.RunUntil(() => !beside.carProps.statusEffectManager.dictEffects.ContainsKey((int)effect), 4f));
+            short hp = target.CurrentHP;
+            MainUI.Instance.DoFireSpecialGun();
+            Assert.True(Host.RunUntil(() => target.CurrentHP < hp, 1f));
+            Host.Run(0.5f);
+            Assert.False(beside.carProps.statusEffectManager.dictEffects.ContainsKey((int)effect));
         }
 
         [Fact]
@@ -684,6 +764,27 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void OnlineTheGuestsMortarShellHurtsThePlayerOnce()
+        {
+            MatchGuest guest = StartMatch("combat-online-mortar");
+            Assert.True(Host.RunUntil(() => Me.guard == 0, 4f));
+            Host.Run(0.5f);
+
+            // A shell of the guest's lands beside the player's car, as the physics engine reports it.
+            MortarProjectile shell = PoolManager.Pools[DefinedPoolName.PROJECTILES].Spawn("MortarProjectile").GetComponent<MortarProjectile>();
+            shell.OwnerId = guest.unetId;
+            shell.kineticDamage = 0;
+            shell.explosiveDamage = 150;
+            shell.transform.position = Me.transform.position;
+            shell.DoAfterFire();
+            shell.gameObject.SendMessage("OnCollisionEnter", new Collision { collider = GameObject.FindGameObjectWithTag("Ground").GetComponent<Collider>(), contacts = new ContactPoint[1] });
+
+            Assert.True(Host.RunUntil(() => Me.currentHP < 1300, 2f));
+            Host.Run(0.5f);
+            Assert.Equal(1300 - 150, Me.currentHP);
+        }
+
+        [Fact]
         public void OnlineThePlayersSpecialSkillGoesThroughTheServerAndSpendsAStack()
         {
             MatchGuest guest = StartMatch("combat-online-special");
@@ -710,6 +811,13 @@ namespace Game.Tests
             MainUI.Instance.DoFireSpecialGun();
             Assert.True(Host.RunUntil(() => Object.FindObjectsOfType<SpiderMine>().Length == 3
                 && Object.FindObjectsOfType<SpiderMine>().All(m => m.Target != null && m.Target.root == guest.Car.transform), 1.5f));
+
+            // The guest drives 30 m away: the next mines find no target in their 10 m.
+            guest.Car.transform.position = Me.transform.position + Me.transform.forward * 30f;
+            Host.Run(1.5f);
+            MainUI.Instance.DoFireSpecialGun();
+            Host.Run(0.8f);
+            Assert.Equal(3, Object.FindObjectsOfType<SpiderMine>().Count(m => m.Target == null));
         }
 
         [Fact]
