@@ -51,7 +51,7 @@ namespace RALNEREX.SFS2X.Network
                 // Activator picks the public constructor taking (int, string, int); if T lacks
                 // one, the exception is caught below and default(T) is returned. GetHashCode turns
                 // the enums back into ints to match that signature.
-                fResponse = (T)Activator.CreateInstance(typeof(T), ((SGSFResponseType)fResponseHeader.ResponseType).GetHashCode(), fResponseHeader.ResponseId, ((SGSFErrorCode)fResponseHeader.ErrorCode).GetHashCode());
+                fResponse = (T)Activator.CreateInstance(typeof(T), fResponseHeader.ResponseType.GetHashCode(), fResponseHeader.ResponseId, fResponseHeader.ErrorCode.GetHashCode());
                 isSuccess = true;
             }
             catch (Exception e)
