@@ -651,9 +651,9 @@ namespace RALNEREX.SFS2X.Network
         public static void printParams(string eventName, BaseEvent evt)
         {
             string str = eventName + ": ";
-            foreach (var n in evt.Params.Keys)
+            foreach (var key in evt.Params.Keys)
             {
-                str += string.Format("[{0} : {1}]\n", n, evt.Params[n]);
+                str += string.Format("[{0} : {1}]\n", key, evt.Params[key]);
             }
         }
         #endregion
@@ -706,22 +706,22 @@ namespace RALNEREX.SFS2X.Network
         {
             HashSet<string> remove = new HashSet<string>();
 
-            var moe = RequestManager.GetEnumerator();
-            while (moe.MoveNext())
+            var enumerator = RequestManager.GetEnumerator();
+            while (enumerator.MoveNext())
             {
-                var o = moe.Current;
+                var entry = enumerator.Current;
                 // This branch is checked first, so an entry whose IsTimeOut is true is dropped
                 // without OnTimeout being called, even if its state is also Timeout.
-                if (o.Value == null || o.Value.IsTimeOut || o.Value.StateStatus == SGSFRequestUnit.State.Completed)
+                if (entry.Value == null || entry.Value.IsTimeOut || entry.Value.StateStatus == SGSFRequestUnit.State.Completed)
                 {
-                    remove.Add(o.Key);
+                    remove.Add(entry.Key);
                 }
-                else if (o.Value != null && o.Value.StateStatus == SGSFRequestUnit.State.Timeout)
+                else if (entry.Value != null && entry.Value.StateStatus == SGSFRequestUnit.State.Timeout)
                 {
                     // The timeout callback runs before removal, so the unit is still registered
                     // while OnTimeout runs.
-                    o.Value.OnTimeout();
-                    remove.Add(o.Key);
+                    entry.Value.OnTimeout();
+                    remove.Add(entry.Key);
                 }
             }
 
@@ -741,13 +741,13 @@ namespace RALNEREX.SFS2X.Network
             // Time.deltaTime read during FixedUpdate gives the fixed timestep, so pending units
             // age by a constant step each call.
             var delta = Time.deltaTime;
-            moe = RequestManager.GetEnumerator();
-            while (moe.MoveNext())
+            enumerator = RequestManager.GetEnumerator();
+            while (enumerator.MoveNext())
             {
-                var o = moe.Current;
-                if (o.Value == null)
+                var entry = enumerator.Current;
+                if (entry.Value == null)
                     continue;
-                o.Value.Requesting(delta);
+                entry.Value.Requesting(delta);
             }
         }
 
