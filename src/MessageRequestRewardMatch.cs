@@ -10,7 +10,7 @@ public class MessageRequestRewardMatch : SGSFBaseMessageToServer
     private Sfs2X.Entities.Data.ISFSArray killstreak;
     private Sfs2X.Entities.Data.ISFSArray countAssist;
     private Sfs2X.Entities.Data.ISFSArray timeplayed;
-    private Sfs2X.Entities.Data.ISFSArray aValue;
+    private Sfs2X.Entities.Data.ISFSArray results;
 
     public MessageRequestRewardMatch(bool _teamMode, bool _customMode, 
 		Sfs2X.Entities.Data.ISFSArray _users, 
@@ -18,7 +18,7 @@ public class MessageRequestRewardMatch : SGSFBaseMessageToServer
 		Sfs2X.Entities.Data.ISFSArray _killstreak, 
 		Sfs2X.Entities.Data.ISFSArray _countAssist, 
 		Sfs2X.Entities.Data.ISFSArray _timeplayed, 
-		Sfs2X.Entities.Data.ISFSArray _aValue)
+		Sfs2X.Entities.Data.ISFSArray _results)
         : base(SGSFMessageToServerType.REWARD_MATCH)
     {
         teamMode = _teamMode;
@@ -28,7 +28,7 @@ public class MessageRequestRewardMatch : SGSFBaseMessageToServer
         killstreak = _killstreak;
         countAssist = _countAssist;
         timeplayed = _timeplayed;
-        aValue = _aValue;
+        results = _results;
     }
 
     public override void Write(Sfs2X.Entities.Data.ISFSArray body)
@@ -40,6 +40,6 @@ public class MessageRequestRewardMatch : SGSFBaseMessageToServer
         body.AddSFSArray(killstreak);
         body.AddSFSArray(countAssist);
         body.AddSFSArray(timeplayed);
-        body.AddSFSArray(aValue);
+        body.AddSFSArray(results);
     }
 }
