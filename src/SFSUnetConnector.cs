@@ -210,8 +210,8 @@ public class SFSUnetConnector : MonoBehaviour
 
                 if (mapName == "Colosseum")
                 {
-                    GameObject obj = Instantiate(Resources.Load("Prefabs/Online/ColosseumTrap")) as GameObject;
-                    if (obj != null) obj.name = "ColosseumTrap";
+                    GameObject trap = Instantiate(Resources.Load("Prefabs/Online/ColosseumTrap")) as GameObject;
+                    if (trap != null) trap.name = "ColosseumTrap";
                 }
             }
             else
