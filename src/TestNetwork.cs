@@ -194,16 +194,16 @@ public class TestNetwork : MonoBehaviour
 						{
 							for (int i = 0; i < res.arrReward.Size(); i++)
 							{
-								ISFSObject chipInfo = res.arrReward.GetSFSObject(i);
-								if (chipInfo.ContainsKey("coin"))
-									Debug.LogFormat("reward coin ne: {0}", chipInfo.GetInt("coin"));
-								else if (chipInfo.ContainsKey("newChip"))
-									Debug.LogFormat("reward new chip ne, ChipID = {0}", chipInfo.GetInt("newChip"));
-								else if (chipInfo.ContainsKey("scrapConverted")) {
-									ISFSObject scrapConverted = chipInfo.GetSFSObject("scrapConverted");
+								ISFSObject reward = res.arrReward.GetSFSObject(i);
+								if (reward.ContainsKey("coin"))
+									Debug.LogFormat("reward coin ne: {0}", reward.GetInt("coin"));
+								else if (reward.ContainsKey("newChip"))
+									Debug.LogFormat("reward new chip ne, ChipID = {0}", reward.GetInt("newChip"));
+								else if (reward.ContainsKey("scrapConverted")) {
+									ISFSObject scrapConverted = reward.GetSFSObject("scrapConverted");
 									int chip = scrapConverted.GetInt("chipConverted");
-									int num = scrapConverted.GetInt("scrapReward");
-									Debug.LogFormat("Reward chip {0} but had existed! -> convert to {1} scrap", chip, num);
+									int scrap = scrapConverted.GetInt("scrapReward");
+									Debug.LogFormat("Reward chip {0} but had existed! -> convert to {1} scrap", chip, scrap);
 								}
 							}
 						}
