@@ -145,16 +145,16 @@ public class CarUserControlNetwork : NetworkBehaviour {
 
 				Results r = _resultsList [_resultsList.Count - 1];
 
-				float steering = Mathf.Clamp (r.forward / 127f, -1.0f, 1.0f);
-				float footBrake = Mathf.Clamp (_resultsList [_resultsList.Count - 1].sides / 127f, -1.0f, 1.0f);
+				float forward = Mathf.Clamp (r.forward / 127f, -1.0f, 1.0f);
+				float sides = Mathf.Clamp (_resultsList [_resultsList.Count - 1].sides / 127f, -1.0f, 1.0f);
 
-				m_Car.MoveFixedUpdate (steering);
-				m_Car.Move (footBrake, steering);
+				m_Car.MoveFixedUpdate (forward);
+				m_Car.Move (sides, forward);
 
-				float footBrake2 = -1 * Mathf.Clamp (steering, -1f, 0.0f);
+				float footBrake = -1 * Mathf.Clamp (forward, -1f, 0.0f);
 				Vector3 relativeVelocity = trans.InverseTransformDirection (m_Car.rigid.velocity);
 				bool isMovingBackwards = relativeVelocity.z < 0f;
-				if (footBrake2 > 0 && !isMovingBackwards && m_Car.FrontLeftWheelCollider.isGrounded && m_Car.FrontRightWheelCollider.isGrounded) {
+				if (footBrake > 0 && !isMovingBackwards && m_Car.FrontLeftWheelCollider.isGrounded && m_Car.FrontRightWheelCollider.isGrounded) {
 					m_Car.rigid.velocity = Vector3.Lerp (m_Car.rigid.velocity, Vector3.zero, .075f);
 				}
 
