@@ -339,8 +339,7 @@ public class MainGameObserver : NetworkBehaviour {
                 // Writes the marker's timeSpawn onto the prefab's own BaseItem, not onto the
                 // object spawned below.
                 item.timeSpawn = listItemSpawnPos[i].timeSpawn;
-                GameObject obj = SGGameObjectUtils.LoadGameObject(item.gameObject);
-                var itemSpawn = obj.GetComponent<BaseItem>();
+                var itemSpawn = SGGameObjectUtils.LoadGameObject(item.gameObject).GetComponent<BaseItem>();
                 if (itemSpawn != null) {
                     // Uses the marker's local position as a world position, so this matches the
                     // marker only while ItemRespawnPos sits at the origin without rotation or
@@ -409,14 +408,14 @@ public class MainGameObserver : NetworkBehaviour {
             NetworkHash128 itemCheck = listItemSupports[i].GetComponent<NetworkIdentity>().assetId;
             if (itemCheck.ToString() == assetID.ToString()) {
                 SpawnPool poolItem = PoolManager.Pools[DefinedPoolName.ITEM];
-                Transform obj = poolItem.Spawn(listItemSupports[i].name);
-                obj.position = position;
-                obj.name = listItemSupports[i].name;
-                obj.gameObject.SetActive(true);
-                obj.GetComponent<SpriteRenderer>().enabled = true;
-                obj.GetComponent<Collider>().enabled = true;
-                listItems.Add(new ItemSpawn(obj.GetComponent<NetworkIdentity>().netId.Value, obj.GetComponent<BaseItem>()));
-                return obj.gameObject;
+                Transform itemTrans = poolItem.Spawn(listItemSupports[i].name);
+                itemTrans.position = position;
+                itemTrans.name = listItemSupports[i].name;
+                itemTrans.gameObject.SetActive(true);
+                itemTrans.GetComponent<SpriteRenderer>().enabled = true;
+                itemTrans.GetComponent<Collider>().enabled = true;
+                listItems.Add(new ItemSpawn(itemTrans.GetComponent<NetworkIdentity>().netId.Value, itemTrans.GetComponent<BaseItem>()));
+                return itemTrans.gameObject;
             }
         }
 
@@ -425,14 +424,14 @@ public class MainGameObserver : NetworkBehaviour {
             NetworkHash128 itemCheck = listItemWeapons[i].GetComponent<NetworkIdentity>().assetId;
             if (itemCheck.ToString() == assetID.ToString()) {
                 SpawnPool poolItem = PoolManager.Pools[DefinedPoolName.ITEM];
-                Transform obj = poolItem.Spawn(listItemWeapons[i].name);
-                obj.position = position;
-                obj.name = listItemWeapons[i].name;
-                obj.gameObject.SetActive(true);
-                obj.GetComponent<SpriteRenderer>().enabled = true;
-                obj.GetComponent<Collider>().enabled = true;
-                listItems.Add(new ItemSpawn(obj.GetComponent<NetworkIdentity>().netId.Value, obj.GetComponent<BaseItem>()));
-                return obj.gameObject;
+                Transform itemTrans = poolItem.Spawn(listItemWeapons[i].name);
+                itemTrans.position = position;
+                itemTrans.name = listItemWeapons[i].name;
+                itemTrans.gameObject.SetActive(true);
+                itemTrans.GetComponent<SpriteRenderer>().enabled = true;
+                itemTrans.GetComponent<Collider>().enabled = true;
+                listItems.Add(new ItemSpawn(itemTrans.GetComponent<NetworkIdentity>().netId.Value, itemTrans.GetComponent<BaseItem>()));
+                return itemTrans.gameObject;
             }
         }
 
@@ -497,10 +496,10 @@ public class MainGameObserver : NetworkBehaviour {
         } else if (itemType == ItemType.Weapon) {
             item = listItemWeapons[UnityEngine.Random.Range(0, listItemWeapons.Count)].gameObject;
         }
-        GameObject mine = Instantiate(item);
-        mine.transform.position = spawnPos;
-        NetworkServer.Spawn(mine);
-        listItems.Add(new ItemSpawn(mine.GetComponent<NetworkIdentity>().netId.Value, mine.GetComponent<BaseItem>()));
+        GameObject spawnedItem = Instantiate(item);
+        spawnedItem.transform.position = spawnPos;
+        NetworkServer.Spawn(spawnedItem);
+        listItems.Add(new ItemSpawn(spawnedItem.GetComponent<NetworkIdentity>().netId.Value, spawnedItem.GetComponent<BaseItem>()));
     }
 
     /// <summary>
