@@ -717,7 +717,7 @@ public class PlayerControllerNetwork : BaseControllerNetwork
 
         if (this.strSkills != string.Empty)
         {
-            Dictionary<int, int> arraySkills = new Dictionary<int, int>();
+            Dictionary<int, int> dictSkills = new Dictionary<int, int>();
             string[] result = this.strSkills.Split('-');
             for (int i = 0; i < result.Length; i++)
             {
@@ -729,14 +729,14 @@ public class PlayerControllerNetwork : BaseControllerNetwork
                 string[] skillInfo = result[i].Split(':');
                 if (skillInfo.Length >= 2)
                 {
-                    int sk = 0;
-                    int.TryParse(skillInfo[0], out sk);
+                    int skillId = 0;
+                    int.TryParse(skillInfo[0], out skillId);
                     int level = 0;
                     int.TryParse(skillInfo[1], out level);
-                    arraySkills.Add(sk, level);
+                    dictSkills.Add(skillId, level);
                 }
             }
-            this.carProps.skillManager.ApplyPlayerSkill(this, arraySkills);
+            this.carProps.skillManager.ApplyPlayerSkill(this, dictSkills);
         }
 
         if (this.strCarChips != string.Empty)
@@ -749,13 +749,13 @@ public class PlayerControllerNetwork : BaseControllerNetwork
                     continue;
                 }
 
-                string[] skillInfo = result[i].Split(':');
-                if (skillInfo.Length >= 2)
+                string[] chipInfo = result[i].Split(':');
+                if (chipInfo.Length >= 2)
                 {
                     int chip = 0;
-                    int.TryParse(skillInfo[0], out chip);
+                    int.TryParse(chipInfo[0], out chip);
                     int level = 0;
-                    int.TryParse(skillInfo[1], out level);
+                    int.TryParse(chipInfo[1], out level);
                     if (chip != 0 && level != 0)
                     {
                         this.carProps.chipManager.ApplyChip(chip, level);
@@ -990,7 +990,7 @@ public class PlayerControllerNetwork : BaseControllerNetwork
             //check active target
             if (this.carProps.listRadarTarget.Count > 0)
             {
-                Vector3 temp = new Vector3(1000000, 0, 0);
+                Vector3 targetPos = new Vector3(1000000, 0, 0);
                 uint _targetId = 0u;
                 for (int i = this.carProps.listRadarTarget.Count - 1; i >= 0; i--)
                 {
@@ -1010,9 +1010,9 @@ public class PlayerControllerNetwork : BaseControllerNetwork
                         {
                             if (this.carProps.gunner != null)
                             {
-                                if (Vector3.Distance(this.carProps.gunner.transform.position, item.position) < Vector3.Distance(this.carProps.gunner.transform.position, temp))
+                                if (Vector3.Distance(this.carProps.gunner.transform.position, item.position) < Vector3.Distance(this.carProps.gunner.transform.position, targetPos))
                                 {
-                                    temp = player.carProps.com.position;
+                                    targetPos = player.carProps.com.position;
                                     _targetId = player.unetId;
                                 }
                             }
@@ -1039,12 +1039,12 @@ public class PlayerControllerNetwork : BaseControllerNetwork
 
                 if (this.targetId != 0u)
                 {
-                    this.aimTarget.position = temp;
+                    this.aimTarget.position = targetPos;
                     this.aimTarget.transform.GetChild(0).gameObject.SetActive(true);
                     this.aimTargetSprite.enabled = false;
 
                     Plane pl = new Plane(this.carProps.camTarget.transform.forward, this.carProps.camTarget.transform.position);
-                    var distance = pl.GetDistanceToPoint(temp);
+                    var distance = pl.GetDistanceToPoint(targetPos);
 
                     if (distance < 12)
                     {
