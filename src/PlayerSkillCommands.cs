@@ -23,8 +23,8 @@ public class PlayerSkillCommands : NetworkBehaviour
         {
             for (int i = 0; i < strArr.Length; i++)
             {
-                HummerSpecialSkill motorSkill = (HummerSpecialSkill)SGPlayersManager.Instance.unetPlayers[pNetId].pNet.carProps.gunner.specialSkill;
-                motorSkill.FireTriGrenade(position, DataCompression.ReadCompressedRotation(_compressedRotation).eulerAngles, "SpiderMine_" + pNetId + "_" + strArr[i] + "_" + i);
+                HummerSpecialSkill hummerSkill = (HummerSpecialSkill)SGPlayersManager.Instance.unetPlayers[pNetId].pNet.carProps.gunner.specialSkill;
+                hummerSkill.FireTriGrenade(position, DataCompression.ReadCompressedRotation(_compressedRotation).eulerAngles, "SpiderMine_" + pNetId + "_" + strArr[i] + "_" + i);
             }
         }
     }
