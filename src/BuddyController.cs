@@ -79,7 +79,7 @@ public class BuddyController : MonoBehaviour
             ArrayList changedVars = (ArrayList)evt.Params["changedVars"];
 
             if (!isItMe && changedVars.Contains("BuddyLastJoinRoomName")) {
-                var roomName = (string)((Variable)buddy.GetVariable("BuddyLastJoinRoomName")).Value;
+                var roomName = (string)buddy.GetVariable("BuddyLastJoinRoomName").Value;
             }
         }
     }

@@ -139,7 +139,7 @@ public class CaptureThePoint : NetworkBehaviour
                     {
                         teamCapturing = (Team)(team == (byte)Team.A ? 0 : 1);
 
-                        CallRpcStartCapturePoint((byte)team);
+                        CallRpcStartCapturePoint(team);
 
                         Invoke("InvokeCapturePoint", SGConfigManager.Instance.configCapturePoint.timeRequireCapture);
                     }
@@ -159,7 +159,7 @@ public class CaptureThePoint : NetworkBehaviour
 
                     if (!haveMemberTeamEnemy)
                     {
-                        CallRpcNeutralCapturePoint((byte)team);
+                        CallRpcNeutralCapturePoint(team);
 
                         if (stopCapturedCoroutine == null)
                         {
@@ -172,7 +172,7 @@ public class CaptureThePoint : NetworkBehaviour
                 {
                     if (stopCapturedCoroutine != null)
                     {
-                        CallRpcTogglePauseCapturePoint((byte)team);
+                        CallRpcTogglePauseCapturePoint(team);
 
                         StopCoroutine(stopCapturedCoroutine);
                         stopCapturedCoroutine = null;
@@ -273,7 +273,7 @@ public class CaptureThePoint : NetworkBehaviour
                     if (haveSameTeam) return;
                     teamCapturing = Team.None;
                     CancelInvoke("InvokeCapturePoint");
-                    CallRpcStopCapturePoint((byte)team);
+                    CallRpcStopCapturePoint(team);
 
                     if (haveDifferentTeam)
                     {
@@ -308,7 +308,7 @@ public class CaptureThePoint : NetworkBehaviour
             {
                 if (haveSameTeam) return;
 
-                CallRpcStopCapturePoint((byte)team);
+                CallRpcStopCapturePoint(team);
                 if (stopCapturedCoroutine != null)
                 {
                     StopCoroutine(stopCapturedCoroutine);

@@ -700,7 +700,7 @@ public class MainGameObserver : NetworkBehaviour {
     /// logged as winners in analytics.
     /// </summary>
     public void RewardEndMatch() {
-        bool isTeamMatch = ((int)MainGameObserver.gameMode == (int)GameMode.DeathMatch) ? false : true;
+        bool isTeamMatch = (MainGameObserver.gameMode == GameMode.DeathMatch) ? false : true;
         int winTeam = 0;
         if (!isTeamMatch) {
             Singleton<SGPlayersManager>.Instance.unetPlayers = Singleton<SGPlayersManager>.Instance.unetPlayers

@@ -2369,7 +2369,7 @@ public class PlayerControllerNetwork : BaseControllerNetwork
             rot = NetworkManager.singleton.GetStartPosition().rotation;
         }
 
-        var tempCar = (GameObject)UnityEngine.Object.Instantiate(NetworkManager.singleton.spawnPrefabs[_playerProps.prefabIndex], pos, rot);
+        var tempCar = UnityEngine.Object.Instantiate(NetworkManager.singleton.spawnPrefabs[_playerProps.prefabIndex], pos, rot);
 
         var tempCarComp = tempCar.GetComponent<PlayerControllerNetwork>();
         tempCarComp.NetworkidxPlayerPrefab = _playerProps.prefabIndex;

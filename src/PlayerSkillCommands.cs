@@ -178,7 +178,7 @@ public class PlayerSkillCommands : NetworkBehaviour
         if (SGPlayersManager.Instance.unetPlayers.ContainsKey(ownerId))
         {
             PlayerControllerNetwork player = SGPlayersManager.Instance.unetPlayers[ownerId].pNet;
-            FreezeEffect statusEffect = Instantiate(Resources.Load<FreezeEffect>("Ability/StatusEffect/Freeze")) as FreezeEffect;
+            FreezeEffect statusEffect = Instantiate(Resources.Load<FreezeEffect>("Ability/StatusEffect/Freeze"));
             statusEffect.duration = _duration;
             player.carProps.statusEffectManager.AddEffect(statusEffect, SGPlayersManager.Instance.unetPlayers[ownerId].pNet.gameObject);
         }
