@@ -199,9 +199,9 @@ public class CaptureThePoint : NetworkBehaviour
     {
         switch (team)
         {
-            case 0:
+            case (byte)Team.A:
                 return listTeamAinZone.Count > 0;
-            case 1:
+            case (byte)Team.B:
                 return listTeamBinZone.Count > 0;
             default:
                 return false;
@@ -366,11 +366,11 @@ public class CaptureThePoint : NetworkBehaviour
         while (true)
         {
             yield return delay;
-            if (_team == 0)
+            if (_team == (int)Team.A)
             {
                 NetworkpointTeamA++;
             }
-            else if (_team == 1)
+            else if (_team == (int)Team.B)
             {
                 NetworkpointTeamB++;
             }

@@ -242,7 +242,7 @@ public class MainGameObserver : NetworkBehaviour {
     /// </summary>
     public override void OnStartClient() {
         base.OnStartClient();
-        RankingManager.Instance.SetTeamSideUI(Singleton<SGPlayersManager>.Instance.PlayerMe.Team == 0);
+        RankingManager.Instance.SetTeamSideUI(Singleton<SGPlayersManager>.Instance.PlayerMe.Team == (byte)Team.A);
         if (gameMode == GameMode.TeamDeathMatch) {
             RankingManager.Instance.scoreTeamObj.SetActive(true);
             RankingManager.Instance.scoreObj.SetActive(true);

@@ -358,7 +358,7 @@ public class PlayerControllerNetwork : BaseControllerNetwork
                 float rotX = 0;
                 float rotY = 0;
                 float rotZ = 0;
-                if (this.team == 0)
+                if (this.team == (byte)Team.A)
                 {
                     if (MainGameObserver.Instance.listPosTeamA.Count > 0)
                     {
@@ -858,7 +858,7 @@ public class PlayerControllerNetwork : BaseControllerNetwork
                 float rotX = 0;
                 float rotY = 0;
                 float rotZ = 0;
-                if (this.team == 0)
+                if (this.team == (byte)Team.A)
                 {
                     posX = MainGameObserver.Instance.listPosTeamA[slotId/2].posX;
                     posY = MainGameObserver.Instance.listPosTeamA[slotId/2].posY;
@@ -1909,7 +1909,7 @@ public class PlayerControllerNetwork : BaseControllerNetwork
                     if (MainGameObserver.gameMode == GameMode.TeamDeathMatch)
                     {
                         int team = Singleton<SGPlayersManager>.Instance.unetPlayers[killerId].pNet.team;
-                        if (team == 0)
+                        if (team == (int)Team.A)
                         {
                             MainGameObserver.Instance.NetworkscoreTeamA = (UInt16)(MainGameObserver.Instance.scoreTeamA + 1);
                         }
@@ -2053,7 +2053,7 @@ public class PlayerControllerNetwork : BaseControllerNetwork
                     if (MainGameObserver.gameMode == GameMode.TeamDeathMatch)
                     {
                         int team = Singleton<SGPlayersManager>.Instance.unetPlayers[killerId].pNet.team;
-                        if (team == 0)
+                        if (team == (int)Team.A)
                         {
                             MainGameObserver.Instance.NetworkscoreTeamA = (UInt16)(MainGameObserver.Instance.scoreTeamA + 1);
                         }

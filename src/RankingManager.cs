@@ -82,7 +82,7 @@ public class RankingManager : ManualSingletonMono<RankingManager> {
             {
                 if (PlayerControllerNetwork.playerMeObject != null)
                 {
-                    if (PlayerControllerNetwork.playerMeObject.team == 0)
+                    if (PlayerControllerNetwork.playerMeObject.team == (byte)Team.A)
                     {
                         SGPlayersManager.Instance.unetPlayers = SGPlayersManager.Instance.unetPlayers.Where(
                             r => r.Value.pNet != null).OrderBy(
