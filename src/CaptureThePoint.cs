@@ -139,7 +139,7 @@ public class CaptureThePoint : NetworkBehaviour
                     {
                         teamCapturing = (Team)(team == (byte)Team.A ? 0 : 1);
 
-                        CallRpcStartCapturePoint((byte)team);
+                        CallRpcStartCapturePoint(team);
 
                         Invoke("InvokeCapturePoint", SGConfigManager.Instance.configCapturePoint.timeRequireCapture);
                     }
@@ -159,7 +159,7 @@ public class CaptureThePoint : NetworkBehaviour
 
                     if (!haveMemberTeamEnemy)
                     {
-                        CallRpcNeutralCapturePoint((byte)team);
+                        CallRpcNeutralCapturePoint(team);
 
                         if (stopCapturedCoroutine == null)
                         {
@@ -172,7 +172,7 @@ public class CaptureThePoint : NetworkBehaviour
                 {
                     if (stopCapturedCoroutine != null)
                     {
-                        CallRpcTogglePauseCapturePoint((byte)team);
+                        CallRpcTogglePauseCapturePoint(team);
 
                         StopCoroutine(stopCapturedCoroutine);
                         stopCapturedCoroutine = null;
@@ -199,9 +199,9 @@ public class CaptureThePoint : NetworkBehaviour
     {
         switch (team)
         {
-            case 0:
+            case (byte)Team.A:
                 return listTeamAinZone.Count > 0;
-            case 1:
+            case (byte)Team.B:
                 return listTeamBinZone.Count > 0;
             default:
                 return false;
@@ -273,7 +273,7 @@ public class CaptureThePoint : NetworkBehaviour
                     if (haveSameTeam) return;
                     teamCapturing = Team.None;
                     CancelInvoke("InvokeCapturePoint");
-                    CallRpcStopCapturePoint((byte)team);
+                    CallRpcStopCapturePoint(team);
 
                     if (haveDifferentTeam)
                     {
@@ -308,7 +308,7 @@ public class CaptureThePoint : NetworkBehaviour
             {
                 if (haveSameTeam) return;
 
-                CallRpcStopCapturePoint((byte)team);
+                CallRpcStopCapturePoint(team);
                 if (stopCapturedCoroutine != null)
                 {
                     StopCoroutine(stopCapturedCoroutine);
@@ -366,11 +366,11 @@ public class CaptureThePoint : NetworkBehaviour
         while (true)
         {
             yield return delay;
-            if (_team == 0)
+            if (_team == (int)Team.A)
             {
                 NetworkpointTeamA++;
             }
-            else if (_team == 1)
+            else if (_team == (int)Team.B)
             {
                 NetworkpointTeamB++;
             }
