@@ -53,15 +53,13 @@ public class AIController : BaseController
         {
             if (currentHP != value)
             {
-                int distance = value - currentHP;
-
                 currentHP = value;
                 currentHP = (short)Mathf.Clamp(currentHP, 0, maxHP);             
 
-                float _value = (float)currentHP / (float)maxHP;
+                float hpRatio = (float)currentHP / (float)maxHP;
                 if (carProps.healthBarTrans != null)
                 {
-                    carProps.healthBarImage.fillAmount = _value;
+                    carProps.healthBarImage.fillAmount = hpRatio;
                 }
             }
         }
@@ -136,7 +134,7 @@ public class AIController : BaseController
         }
         if (carProps.listRadarTarget.Count > 0)//See nearest target
         {
-            Vector3 distance = new Vector3(1000000, 0, 0);
+            Vector3 nearestTargetPos = new Vector3(1000000, 0, 0);
 
             bool hasTarget = false;
             for (int i = 0; i < carProps.listRadarTarget.Count; i++)
@@ -148,9 +146,9 @@ public class AIController : BaseController
                         carProps.listRadarTarget.RemoveAt(i--);
                         continue;
                     }
-                    if (carProps.gunner != null && Vector3.Distance(carProps.gunner.transform.position, car.transform.position) < Vector3.Distance(carProps.gunner.transform.position, distance)) //and in range max of weapon
+                    if (carProps.gunner != null && Vector3.Distance(carProps.gunner.transform.position, car.transform.position) < Vector3.Distance(carProps.gunner.transform.position, nearestTargetPos)) //and in range max of weapon
                     {
-                        distance = car.carProps.refColliders.bounds.center;
+                        nearestTargetPos = car.carProps.refColliders.bounds.center;
                         carTargeted = car.carProps.com;
                         hasTarget = true;
                     }
@@ -163,11 +161,11 @@ public class AIController : BaseController
                         FireMainGun ();
                         if (!isDisableSkill) {
                             GameObject target = carTargeted == null ? null : carTargeted.gameObject;
-                            Transform temp = target == null ? null : target.transform;
+                            Transform targetTrans = target == null ? null : target.transform;
                             Quaternion directionFire = trans.rotation;
                             foreach (var gun in carProps.gunner.ListGuns) {
                                 if (gun.Value.isCanFire())
-                                    gun.Value.Fire (carProps.itemWeaponTrans.position, directionFire, temp, carProps.listIgnoreCol);
+                                    gun.Value.Fire (carProps.itemWeaponTrans.position, directionFire, targetTrans, carProps.listIgnoreCol);
                             }
                         }
                     }
@@ -216,12 +214,12 @@ public class AIController : BaseController
             return;
         base.FireSpecialGun();
         GameObject target = carTargeted == null ? null : carTargeted.gameObject;
-        Transform temp = target == null ? null : target.transform;
+        Transform targetTrans = target == null ? null : target.transform;
 
-        if (temp != null)
+        if (targetTrans != null)
         {
-            Quaternion direction = Quaternion.LookRotation((temp.position - carProps.gunner.specialSkill.transform.position));
-            carProps.gunner.UseSpecialSkill(temp.root, direction, carProps.listIgnoreCol);
+            Quaternion direction = Quaternion.LookRotation((targetTrans.position - carProps.gunner.specialSkill.transform.position));
+            carProps.gunner.UseSpecialSkill(targetTrans.root, direction, carProps.listIgnoreCol);
         }
         else
         {
@@ -408,8 +406,8 @@ public class AIController : BaseController
         carController.rigid.velocity = Vector3.zero;
         carController.antiRoll = 0;
         carController.rigid.isKinematic = true;
-        var epl = PoolManager.Pools[DefinedPoolName.COLLIDE_HIT].Spawn("CW_carExplosion");
-        epl.position = trans.position;
+        var explosion = PoolManager.Pools[DefinedPoolName.COLLIDE_HIT].Spawn("CW_carExplosion");
+        explosion.position = trans.position;
         if (carProps.healthBarTrans != null)
         {
             Destroy(carProps.healthBarTrans.gameObject);
