@@ -44,7 +44,7 @@ public class AmbulanceSpecialSkill : BaseSpecialSkill
 		}
 
 		RaycastHit hit = new RaycastHit();
-		if(Physics.Linecast(transform.position, target.GetComponent<CarProperties>().com.position, out hit, 294912))
+		if(Physics.Linecast(transform.position, target.GetComponent<CarProperties>().com.position, out hit, (1 << GameLayer.CarCollision) | (1 << GameLayer.Map)))
 		{
 			if(hit.transform.GetComponent<CarProperties>() == null || (transform.CompareTag("Player") && hit.transform.CompareTag("Ally")))
 			{
