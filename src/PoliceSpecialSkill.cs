@@ -48,7 +48,7 @@ public class PoliceSpecialSkill : BaseSpecialSkill
 
 		RaycastHit hit = new RaycastHit ();
 
-		if (Physics.Linecast (trans.position, target.GetComponent<CarProperties> ().com.position, out hit, (1 << 15) | (1 << 18))) {
+		if (Physics.Linecast (trans.position, target.GetComponent<CarProperties> ().com.position, out hit, (1 << GameLayer.CarCollision) | (1 << GameLayer.Map))) {
 			var _carProperties = hit.transform.GetComponent<CarProperties> ();
 			if (_carProperties == null || trans.CompareTag ("Player") && hit.transform.CompareTag ("Ally")) {
 				return false;
