@@ -51,7 +51,7 @@ public class BigFootSpecialSkill : BaseSpecialSkill
 		}
 		if (transform.root.GetComponent<AIController>() != null)
 		{
-			damageImpact = (short)((float)(int)damageImpact * transform.root.GetComponent<AIController>().damagePercent);
+			damageImpact = (short)((float)damageImpact * transform.root.GetComponent<AIController>().damagePercent);
 		}
 	}
 
@@ -128,8 +128,7 @@ public class BigFootSpecialSkill : BaseSpecialSkill
 		Transform tsFx = PoolManager.Pools[DefinedPoolName.PROJECTILES].Spawn(projectileName);
 		if (tsFx != null)
 		{
-			Vector3 v = _com.position;
-			Vector3 posFx = new Vector3(v.x, rootCarController.FrontLeftWheelCollider.transform.position.y, _com.position.z);
+			Vector3 posFx = new Vector3(_com.position.x, rootCarController.FrontLeftWheelCollider.transform.position.y, _com.position.z);
 			tsFx.position = posFx;
 		}
 
@@ -144,33 +143,33 @@ public class BigFootSpecialSkill : BaseSpecialSkill
         }
 
 		// get list components of enemies/players
-		short damage = (short)((float)(int)damageImpact + (float)(int)damageImpact * extraBuffItem);
+		short damage = (short)((float)damageImpact + (float)damageImpact * extraBuffItem);
 		float _rad = radiusImpact + radiusImpact * extraRangeAOEPercent;
-		int count = Physics.SphereCastNonAlloc(base.transform.position, _rad, base.transform.up, hit, 100f, 32768);
+		int count = Physics.SphereCastNonAlloc(base.transform.position, _rad, base.transform.up, hit, 100f, 1 << GameLayer.CarCollision);
 		for (int i = 0; i < count; i++)
 		{
 			if (hit[i].transform == null)
 			{
 				continue;
 			}
-			RaycastHit q = hit[i];
-            if (q.transform.GetComponent<BaseController>() != null)
+			RaycastHit hitInfo = hit[i];
+            if (hitInfo.transform.GetComponent<BaseController>() != null)
 			{
-				if (q.transform.CompareTag("Enemy"))
+				if (hitInfo.transform.CompareTag("Enemy"))
 				{
-                    if (q.transform.GetComponent<BaseController>().id != playerObj.GetComponent<BaseController>().id)
+                    if (hitInfo.transform.GetComponent<BaseController>().id != playerObj.GetComponent<BaseController>().id)
 					{
-						q.transform.GetComponent<AIController>().OnTakeForceImpact(damage, forceImpact, radiusImpact, 1f, ownerId);
+						hitInfo.transform.GetComponent<AIController>().OnTakeForceImpact(damage, forceImpact, radiusImpact, 1f, ownerId);
 					}
 				}
-                else if (q.transform.CompareTag("Player") && q.transform.GetComponent<BaseController>().id != playerObj.GetComponent<BaseController>().id)
+                else if (hitInfo.transform.CompareTag("Player") && hitInfo.transform.GetComponent<BaseController>().id != playerObj.GetComponent<BaseController>().id)
 				{
-                    q.transform.GetComponent<PlayerController>().OnTakeForceImpact(damage, forceImpact, radiusImpact, 1f, ownerId);
+                    hitInfo.transform.GetComponent<PlayerController>().OnTakeForceImpact(damage, forceImpact, radiusImpact, 1f, ownerId);
 				}
 			}
 			else
 			{
-				PlayerControllerNetwork _pNet = q.transform.GetComponent<PlayerControllerNetwork>();
+				PlayerControllerNetwork _pNet = hitInfo.transform.GetComponent<PlayerControllerNetwork>();
 				if (_pNet != null && _pNet.isLocalPlayer && ownerId != _pNet.unetId)
 				{
 					if (!isAllySpecialSkill())
