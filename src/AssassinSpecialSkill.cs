@@ -191,8 +191,7 @@ public class AssassinSpecialSkill : BaseSpecialSkill
         Transform tsFx = PoolManager.Pools[DefinedPoolName.PROJECTILES].Spawn(projectileName);
         if (tsFx != null)
         {
-            Vector3 pos = transform.root.position;
-            Vector3 posFx = new Vector3(pos.x, transform.root.position.y, transform.root.position.z);
+            Vector3 posFx = new Vector3(transform.root.position.x, transform.root.position.y, transform.root.position.z);
             tsFx.position = posFx;
         }
 
