@@ -121,8 +121,8 @@ public class BaseSpecialSkill : MonoBehaviour
     protected BaseController controller;
     protected PlayerControllerNetwork pNet;
 
-    Color c1 = new Color(1f, 200f / 255, 0f, 225f / 255);
-    Color c2 = new Color(0.2f, 0.2f, 0.2f, 0.5f);
+    Color cooldownColor = new Color(1f, 200f / 255, 0f, 225f / 255);
+    Color readyColor = new Color(0.2f, 0.2f, 0.2f, 0.5f);
 
     protected virtual void Awake()
     {
@@ -170,7 +170,7 @@ public class BaseSpecialSkill : MonoBehaviour
         else
         {
             m_timeStackCoolDown = ManualSingletonMono<MainUI>.Instance.playerCurTimeCooldown;
-            CurrentStack = (byte)(ManualSingletonMono<MainUI>.Instance.playerCurStack);
+            CurrentStack = ManualSingletonMono<MainUI>.Instance.playerCurStack;
         }
     }
 
@@ -215,7 +215,7 @@ public class BaseSpecialSkill : MonoBehaviour
             {
                 if (!ManualSingletonMono<MainUI>.Instance.imgDisableSpecialSkill.gameObject.activeSelf)
                     ManualSingletonMono<MainUI>.Instance.imgDisableSpecialSkill.gameObject.SetActive(true);
-                ManualSingletonMono<MainUI>.Instance.imgCooldownStackSpecialSkill.color = c1;
+                ManualSingletonMono<MainUI>.Instance.imgCooldownStackSpecialSkill.color = cooldownColor;
 
                 if (currentStack > 0)
                 {
@@ -246,7 +246,7 @@ public class BaseSpecialSkill : MonoBehaviour
                 ManualSingletonMono<MainUI>.Instance.lbCooldownSpecialSkill.text = string.Empty;
                 ManualSingletonMono<MainUI>.Instance.imgCooldownStackSpecialSkill.fillAmount = GetStackCoolDown;
                 ManualSingletonMono<MainUI>.Instance.tickCooldownStackSpecialSkill.transform.rotation = Quaternion.Euler(new Vector3(0, 0, GetStackCoolDown * 359));
-                ManualSingletonMono<MainUI>.Instance.imgCooldownStackSpecialSkill.color = c2;
+                ManualSingletonMono<MainUI>.Instance.imgCooldownStackSpecialSkill.color = readyColor;
             }
             if (currentStack < maxStack && !ManualSingletonMono<MainUI>.Instance.imgCooldownStackSpecialSkill.gameObject.activeSelf)
                 ManualSingletonMono<MainUI>.Instance.imgCooldownStackSpecialSkill.gameObject.SetActive(true);
