@@ -97,8 +97,8 @@ public class CarEventHandler : MonoBehaviour
                 if (bullet.OwnerId == controller.id) return;
 
                 //Check-angle sneak-damage
-                Vector3 distance = trans.InverseTransformDirection(trans.position - bullet._StartPos);
-                float angle = Vector3.Angle(Vector3.forward, distance) * Mathf.Sign(distance.x);
+                Vector3 hitDirection = trans.InverseTransformDirection(trans.position - bullet._StartPos);
+                float angle = Vector3.Angle(Vector3.forward, hitDirection) * Mathf.Sign(hitDirection.x);
                 int type = 3; //Direction
                 if (angle > 45 && angle < 135) //front
                 {
@@ -161,8 +161,8 @@ public class CarEventHandler : MonoBehaviour
                 if (pNet.isLocalPlayer)
                 {
                     //Check-angle sneak-damage
-                    Vector3 distance = trans.InverseTransformDirection(trans.position - bullet._StartPos);
-                    float angle = Vector3.Angle(Vector3.forward, distance) * Mathf.Sign(distance.x);
+                    Vector3 hitDirection = trans.InverseTransformDirection(trans.position - bullet._StartPos);
+                    float angle = Vector3.Angle(Vector3.forward, hitDirection) * Mathf.Sign(hitDirection.x);
                     int type = 3; //Direction
 
                     if (angle > 45 && angle < 135) //front
