@@ -146,10 +146,10 @@ public class CarProperties : MonoBehaviour {
         listRadarTarget = new List<Transform> ();
         cameraCanvas = GameObject.FindGameObjectWithTag("CameraCanvas");
 
-        GameObject obj = GameObject.FindGameObjectWithTag("CamTarget");
-        if (obj != null)
+        GameObject camTargetObj = GameObject.FindGameObjectWithTag("CamTarget");
+        if (camTargetObj != null)
         {
-            camTarget = obj.GetComponent<Camera>();
+            camTarget = camTargetObj.GetComponent<Camera>();
         }
         
 		//Add ignore colliders
