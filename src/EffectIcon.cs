@@ -54,10 +54,10 @@ public class EffectIcon : ManualSingletonMono<EffectIcon>
             return;
         }
 
-        var obj = SGGameObjectUtils.LoadGameObject(content.transform, iconPrefab.gameObject);
-        if (obj != null)
+        var iconObj = SGGameObjectUtils.LoadGameObject(content.transform, iconPrefab.gameObject);
+        if (iconObj != null)
         {
-            ItemEffectIcon itemEffectIcon = obj.GetComponent<ItemEffectIcon>();
+            ItemEffectIcon itemEffectIcon = iconObj.GetComponent<ItemEffectIcon>();
             if (itemEffectIcon != null)
             {
                 itemEffectIcon.id = configEffectRecord.id;
@@ -90,7 +90,7 @@ public class EffectIcon : ManualSingletonMono<EffectIcon>
                 {
                     itemEffectIcon.border.color = Color.red;
                 }
-                obj.SetActive(true);
+                iconObj.SetActive(true);
                 dictEffectIcons.Add(itemEffectIcon.id, itemEffectIcon);
             }
         }
