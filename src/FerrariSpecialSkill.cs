@@ -25,8 +25,7 @@ public class FerrariSpecialSkill : BaseSpecialSkill
 			bullet.timeDestroy = props.Value.timeDestroy;
 			if (bullet.statusEffect != null)
 			{
-				int i;
-				for (i = 0; i < bullet.statusEffect.Count; i++)
+				for (int i = 0; i < bullet.statusEffect.Count; i++)
 				{
 					bullet.statusEffect[i] = Object.Instantiate(bullet.statusEffect[i]);
 					bullet.statusEffect[i].duration = props.Value.durationEffect;
@@ -45,7 +44,7 @@ public class FerrariSpecialSkill : BaseSpecialSkill
 		}
 		if (transform.root.GetComponent<AIController>() != null)
 		{
-			bullet.kineticDamage = (short)((float)(int)bullet.kineticDamage * transform.root.GetComponent<AIController>().damagePercent);
+			bullet.kineticDamage = (short)((float)bullet.kineticDamage * transform.root.GetComponent<AIController>().damagePercent);
 		}
 	}
 
@@ -96,10 +95,10 @@ public class FerrariSpecialSkill : BaseSpecialSkill
 				}
 				if (audioSource.clip == null && activeSoundName != string.Empty)
 				{
-					AudioClip b = Resources.Load<AudioClip>(("Audio/CarSFX/Ferarri/" + activeSoundName));
-					if (b != null)
+					AudioClip clip = Resources.Load<AudioClip>("Audio/CarSFX/Ferarri/" + activeSoundName);
+					if (clip != null)
 					{
-						audioSource.clip = b;
+						audioSource.clip = clip;
 					}
 				}
 				firstUse = false;
