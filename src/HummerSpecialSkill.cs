@@ -36,8 +36,8 @@ public class HummerSpecialSkill : BaseSpecialSkill
 		}
 		if (transform.root.GetComponent<AIController>() != null)
 		{
-			bullet.kineticDamage = (short)((float)(int)bullet.kineticDamage * transform.root.GetComponent<AIController>().damagePercent);
-			bullet.explosiveDamage = (short)((float)(int)bullet.explosiveDamage * transform.root.GetComponent<AIController>().damagePercent);
+			bullet.kineticDamage = (short)((float)bullet.kineticDamage * transform.root.GetComponent<AIController>().damagePercent);
+			bullet.explosiveDamage = (short)((float)bullet.explosiveDamage * transform.root.GetComponent<AIController>().damagePercent);
 		}
 		for (int i = 0; i < bullet.statusEffect.Count; i++)
 		{
@@ -49,7 +49,7 @@ public class HummerSpecialSkill : BaseSpecialSkill
 			bullet.statusEffect[i].ownerID = bullet.OwnerId;
 			if (bullet.statusEffect[i] is BurningEffect)
 			{
-				((BurningEffect)bullet.statusEffect[i]).totalDamageBurning = (short)((float)(int)_burningDamage * (1f + rateMineDamage));
+				((BurningEffect)bullet.statusEffect[i]).totalDamageBurning = (short)((float)_burningDamage * (1f + rateMineDamage));
 			}
 		}
 	}
@@ -123,7 +123,7 @@ public class HummerSpecialSkill : BaseSpecialSkill
 					spider.statusEffect.Add(bullet.statusEffect[j]);
 					if (spider.statusEffect[j] is BurningEffect)
 					{
-						((BurningEffect)spider.statusEffect[j]).totalDamageBurning = (short)((float)(int)_burningDamage + (float)(int)_burningDamage * rateMineDamage);
+						((BurningEffect)spider.statusEffect[j]).totalDamageBurning = (short)((float)_burningDamage + (float)_burningDamage * rateMineDamage);
 					}
 				}
 			}
@@ -145,16 +145,14 @@ public class HummerSpecialSkill : BaseSpecialSkill
 			spider.DoAfterFire();
 			if (i == 0)
 			{
-				CustomMusicController instance = CustomMusicController.instance;
-				float vOLUME_SFX = CustomMusicController.VOLUME_SFX;
-				instance.Play3DSFX(activeSound, trans.position, 0f, false, vOLUME_SFX);
+				CustomMusicController.instance.Play3DSFX(activeSound, trans.position, 0f, false, CustomMusicController.VOLUME_SFX);
 			}
 		}
 	}
 
 	public void FireTriGrenade(Vector3 position, Vector3 rot, string nameSpiderMine)
 	{
-		string[] ar = nameSpiderMine.Split('_');
+		string[] nameParts = nameSpiderMine.Split('_');
 		SpawnPool pool = PoolManager.Pools[DefinedPoolName.PROJECTILES];
 		Transform ins = pool.Spawn(projectileName);
 		SpiderMine spider = ins.GetComponent<SpiderMine>();
@@ -167,8 +165,8 @@ public class HummerSpecialSkill : BaseSpecialSkill
 			spider.isOnline = false;
 		}
 		spider.OwnerId = ownerId;
-		spider.idxId = int.Parse(ar[2]);
-		spider.name = ar[0] + "_" + ar[1] + "_" + ar[2];
+		spider.idxId = int.Parse(nameParts[2]);
+		spider.name = nameParts[0] + "_" + nameParts[1] + "_" + nameParts[2];
 		spider.kineticDamage = (short)((float)bullet.kineticDamage * (1f + rateMineDamage));
 		spider.explosiveDamage = (short)((float)bullet.explosiveDamage * (1f + rateMineDamage));
 		if (bullet.statusEffect != null)
@@ -179,7 +177,7 @@ public class HummerSpecialSkill : BaseSpecialSkill
 				spider.statusEffect.Add(bullet.statusEffect[j]);
 				if (spider.statusEffect[j] is BurningEffect)
 				{
-					((BurningEffect)spider.statusEffect[j]).totalDamageBurning = (short)((float)(int)_burningDamage + (float)(int)_burningDamage * rateMineDamage);
+					((BurningEffect)spider.statusEffect[j]).totalDamageBurning = (short)((float)_burningDamage + (float)_burningDamage * rateMineDamage);
 				}
 			}
 		}
@@ -196,14 +194,12 @@ public class HummerSpecialSkill : BaseSpecialSkill
 		}
 		spider.Target = null;
 		spider.transform.position = trans.position;
-		spider.idxGrenade = int.Parse(ar[3]);
+		spider.idxGrenade = int.Parse(nameParts[3]);
 		spider.transform.rotation = Quaternion.Euler(rot);
 		spider.DoAfterFire();
 		if (spider.idxGrenade == 0)
 		{
-			CustomMusicController instance = CustomMusicController.instance;
-			float vOLUME_SFX = CustomMusicController.VOLUME_SFX;
-			instance.Play3DSFX(activeSound, trans.position, 0f, false, vOLUME_SFX);
+			CustomMusicController.instance.Play3DSFX(activeSound, trans.position, 0f, false, CustomMusicController.VOLUME_SFX);
 		}
 	}
 }
