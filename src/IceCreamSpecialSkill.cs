@@ -33,8 +33,8 @@ public class IceCreamSpecialSkill : BaseSpecialSkill
 		}
 		if (transform.root.GetComponent<AIController>() != null)
 		{
-			bullet.kineticDamage = (short)((float)(int)bullet.kineticDamage * transform.root.GetComponent<AIController>().damagePercent);
-			bullet.explosiveDamage = (short)((float)(int)bullet.explosiveDamage * transform.root.GetComponent<AIController>().damagePercent);
+			bullet.kineticDamage = (short)((float)bullet.kineticDamage * transform.root.GetComponent<AIController>().damagePercent);
+			bullet.explosiveDamage = (short)((float)bullet.explosiveDamage * transform.root.GetComponent<AIController>().damagePercent);
 		}
 	}
 
@@ -61,39 +61,37 @@ public class IceCreamSpecialSkill : BaseSpecialSkill
 
 	private void FireIceCream(Vector3 position, Quaternion dir, Transform target, List<Collider> listIgnoreCols = null)
 	{
-		CustomMusicController instance = CustomMusicController.instance;
-		float vOLUME_SFX = CustomMusicController.VOLUME_SFX;
-		instance.Play3DSFX(activeSound, bullet.transform.position, 0f, false, vOLUME_SFX);
-		IceProjectile b = PoolManager.Pools[DefinedPoolName.PROJECTILES].Spawn(projectileName).GetComponent<IceProjectile>();
-		b.projectileName = projectileName;
-		b.OwnerId = ownerId;
-		b.kineticDamage = bullet.kineticDamage;
-		b.explosiveDamage = bullet.explosiveDamage;
-		b.timeDestroy = bullet.timeDestroy;
-		b.transform.position = position;
-		b.transform.rotation = transform.root.rotation;
-		b.stunDuration = ((IceProjectile)bullet).stunDuration * (1f + extraDuration);
-		b.radiusImpact = ((IceProjectile)bullet).radiusImpact;
-		b.rateItemBuffDamage = bullet.rateItemBuffDamage;
+		CustomMusicController.instance.Play3DSFX(activeSound, bullet.transform.position, 0f, false, CustomMusicController.VOLUME_SFX);
+		IceProjectile iceProjectile = PoolManager.Pools[DefinedPoolName.PROJECTILES].Spawn(projectileName).GetComponent<IceProjectile>();
+		iceProjectile.projectileName = projectileName;
+		iceProjectile.OwnerId = ownerId;
+		iceProjectile.kineticDamage = bullet.kineticDamage;
+		iceProjectile.explosiveDamage = bullet.explosiveDamage;
+		iceProjectile.timeDestroy = bullet.timeDestroy;
+		iceProjectile.transform.position = position;
+		iceProjectile.transform.rotation = transform.root.rotation;
+		iceProjectile.stunDuration = ((IceProjectile)bullet).stunDuration * (1f + extraDuration);
+		iceProjectile.radiusImpact = ((IceProjectile)bullet).radiusImpact;
+		iceProjectile.rateItemBuffDamage = bullet.rateItemBuffDamage;
 		if (listIgnoreCols != null)
 		{
-			b.GetComponent<Collider>().enabled = true;
+			iceProjectile.GetComponent<Collider>().enabled = true;
 			for (int i = 0; i < listIgnoreCols.Count; i++)
 			{
 				if (listIgnoreCols[i].enabled && listIgnoreCols[i].gameObject.activeSelf)
 				{
-					Physics.IgnoreCollision(b.GetComponent<Collider>(), listIgnoreCols[i]);
+					Physics.IgnoreCollision(iceProjectile.GetComponent<Collider>(), listIgnoreCols[i]);
 				}
 			}
 		}
 		if (target != null)
 		{
-			b.Target = target;
+			iceProjectile.Target = target;
 		}
 		else
 		{
-			b.Target = null;
+			iceProjectile.Target = null;
 		}
-		b.DoAfterFire();
+		iceProjectile.DoAfterFire();
 	}
 }
