@@ -77,7 +77,7 @@ public class VanPassiveSkill : BaseSkill
 
         if (carProps.gunner.specialSkill)
         {
-            ((BusSpecialGun)(object)carProps.gunner.specialSkill).bullet.RateDamage = val;
+            ((BusSpecialGun)carProps.gunner.specialSkill).bullet.RateDamage = val;
         }
     }
 }
