@@ -18,8 +18,8 @@ public class GunnerController : MonoBehaviour
 	private Dictionary<string,BaseGun> listGrenadeItem = new Dictionary<string,BaseGun> ();
 
 	public delegate void OnAddedWeaponItemEvent(BaseGun gun);
-	private OnAddedWeaponItemEvent aom;
-	public event OnAddedWeaponItemEvent OnAddedWeaponItem { add { aom += value; } remove { aom -= value; } }
+	private OnAddedWeaponItemEvent onAddedWeaponItem;
+	public event OnAddedWeaponItemEvent OnAddedWeaponItem { add { onAddedWeaponItem += value; } remove { onAddedWeaponItem -= value; } }
 
 	public Dictionary<string,BaseGun> ListGuns {
 		get {
@@ -176,7 +176,7 @@ public class GunnerController : MonoBehaviour
 		int index = -1;
 		bool isGrenade = false;
 		if (listGuns.ContainsKey (itemName)) {
-			var gunByKey = (BaseGun)null;
+			BaseGun gunByKey = null;
 			int i = 0;
 			foreach (var item in listGuns) {
 				if (item.Key == itemName) {
@@ -190,7 +190,7 @@ public class GunnerController : MonoBehaviour
 				gunByKey.RefillAmmo (amount);
 			}
 		} else if(listGrenadeItem.ContainsKey (itemName)) {
-			var gunByKey = (BaseGun)null;
+			BaseGun gunByKey = null;
 			int i = 0;
 			foreach (var item in listGrenadeItem) {
 				if (item.Key == itemName) {
@@ -253,7 +253,7 @@ public class GunnerController : MonoBehaviour
 						weapon.bullet.IsFollowTarget = gunProp.followTarget;
 
 						for (int i = 0; i < weapon.bullet.statusEffect.Count; i++) {
-							weapon.bullet.statusEffect [i] = (StatusEffect)Object.Instantiate (weapon.bullet.statusEffect [i]);
+							weapon.bullet.statusEffect [i] = Object.Instantiate (weapon.bullet.statusEffect [i]);
 							weapon.bullet.statusEffect [i].ownerID = weapon.bullet.OwnerId;
 						}
 
@@ -264,10 +264,8 @@ public class GunnerController : MonoBehaviour
 						if (index < listGrenadeItem.Count) {
 							var grenadeItem = listGrenadeItem.ElementAt (index);
 							if (grenadeItem.Value != null) {
-								var grenadeItemAt = listGrenadeItem.ElementAt (index);
-								Destroy (grenadeItemAt.Value.bullet.gameObject);
-								var gunItem = listGrenadeItem.ElementAt (index);
-								Destroy (gunItem.Value.gameObject);
+								Destroy (listGrenadeItem.ElementAt (index).Value.bullet.gameObject);
+								Destroy (listGrenadeItem.ElementAt (index).Value.gameObject);
 								listGrenadeItem.Remove (listGrenadeItem.ElementAt (index).Value.gunPrefab);
 							}
 						}
@@ -295,10 +293,8 @@ public class GunnerController : MonoBehaviour
 						if (index < listGuns.Count) {
 							var gunItem = listGuns.ElementAt (index);
 							if (gunItem.Value != null) {
-								var gunItemAt = listGuns.ElementAt (index);
-								Destroy (gunItemAt.Value.bullet.gameObject);
-								var gunItemAt0 = listGuns.ElementAt (index);
-								Destroy (gunItemAt0.Value.gameObject);
+								Destroy (listGuns.ElementAt (index).Value.bullet.gameObject);
+								Destroy (listGuns.ElementAt (index).Value.gameObject);
 								listGuns.Remove (listGuns.ElementAt (index).Value.gunPrefab);
 							}
 						}
@@ -322,8 +318,8 @@ public class GunnerController : MonoBehaviour
 							}
 						}
 					}
-					if (aom != null) {
-						aom (weapon);
+					if (onAddedWeaponItem != null) {
+						onAddedWeaponItem (weapon);
 					}
 				} else {
 					Debug.LogError ("Can't find weapon with name = " + itemName);
@@ -367,7 +363,7 @@ public class GunnerController : MonoBehaviour
 							weapon.bullet.IsFollowTarget = bool.Parse (configGun.followTarget);
 
 							for (int i = 0; i < weapon.bullet.statusEffect.Count; i++) {
-								weapon.bullet.statusEffect [i] = (StatusEffect)Object.Instantiate (weapon.bullet.statusEffect [i]);
+								weapon.bullet.statusEffect [i] = Object.Instantiate (weapon.bullet.statusEffect [i]);
 								weapon.bullet.statusEffect [i].ownerID = weapon.bullet.OwnerId;
 							}
 							weapon.bullet.gameObject.SetActive (false);
@@ -377,10 +373,8 @@ public class GunnerController : MonoBehaviour
 							if (index < listGrenadeItem.Count) {
 								var grenadeItem = listGrenadeItem.ElementAt (index);
 								if (grenadeItem.Value != null) {
-									var grenadeItemAt = listGrenadeItem.ElementAt (index);
-									Destroy (grenadeItemAt.Value.bullet.gameObject);
-									var gunItem = listGrenadeItem.ElementAt (index);
-									Destroy (gunItem.Value.gameObject);
+									Destroy (listGrenadeItem.ElementAt (index).Value.bullet.gameObject);
+									Destroy (listGrenadeItem.ElementAt (index).Value.gameObject);
 									listGrenadeItem.Remove (listGrenadeItem.ElementAt (index).Value.gunPrefab);
 								}
 							}
@@ -407,10 +401,8 @@ public class GunnerController : MonoBehaviour
 							if (index < listGuns.Count) {
 								var gunItem = listGuns.ElementAt (index);
 								if (gunItem.Value != null) {
-									var gunItemAt = listGuns.ElementAt (index);
-									Destroy (gunItemAt.Value.bullet.gameObject);
-									var gunItemAt0 = listGuns.ElementAt (index);
-									Destroy (gunItemAt0.Value.gameObject);
+									Destroy (listGuns.ElementAt (index).Value.bullet.gameObject);
+									Destroy (listGuns.ElementAt (index).Value.gameObject);
 									listGuns.Remove (listGuns.ElementAt (index).Value.gunPrefab);
 								}
 							}
@@ -434,8 +426,8 @@ public class GunnerController : MonoBehaviour
 								}
 							}
 						}
-						if (aom != null) {
-							aom (weapon);
+						if (onAddedWeaponItem != null) {
+							onAddedWeaponItem (weapon);
 						}
 					} else {
 						Debug.LogError ("Can't find weapon with name = " + itemName);
