@@ -38,8 +38,8 @@ public class BusSpecialGun : BaseSpecialSkill
 		bullet.OwnerId = ownerId;
 		if (transform.root.GetComponent<AIController>() != null)
 		{
-			bullet.kineticDamage = (short)((float)(int)bullet.kineticDamage * transform.root.GetComponent<AIController>().damagePercent);
-			bullet.explosiveDamage = (short)((float)(int)bullet.explosiveDamage * transform.root.GetComponent<AIController>().damagePercent);
+			bullet.kineticDamage = (short)(bullet.kineticDamage * transform.root.GetComponent<AIController>().damagePercent);
+			bullet.explosiveDamage = (short)(bullet.explosiveDamage * transform.root.GetComponent<AIController>().damagePercent);
 		}
 		if (rootCarEvent != null)
 		{
