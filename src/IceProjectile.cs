@@ -89,42 +89,42 @@ public class IceProjectile : BaseProjectile {
 			}
 		}
 
-		int num = 0;
+		int slowedCount = 0;
 
-		int count = Physics.SphereCastNonAlloc(trans.position, radiusImpact, trans.up, hit, 100f, 1 << 15);
+		int count = Physics.SphereCastNonAlloc(trans.position, radiusImpact, trans.up, hit, 100f, 1 << GameLayer.CarCollision);
 		
 		for(int i=0;i<count;i++){
 			if(hit[i].transform == null) continue;
 			else{
-				RaycastHit square = hit[i];
-				if(square.transform.CompareTag("Ally")){
+				RaycastHit h = hit[i];
+				if(h.transform.CompareTag("Ally")){
 					continue;
 				}
-				if(square.transform.GetComponent<BaseController>() != null ){
-					if(square.transform.GetComponent<BaseController>().id == ownerId){
+				if(h.transform.GetComponent<BaseController>() != null ){
+					if(h.transform.GetComponent<BaseController>().id == ownerId){
 						continue;
 					}
 
-					if(square.transform.CompareTag("Enemy") && square.transform.gameObject != other.transform.gameObject){
-						if(num >= slowEffects.Count){
+					if(h.transform.CompareTag("Enemy") && h.transform.gameObject != other.transform.gameObject){
+						if(slowedCount >= slowEffects.Count){
 							slowEffects.Add(Instantiate(Resources.Load ("Ability/StatusEffect/SlowIceCream")) as SlowEffect);
 						}
 					
-						square.transform.GetComponent<CarProperties>().statusEffectManager.AddEffect( slowEffects[num] ,square.transform.gameObject);
-						num++;
+						h.transform.GetComponent<CarProperties>().statusEffectManager.AddEffect( slowEffects[slowedCount] ,h.transform.gameObject);
+						slowedCount++;
 					}
 				}else{
-					if(square.transform.root.GetComponent<PlayerControllerNetwork>() != null && p != null){
-						PlayerControllerNetwork player = square.transform.root.GetComponent<PlayerControllerNetwork>();
+					if(h.transform.root.GetComponent<PlayerControllerNetwork>() != null && p != null){
+						PlayerControllerNetwork player = h.transform.root.GetComponent<PlayerControllerNetwork>();
 						if(player.unetId != p.unetId && ownerId != player.unetId){
 							if(player.isLocalPlayer){
-								if(num >= slowEffects.Count){
+								if(slowedCount >= slowEffects.Count){
 									slowEffects.Add(Instantiate(Resources.Load ("Ability/StatusEffect/SlowIceCream")) as SlowEffect);
 								}
 
-								player.carProps.statusEffectManager.AddEffect(slowEffects[num], player.transform.gameObject);
+								player.carProps.statusEffectManager.AddEffect(slowEffects[slowedCount], player.transform.gameObject);
 							}
-							num++;
+							slowedCount++;
 						}
 					}
 				}
@@ -135,8 +135,7 @@ public class IceProjectile : BaseProjectile {
 		if(trailRenderer != null) trailRenderer.gameObject.SetActive(false);
 		if(trail != null)trail.Stop();
 		
-		SpawnPool p2 = PoolManager.Pools[DefinedPoolName.PROJECTILES];
-		p2.Despawn(transform);
+		PoolManager.Pools[DefinedPoolName.PROJECTILES].Despawn(transform);
 	}
 
 }
