@@ -143,7 +143,7 @@ public class LaserBeam : BaseProjectile {
 			if(col.transform.root.CompareTag("Player") && !isTeamGetHit && !isPlayerMeProjectile() && !listTriggerObjects.Contains(pNet) && !pNet.carProps.IsDie){
 				listTriggerObjects.Add(pNet);
 				if(takeFirstDamage && pNet.isLocalPlayer){
-					pNet.TotalDamage += (short)_kineticDamage;
+					pNet.TotalDamage += _kineticDamage;
 
 					if(collideBulletFx != null){
 						Transform t = PoolManager.Pools[DefinedPoolName.COLLIDE_HIT].Spawn(collideBulletFx.name);
@@ -161,9 +161,9 @@ public class LaserBeam : BaseProjectile {
 
 					// set hp
 					if(controller is AIController){
-						((AIController)controller).CurrentHP -= (short)_kineticDamage;
+						((AIController)controller).CurrentHP -= _kineticDamage;
 					}else{
-						((PlayerController)controller).CurrentHP -= (short)_kineticDamage;
+						((PlayerController)controller).CurrentHP -= _kineticDamage;
 					}
 					
 					// spawn fx
