@@ -137,7 +137,7 @@ public class MortarProjectile : BaseProjectile
             tail.gameObject.SetActive(false);
         }
 
-        Collider[] hitColliders = Physics.OverlapSphere(trans.position, radiusImpact, 1 << 15);
+        Collider[] hitColliders = Physics.OverlapSphere(trans.position, radiusImpact, 1 << GameLayer.CarCollision);
         foreach (Collider objectAroud in hitColliders)
         {
             if(!objectAroud.transform.root.GetComponent<CarProperties>().immuneShock)
@@ -145,7 +145,7 @@ public class MortarProjectile : BaseProjectile
                 Rigidbody rigidBody = objectAroud.transform.root.GetComponent<Rigidbody>();
                 if(rigidBody != null)
                 {
-                    rigidBody.AddExplosionForce((int) (powerImpact / 40), trans.position, radiusImpact * 3, upwardsModifier, ForceMode.Impulse);
+                    rigidBody.AddExplosionForce(powerImpact / 40, trans.position, radiusImpact * 3, upwardsModifier, ForceMode.Impulse);
                 }
             }
 

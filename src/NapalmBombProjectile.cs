@@ -14,7 +14,7 @@ public class NapalmBombProjectile : BaseProjectile {
     public override void DoAfterFire()
     {
         base.DoAfterFire();
-        rigid.AddForce(trans.forward * -1 * speed); ;
+        rigid.AddForce(trans.forward * -1 * speed);
         incrementMine++;
         if (incrementMine > 200)
         {
@@ -100,7 +100,7 @@ public class NapalmBombProjectile : BaseProjectile {
 
     private void ExplosionAOE(GameObject other)
     {
-        Collider[] hitColliders = Physics.OverlapSphere(trans.position, radiusImpact, 1 << 15);
+        Collider[] hitColliders = Physics.OverlapSphere(trans.position, radiusImpact, 1 << GameLayer.CarCollision);
 
         foreach (Collider objectAroud in hitColliders)
         {
@@ -109,7 +109,7 @@ public class NapalmBombProjectile : BaseProjectile {
                 Rigidbody rigidBody = objectAroud.transform.root.GetComponent<Rigidbody>();
                 if (rigidBody != null)
                 {
-                    rigidBody.AddExplosionForce((int)(powerImpact / 40), trans.position, radiusImpact * 3, upwardsModifier, ForceMode.Impulse);
+                    rigidBody.AddExplosionForce(powerImpact / 40, trans.position, radiusImpact * 3, upwardsModifier, ForceMode.Impulse);
                 }
             }
 
