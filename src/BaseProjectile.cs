@@ -55,7 +55,7 @@ public class BaseProjectile : MonoBehaviour, IDamageableByBullet, IForceImpact
         }
         set
         {
-            this.rateDamage = value; ;
+            this.rateDamage = value;
         }
     }
 

@@ -16,7 +16,7 @@ public class Mine : BaseProjectile
     public override void DoAfterFire()
 	{
         base.DoAfterFire();
-        rigid.AddForce(transform.forward * -1 * speed);;
+        rigid.AddForce(transform.forward * -1 * speed);
         incrementMine++;
         if (incrementMine > 200)
         {
