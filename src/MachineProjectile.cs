@@ -23,11 +23,11 @@ public class MachineProjectile :BaseProjectile
 	{
 		base.DoBulletFixedUpdate ();
 
-		Vector3 Normalized = (trans.position - _startPos).normalized;
+		Vector3 direction = (trans.position - _startPos).normalized;
 
-		if(Normalized != Vector3.zero)
+		if(direction != Vector3.zero)
 		{
-			trans.rotation = Quaternion.LookRotation(Normalized);
+			trans.rotation = Quaternion.LookRotation(direction);
 		}
 	}
 
