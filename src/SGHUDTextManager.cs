@@ -47,15 +47,15 @@ public class SGHUDTextManager : ManualSingletonMono<SGHUDTextManager>
         item.text = text;
         item.color = new Color(color.r, color.g, color.b, item.color.a);
 
-        int intNum = 0;
+        int number = 0;
         // Only texts that parse as whole numbers are sized by value: 300 and up gives 1.25, others
         // 1.
-        bool result = int.TryParse(text, out intNum);
-        if (result == false)
+        bool isNumber = int.TryParse(text, out number);
+        if (isNumber == false)
         {
             item.transform.localScale = Vector3.one;
         }
-        else if (intNum >= 300)
+        else if (number >= 300)
         {
             item.transform.localScale = new Vector3(1.25f, 1.25f, 1f);
         }
@@ -69,9 +69,9 @@ public class SGHUDTextManager : ManualSingletonMono<SGHUDTextManager>
 
         // Viewport values are clamped to 0..1 and centred. Example: a car at viewport (0.75, 0.5)
         // lands at x 320, y 50, plus jitter.
-        Vector3 screenPos2 = new Vector3(Mathf.Clamp(screenPos.x, 0, 1), Mathf.Clamp(screenPos.y, 0, 1), 0);
-        float xPos = screenPos2.x - 0.5f;
-        float yPos = screenPos2.y - 0.5f;
+        Vector3 clampedPos = new Vector3(Mathf.Clamp(screenPos.x, 0, 1), Mathf.Clamp(screenPos.y, 0, 1), 0);
+        float xPos = clampedPos.x - 0.5f;
+        float yPos = clampedPos.y - 0.5f;
 
         // The integer Random.Range excludes its upper bound, so jitter is -50..49 horizontally and
         // 0..99 upward.
