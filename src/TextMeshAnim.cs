@@ -81,12 +81,12 @@ public class TextMeshAnim : MonoBehaviour {
     {
         if (targetObj != null && runUpdate)
         {
-            Vector3 wldPos = Camera.main.WorldToViewportPoint(targetObj.position);
+            Vector3 viewportPos = Camera.main.WorldToViewportPoint(targetObj.position);
             // Clamping keeps the label on screen when the target leaves the view, and the depth is
             // dropped.
-            Vector3 getWorldPos = new Vector3(Mathf.Clamp(wldPos.x, 0, 1), Mathf.Clamp(wldPos.y, 0, 1), 0);
-            float localX = getWorldPos.x - 0.5f;
-            float localY = getWorldPos.y - 0.5f;
+            Vector3 clampedPos = new Vector3(Mathf.Clamp(viewportPos.x, 0, 1), Mathf.Clamp(viewportPos.y, 0, 1), 0);
+            float localX = clampedPos.x - 0.5f;
+            float localY = clampedPos.y - 0.5f;
             // Maps the 0..1 viewport range to offsets from the anchor spanning 1280 by 720, raised
             // by 50; a target at viewport (0.75, 0.5) with zero randPos gives (320, 50).
             tmpUGUI.rectTransform.anchoredPosition = new Vector2(localX * 1280 + randPos.x, localY * 720 + 50 + randPos.y);
@@ -204,7 +204,7 @@ public class TextMeshAnim : MonoBehaviour {
             }
 
             // The colour is always white with the computed alpha, overwriting the c0 passed in.
-            c0 = new Color32(255, 255, 255, (byte)(alphaValue));
+            c0 = new Color32(255, 255, 255, alphaValue);
             newVertexColors[vertexIndex + 0] = c0;
             newVertexColors[vertexIndex + 1] = c0;
             newVertexColors[vertexIndex + 2] = c0;
@@ -240,7 +240,7 @@ public class TextMeshAnim : MonoBehaviour {
                     continue;
                 }
 
-                c1 = new Color32(255, 255, 255, (byte)(alphaValue));
+                c1 = new Color32(255, 255, 255, alphaValue);
                 newVertexColors[vertexIndex + 0] = c1;
                 newVertexColors[vertexIndex + 1] = c1;
                 newVertexColors[vertexIndex + 2] = c1;
