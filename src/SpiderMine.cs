@@ -58,17 +58,17 @@ public class SpiderMine : BaseProjectile {
         base.DoAfterFire ();
         rigid.isKinematic = false;
 
-        Vector3 force = new Vector3 ();
+        Vector3 direction = new Vector3 ();
 
-        force += trans.rotation * Vector3.forward;
+        direction += trans.rotation * Vector3.forward;
 
         if (idxGrenade == 0) {
-            force += trans.rotation * new Vector3 (-radian / 100.0f, 0.0f, 0.0f);
+            direction += trans.rotation * new Vector3 (-radian / 100.0f, 0.0f, 0.0f);
         } else if (idxGrenade == 2) {
-            force += trans.rotation * new Vector3 (radian / 100.0f, 0.0f, 0.0f);
+            direction += trans.rotation * new Vector3 (radian / 100.0f, 0.0f, 0.0f);
         }
 
-        rigid.AddForce (force * this.force);
+        rigid.AddForce (direction * this.force);
 
         isDestroyed = false;
         isLockTarget = false;
@@ -97,7 +97,7 @@ public class SpiderMine : BaseProjectile {
 
                         float minTargetDist = targetRange;
                         Transform targetTransform = null;
-                        int count = Physics.SphereCastNonAlloc (this.trans.position, targetRange, trans.up, hit, 100.0f, 32768);
+                        int count = Physics.SphereCastNonAlloc (this.trans.position, targetRange, trans.up, hit, 100.0f, 1 << GameLayer.CarCollision);
                         for (int i = 0; i < count; i++) {
                             if (hit [i].transform == null) {
                                 continue;
@@ -139,7 +139,7 @@ public class SpiderMine : BaseProjectile {
 
                     float minTargetDist = targetRange;
                     Transform targetTransform = null;
-                    int count = Physics.SphereCastNonAlloc (this.trans.position, targetRange, trans.up, hit, 100.0f, 32768);
+                    int count = Physics.SphereCastNonAlloc (this.trans.position, targetRange, trans.up, hit, 100.0f, 1 << GameLayer.CarCollision);
                     for (int i = 0; i < count; i++) {
                         if (hit [i].transform == null) {
                             continue;
