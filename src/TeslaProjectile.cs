@@ -78,7 +78,7 @@ public class TeslaProjectile : BaseProjectile {
                 playerMe = GameObject.FindGameObjectWithTag ("Player");
             }
 
-            int count = Physics.SphereCastNonAlloc (base.transform.position, radiusImpact, base.transform.up, hit, 100.0f, 32768);
+            int count = Physics.SphereCastNonAlloc (base.transform.position, radiusImpact, base.transform.up, hit, 100.0f, 1 << GameLayer.CarCollision);
 
             for (int i = 0; i < count; i++) {
                 if (hit [i].transform == null) {
