@@ -42,8 +42,7 @@ public class TeslaSpecialGun : BaseSpecialSkill
 	void FireTeslaGrenade(Vector3 position, Quaternion dir, Transform target, System.Collections.Generic.List<Collider> listIgnoreCols = null)
 	{
 		SpawnPool pool = PoolManager.Pools[DefinedPoolName.PROJECTILES];
-		var _go = pool.Spawn (projectileName);
-		TeslaProjectile _clone = _go.GetComponent<TeslaProjectile> ();
+		TeslaProjectile _clone = pool.Spawn (projectileName).GetComponent<TeslaProjectile> ();
 		_clone.projectileName = projectileName;
 		_clone.OwnerId = ownerId;
 		_clone.kineticDamage = bullet.kineticDamage;
