@@ -132,18 +132,18 @@ public class ChipListUI : MonoBehaviour
 			return;
 		}
 		InventoryChipModel inventoryChip = Singleton<SGPlayersManager>.Instance.PlayerMe.InventoryChip;
-		foreach (KeyValuePair<int, int> listChip in inventoryChip.listChips)
+		foreach (KeyValuePair<int, int> chip in inventoryChip.listChips)
 		{
-			ChipUI orCreateNewChipItem = GetOrCreateNewChipItem();
-			orCreateNewChipItem.IsConvert = false;
-			orCreateNewChipItem.ChipData = new ConfigChipRecord().GetChipRecordByID(listChip.Key);
-			orCreateNewChipItem.ChipLevel = listChip.Value;
-			orCreateNewChipItem.TextChipName.color = ChipNameRarityColors[orCreateNewChipItem.ChipRarity];
-			orCreateNewChipItem.transform.SetParent(contentChipsParent);
-			orCreateNewChipItem.transform.localScale = Vector3.one;
-			if (!ListChipItem.Contains(orCreateNewChipItem))
+			ChipUI chipItem = GetOrCreateNewChipItem();
+			chipItem.IsConvert = false;
+			chipItem.ChipData = new ConfigChipRecord().GetChipRecordByID(chip.Key);
+			chipItem.ChipLevel = chip.Value;
+			chipItem.TextChipName.color = ChipNameRarityColors[chipItem.ChipRarity];
+			chipItem.transform.SetParent(contentChipsParent);
+			chipItem.transform.localScale = Vector3.one;
+			if (!ListChipItem.Contains(chipItem))
 			{
-				ListChipItem.Add(orCreateNewChipItem);
+				ListChipItem.Add(chipItem);
 			}
 		}
 	}
@@ -243,8 +243,8 @@ public class ChipListUI : MonoBehaviour
 	public void OnChipSelect(ChipUI chip)
 	{
 		selectedChipUI = chip;
-		bool flag = chip.ChipRequireLevel <= Singleton<SGPlayersManager>.Instance.PlayerMe.Property.Level;
-		ButtonEquip.interactable = flag && EquipSlots[chip.ChipType].hasEmptySlot();
+		bool hasRequiredLevel = chip.ChipRequireLevel <= Singleton<SGPlayersManager>.Instance.PlayerMe.Property.Level;
+		ButtonEquip.interactable = hasRequiredLevel && EquipSlots[chip.ChipType].hasEmptySlot();
 		ButtonUpgrade.interactable = chip.ChipLevel < 3;
 		ButtonRemove.gameObject.SetActive(false);
 		if (EquipSlots[TabType].isChipEquipped(chip))
@@ -263,9 +263,9 @@ public class ChipListUI : MonoBehaviour
 				return ListChipItem[i];
 			}
 		}
-		GameObject gameObject = UnityEngine.Object.Instantiate(prefabObj);
-		gameObject.SetActive(true);
-		return gameObject.GetComponent<ChipUI>();
+		GameObject chipObject = UnityEngine.Object.Instantiate(prefabObj);
+		chipObject.SetActive(true);
+		return chipObject.GetComponent<ChipUI>();
 	}
 
 	public Sprite[] GetIconListByType(int chip_type)
@@ -498,45 +498,45 @@ public class ChipListUI : MonoBehaviour
 
 	private string GetAttributeDetail(ChipUI chipUI)
 	{
-		string result = string.Empty;
-		int num = 0;
-		string[] array = chipUI.ChipData.idAttribute.Split(';');
-		string[] array2 = chipUI.ChipData.GetChipValueByLevel(chipUI.ChipLevel).Split(';');
+		string notes = string.Empty;
+		int nextLevel = 0;
+		string[] attributes = chipUI.ChipData.idAttribute.Split(';');
+		string[] values = chipUI.ChipData.GetChipValueByLevel(chipUI.ChipLevel).Split(';');
 		if (chipUI.ChipLevel < 3)
 		{
-			num = chipUI.ChipLevel;
-			num++;
+			nextLevel = chipUI.ChipLevel;
+			nextLevel++;
 		}
-		string[] array3 = chipUI.ChipData.GetChipValueByLevel(num).Split(';');
-		for (int i = 0; i < array.Length; i++)
+		string[] nextValues = chipUI.ChipData.GetChipValueByLevel(nextLevel).Split(';');
+		for (int i = 0; i < attributes.Length; i++)
 		{
-			ConfigChipAttributeRecord chipAttributeByID = GetChipAttributeByID(int.Parse(array[i]));
-			float result2;
-			float num2 = float.Parse(array3[i]);
-			if (float.TryParse(array2[i], out result2))
+			ConfigChipAttributeRecord attribute = GetChipAttributeByID(int.Parse(attributes[i]));
+			float value;
+			float nextValue = float.Parse(nextValues[i]);
+			if (float.TryParse(values[i], out value))
 			{
 				if (chipUI.ChipLevel < 3)
 				{
-					if (result2 > 0f)
+					if (value > 0f)
 					{
-						result = result + "<color=#00FF01FF>" + string.Format(chipAttributeByID.pros, result2) + " =></color><color=#DFE104FF> (" + num2 + ")</color>\n";
+						notes = notes + "<color=#00FF01FF>" + string.Format(attribute.pros, value) + " =></color><color=#DFE104FF> (" + nextValue + ")</color>\n";
 					}
 					else
 					{
-						result = result + "<color=#FF0000FF>" + string.Format(chipAttributeByID.cons, result2) + "=></color><color=#DFE104FF> (" + num2 + ")</color>\n";
+						notes = notes + "<color=#FF0000FF>" + string.Format(attribute.cons, value) + "=></color><color=#DFE104FF> (" + nextValue + ")</color>\n";
 					}
 				}
-				else if (result2 > 0f)
+				else if (value > 0f)
 				{
-					result = result + "<color=#00FF01FF>" + string.Format(chipAttributeByID.pros, result2) + "</color>\n";
+					notes = notes + "<color=#00FF01FF>" + string.Format(attribute.pros, value) + "</color>\n";
 				}
 				else
 				{
-					result = result + "<color=#FF0000FF>" + string.Format(chipAttributeByID.cons, result2) + "</color>\n";
+					notes = notes + "<color=#FF0000FF>" + string.Format(attribute.cons, value) + "</color>\n";
 				}
 			}
 		}
-		return result;
+		return notes;
 	}
 
 	private ConfigChipAttributeRecord GetChipAttributeByID(int id)
