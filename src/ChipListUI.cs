@@ -202,15 +202,15 @@ public class ChipListUI : MonoBehaviour
 		for (int i = 0; i < ListEquippedChip.Count; i++)
 		{
 			int id = ListEquippedChip[i].ChipData.id;
-			if (ListEquippedChip[i].ChipData.type == 1)
+			if (ListEquippedChip[i].ChipData.type == ChipType.Body)
 			{
 				listArmorChipID.Add(id);
 			}
-			if (ListEquippedChip[i].ChipData.type == 2)
+			if (ListEquippedChip[i].ChipData.type == ChipType.Weapon)
 			{
 				listWeaponChipID.Add(id);
 			}
-			if (ListEquippedChip[i].ChipData.type == 3)
+			if (ListEquippedChip[i].ChipData.type == ChipType.Special)
 			{
 				listSpecialChipID.Add(id);
 			}
@@ -272,9 +272,9 @@ public class ChipListUI : MonoBehaviour
 	{
 		switch (chip_type)
 		{
-		case 2:
+		case ChipType.Weapon:
 			return WeaponChipIcons;
-		case 3:
+		case ChipType.Special:
 			return SpecialChipIcons;
 		default:
 			return BodyChipIcons;
@@ -292,13 +292,13 @@ public class ChipListUI : MonoBehaviour
 		switch (TabName)
 		{
 		case "Body":
-			TabType = 1;
+			TabType = ChipType.Body;
 			break;
 		case "Weapon":
-			TabType = 2;
+			TabType = ChipType.Weapon;
 			break;
 		case "Special":
-			TabType = 3;
+			TabType = ChipType.Special;
 			break;
 		}
 		HideChipsByType();
