@@ -52,13 +52,13 @@ public class BreakChipUI : MonoBehaviour
 	{
 		switch (chipUI.ChipRarity)
 		{
-		case 1:
+		case ChipRarity.Common:
 			lbScrapValue.text = BreakChip(chipUI).scrapCommon.ToString();
 			break;
-		case 2:
+		case ChipRarity.Rare:
 			lbScrapValue.text = BreakChip(chipUI).scrapRare.ToString();
 			break;
-		case 3:
+		case ChipRarity.Epic:
 			lbScrapValue.text = BreakChip(chipUI).scrapEpic.ToString();
 			break;
 		}
