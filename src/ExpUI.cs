@@ -30,15 +30,15 @@ public class ExpUI : UIDialog
 		expBarUI.RunExp(userCurrentExp, rewardEXP, userCurrentLevel);
 		if (rewardEXP > 0)
 		{
-			rewardUI.SetTabValue(1, rewardEXP);
+			rewardUI.SetTabValue(RewardTab.TabExp, rewardEXP);
 		}
 		if (rewardCoin > 0)
 		{
-			rewardUI.SetTabValue(2, rewardCoin);
+			rewardUI.SetTabValue(RewardTab.TabCoin, rewardCoin);
 		}
 		if (rewardSkill > 0)
 		{
-			rewardUI.SetTabValue(3, rewardSkill);
+			rewardUI.SetTabValue(RewardTab.TabSkill, rewardSkill);
 		}
 		Singleton<SGPlayersManager>.Instance.PlayerMe.Property.Exp = Singleton<SGPlayersManager>.Instance.PlayerMe.Property.Exp;
 		Singleton<SGPlayersManager>.Instance.PlayerMe.Property.Level = Singleton<SGPlayersManager>.Instance.PlayerMe.Property.Level;
