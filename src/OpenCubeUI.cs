@@ -209,7 +209,7 @@ public class OpenCubeUI : MonoBehaviour {
 		OverloadSFS.Instance.Request<OpenLootBoxResponse>(new OpenLootBoxRequest(lootBoxType), (res, state, unit) => {
 			if (state == SGSFRequestUnit.State.Completed)
 			{
-				if (res.ErrorCode == 0)
+				if (res.ErrorCode == SGSFErrorCode.NONE)
 				{
 					hasEpic = false;
 					itemCount = res.arrReward.Size();
@@ -227,7 +227,7 @@ public class OpenCubeUI : MonoBehaviour {
 							Item.InitState();
 							Item.SetInfo("Coins", string.Empty + obj.GetInt("coin"), ItemIcons[CoinIcon]);
 							me.Property.Coin += obj.GetInt("coin");
-							Item.SetRarityColor(1);
+							Item.SetRarityColor(ChipRarity.Common);
 						}
 						else if (obj.ContainsKey("newChip"))
 						{
@@ -238,7 +238,7 @@ public class OpenCubeUI : MonoBehaviour {
 							me.InventoryChip.listChips[chip.id] = 1;
                             Item.SetInfo("Chip", chip.name, ChipInfos.GetIconByTypeAndRarity(chip.type,chip.rarity));
 							Item.SetRarityColor(chip.rarity);
-							if (chip.rarity == 3)
+							if (chip.rarity == ChipRarity.Epic)
 							{
 								hasEpic = true;
 							}
@@ -256,7 +256,7 @@ public class OpenCubeUI : MonoBehaviour {
                             Item.SetRarityColor(chip.rarity);
 							Item.SetConverted(scrapConverted);
 							me.Property.Scrap += scrapConverted;
-							if (chip.rarity == 3)
+							if (chip.rarity == ChipRarity.Epic)
 							{
 								hasEpic = true;
 							}
