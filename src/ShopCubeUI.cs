@@ -37,7 +37,7 @@ public class ShopCubeUI : MonoBehaviour {
 
 	void BuyLootBox(LootBoxType lootBoxType, int amount)
 	{
-		if (lootBoxType == 0)
+		if (lootBoxType == LootBoxType.NONE)
 			return;
 		int maxPrice = lootBoxType == LootBoxType.COMMON ? shop.costBuyLootCommonMax : shop.costBuyLootRareMax;
 		int price = amount == 1 ? (lootBoxType == LootBoxType.COMMON ? shop.costBuyLootCommon : shop.costBuyLootRare) : maxPrice - maxPrice / 10;
