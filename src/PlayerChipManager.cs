@@ -18,11 +18,11 @@ public class PlayerChipManager
 	public void ApplyChip (int chipID, int chipLevel)
 	{ 
 		ConfigChipRecord chipRecord = null;
-		if (chipID > 300000) {
+		if (chipID > ConfigChip.RANGE_ID_EPIC_CHIP) {
 			chipRecord = SGConfigManager.configChipEpic.GetChipByID (chipID);
-		} else if (chipID > 200000) {
+		} else if (chipID > ConfigChip.RANGE_ID_RARE_CHIP) {
 			chipRecord = SGConfigManager.configChipRare.GetChipByID (chipID);
-		} else if (chipID > 100000) {
+		} else if (chipID > ConfigChip.RANGE_ID_COMMON_CHIP) {
 			chipRecord = SGConfigManager.configChipCommon.GetChipByID (chipID);
 		}
 		if (chipRecord != null) {
