@@ -800,31 +800,31 @@ public class GarageSceneController : ManualSingletonMono<GarageSceneController>
     {
         if (gameModeUI.activeSelf)
         {
-            SetActiveBackButton(3);
+            SetActiveBackButton(BackButton.PlayMode);
             cameraOrbit.enabled = true;
         }
         else if (quickPlayUI.gameObject.activeInHierarchy)
         {
-            SetActiveBackButton(3);
+            SetActiveBackButton(BackButton.PlayMode);
             cameraOrbit.enabled = true;
         }
         // check xem neu dang o trang prepareBattle thi dong di
         else if (prepareBattleUI.gameObject.activeSelf)
         {
-            SetActiveBackButton(7);
+            SetActiveBackButton(BackButton.PrepareBattle);
             characterList.gameObject.SetActive(true);
         }
         else if (listCustomRoomUI.gameObject.activeSelf)
         {
-            SetActiveBackButton(4);
+            SetActiveBackButton(BackButton.LobbyRoom);
         }
         else if (customRoomUI.gameObject.activeSelf)
         {
-            SetActiveBackButton(2);
+            SetActiveBackButton(BackButton.CustomRoom);
         }
         else if (chipMenuUI.gameObject.activeInHierarchy)
         {
-            SetActiveBackButton(9);
+            SetActiveBackButton(BackButton.ChipMenu);
         }
         else if (skillUI.gameObject.activeInHierarchy)
         {
@@ -844,20 +844,20 @@ public class GarageSceneController : ManualSingletonMono<GarageSceneController>
                         skillUI.ButtonAdd.interactable = false;
                     }
 
-                    SetActiveBackButton(0);
+                    SetActiveBackButton(BackButton.Menu);
                     SetActiveGarageModel(true);
                     return true;
                 }));
             }
             else
             {
-                SetActiveBackButton(0);
+                SetActiveBackButton(BackButton.Menu);
                 SetActiveGarageModel(true);
             }
         }
         else
         {
-            SetActiveBackButton(0);
+            SetActiveBackButton(BackButton.Menu);
             SetActiveGarageModel(true);
         }
     }
@@ -872,7 +872,7 @@ public class GarageSceneController : ManualSingletonMono<GarageSceneController>
                 {
                     chipMenuUI.OnClickedActionButton("Apply");
                 }
-                SetActiveBackButton(0);
+                SetActiveBackButton(BackButton.Menu);
                 chipMenuUI.gameObject.SetActive(false);
                 SetActiveGarageModel(true);
 
@@ -882,7 +882,7 @@ public class GarageSceneController : ManualSingletonMono<GarageSceneController>
         else
         {
             chipMenuUI.gameObject.SetActive(false);
-            SetActiveBackButton(0);
+            SetActiveBackButton(BackButton.Menu);
             SetActiveGarageModel(true);
         }
     }
