@@ -309,7 +309,7 @@ public class ChipListUI : MonoBehaviour
 	{
 		if (ButtonApply.interactable)
 		{
-			UIManager.ShowMessage("Do you want to save ?", "Confirm", MessageBox.Buttons.YesNo, (MessageBox.Callback)delegate(MessageBox.DialogResult call)
+			UIManager.ShowMessage("Do you want to save ?", "Confirm", MessageBox.Buttons.YesNo, delegate(MessageBox.DialogResult call)
 			{
 				if (call == MessageBox.DialogResult.Yes)
 				{

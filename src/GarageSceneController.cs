@@ -342,12 +342,12 @@ public class GarageSceneController : ManualSingletonMono<GarageSceneController>
                         if (code == 102)
                         {
                             UIManager.ShowMessage("The game has already started!",
-                                "Error", (MessageBox.Callback)((MessageBox.DialogResult call) =>
+                                "Error", (MessageBox.DialogResult call) =>
                                 {
                                     UpdateNumInviteList();
                                     inviteListUI.SetActive(false);
                                     return true;
-                                }));
+                                });
                         }
                         else if (code == 103) // Room required password
                         {
@@ -830,7 +830,7 @@ public class GarageSceneController : ManualSingletonMono<GarageSceneController>
         {
             if (skillUI.ButtonApply.interactable)
             {
-                UIManager.ShowMessage("Do you want to save your changes?", "Skill", MessageBox.Buttons.YesNo, (MessageBox.Callback)((MessageBox.DialogResult callback) =>
+                UIManager.ShowMessage("Do you want to save your changes?", "Skill", MessageBox.Buttons.YesNo, (MessageBox.DialogResult callback) =>
                 {
                     if (callback == MessageBox.DialogResult.Yes)
                     {
@@ -847,7 +847,7 @@ public class GarageSceneController : ManualSingletonMono<GarageSceneController>
                     SetActiveBackButton(BackButton.Menu);
                     SetActiveGarageModel(true);
                     return true;
-                }));
+                });
             }
             else
             {
@@ -866,7 +866,7 @@ public class GarageSceneController : ManualSingletonMono<GarageSceneController>
     {
         if (chipMenuUI.ButtonApply.interactable)
         {
-            UIManager.ShowMessage("Do you want to save your changes?", "Equip Chip", MessageBox.Buttons.YesNo, (MessageBox.Callback)((MessageBox.DialogResult callback) =>
+            UIManager.ShowMessage("Do you want to save your changes?", "Equip Chip", MessageBox.Buttons.YesNo, (MessageBox.DialogResult callback) =>
             {
                 if (callback == MessageBox.DialogResult.Yes)
                 {
@@ -877,7 +877,7 @@ public class GarageSceneController : ManualSingletonMono<GarageSceneController>
                 SetActiveGarageModel(true);
 
                 return true;
-            }));
+            });
         }
         else
         {
