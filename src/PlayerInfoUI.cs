@@ -47,7 +47,7 @@ public class PlayerInfoUI : MonoBehaviour {
         if((smoothHP != currentHP) && smoothHP >= 0) {
             smoothHP = Mathf.Lerp(smoothHP, currentHP, 0.4f);
             int _hp = Mathf.RoundToInt(smoothHP);
-            float _procentColor = ((float)_hp) / ((float)maxHP);
+            float _procentColor = ((float)_hp) / maxHP;
 
             string color_HP = _procentColor < 0.2f ? "#FF0000>" : _procentColor < 0.4f ? "#FFFF00>" : "#FFFFFF>";
 
@@ -76,7 +76,7 @@ public class PlayerInfoUI : MonoBehaviour {
         currentHP = _currentHP;
         maxHP = _maxHP;
         
-        float percentHP = (float)_currentHP / (float)_maxHP;
+        float percentHP = _currentHP / _maxHP;
         bloodBar.fillAmount = percentHP;
         if(percentHP < 0.25f && percentHP > 0) {
             if(!redWarning.activeSelf) {
@@ -88,7 +88,7 @@ public class PlayerInfoUI : MonoBehaviour {
     }
 
     public void SetGuard(float _guard) {
-        float value = Mathf.Clamp01(((float)_guard) / 1000f);
+        float value = Mathf.Clamp01(_guard / 1000f);
         if(value > 0) {
             guardBar.gameObject.SetActive(true);
         }
