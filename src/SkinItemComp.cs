@@ -62,7 +62,7 @@ public class SkinItemComp : MonoBehaviour
 
     public void LoadSkinCarModel(int index)
     {
-        Texture skin = (Texture)Resources.Load<Texture>("Sprites/Skins/" + configSkins[index].skinBody);
+        Texture skin = Resources.Load<Texture>("Sprites/Skins/" + configSkins[index].skinBody);
         if (skin == null)
             return;
         Transform Mesh = carModel.transform.FindChild("Mesh");
@@ -74,7 +74,7 @@ public class SkinItemComp : MonoBehaviour
                 if (go.name.Contains("Wheel") || go.name.Contains("body"))
                 {
                     MeshRenderer mr = go.GetComponent<MeshRenderer>();
-                    mr.material.SetTexture("_MainTex", skin as Texture);
+                    mr.material.SetTexture("_MainTex", skin);
                 }
             }
         }
