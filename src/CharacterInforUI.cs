@@ -89,7 +89,7 @@ public class CharacterInforUI : MonoBehaviour
 
 	ChipUI CreateNewChipItem()
 	{
-		GameObject aux = (GameObject) Instantiate(chipUI.gameObject);
+		GameObject aux = Instantiate(chipUI.gameObject);
 		return aux.GetComponent<ChipUI>();
 	}
 
