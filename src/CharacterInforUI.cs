@@ -36,10 +36,10 @@ public class CharacterInforUI : MonoBehaviour
 	{
 		listCarChip.Clear();
 
-		var listCarChip1 = Singleton<SGPlayersManager>.Instance.PlayerMe.CarChip;
+		var carChips = Singleton<SGPlayersManager>.Instance.PlayerMe.CarChip;
 
 		// Tìm info chip của xe hiện tại
-		foreach (var item in listCarChip1.listCarChip)
+		foreach (var item in carChips.listCarChip)
 		{
 			if (item.Key == tempCarID)
 			{
@@ -78,19 +78,19 @@ public class CharacterInforUI : MonoBehaviour
 
 	private List<ChipUI> LoadChipFromDictionary(Dictionary<int, int> listChip)
 	{
-		List<ChipUI> listCarChip1 = new List<ChipUI>();
+		List<ChipUI> chips = new List<ChipUI>();
 
 		foreach (var item in listChip)
 		{
 		}
 
-		return listCarChip1;
+		return chips;
 	}
 
 	ChipUI CreateNewChipItem()
 	{
-		GameObject aux = Instantiate(chipUI.gameObject);
-		return aux.GetComponent<ChipUI>();
+		GameObject chipObject = Instantiate(chipUI.gameObject);
+		return chipObject.GetComponent<ChipUI>();
 	}
 
 	private void UpdateChipInfor()
