@@ -151,10 +151,10 @@ public class OpenCubeUI : MonoBehaviour {
 
 	public void CheckRemainBox()
 	{
-        int num = GetCurrentOpenBoxTypeRemain(currentOpenBoxType);
-		TextRemain.text = num + " " + GetBoxTypeName(currentOpenBoxType) + " Cube" + (num <= 1 ? string.Empty : "s") + " left";
+        int remaining = GetCurrentOpenBoxTypeRemain(currentOpenBoxType);
+		TextRemain.text = remaining + " " + GetBoxTypeName(currentOpenBoxType) + " Cube" + (remaining <= 1 ? string.Empty : "s") + " left";
 		ButtonClose.gameObject.SetActive(currentOpenBoxType != LootBoxType.LEVEL_UP);
-		if (num > 0)
+		if (remaining > 0)
 		{
 			ButtonBuyClassic.gameObject.SetActive(false);
 			ButtonBuyPremium.gameObject.SetActive(false);
@@ -220,21 +220,21 @@ public class OpenCubeUI : MonoBehaviour {
 					else me.Property.LootLevelUp--;
 					for (int i = 0; i < res.arrReward.Size(); i++)
 					{
-						ISFSObject obj = res.arrReward.GetSFSObject(i);
-						if (obj.ContainsKey("coin"))
+						ISFSObject reward = res.arrReward.GetSFSObject(i);
+						if (reward.ContainsKey("coin"))
 						{
 							var Item = ListCubeItem[i];
 							Item.InitState();
-							Item.SetInfo("Coins", string.Empty + obj.GetInt("coin"), ItemIcons[CoinIcon]);
-							me.Property.Coin += obj.GetInt("coin");
+							Item.SetInfo("Coins", string.Empty + reward.GetInt("coin"), ItemIcons[CoinIcon]);
+							me.Property.Coin += reward.GetInt("coin");
 							Item.SetRarityColor(ChipRarity.Common);
 						}
-						else if (obj.ContainsKey("newChip"))
+						else if (reward.ContainsKey("newChip"))
 						{
 							var Item = ListCubeItem[i];
 							Item.InitState();
 							ConfigChipRecord chipRecord = new ConfigChipRecord();
-							ConfigChipRecord chip = chipRecord.GetChipRecordByID(obj.GetInt("newChip"));
+							ConfigChipRecord chip = chipRecord.GetChipRecordByID(reward.GetInt("newChip"));
 							me.InventoryChip.listChips[chip.id] = 1;
                             Item.SetInfo("Chip", chip.name, ChipInfos.GetIconByTypeAndRarity(chip.type,chip.rarity));
 							Item.SetRarityColor(chip.rarity);
@@ -243,11 +243,11 @@ public class OpenCubeUI : MonoBehaviour {
 								hasEpic = true;
 							}
 						}
-						else if (obj.ContainsKey("scrapConverted"))
+						else if (reward.ContainsKey("scrapConverted"))
 						{
 							var Item = ListCubeItem[i];
 							Item.InitState();
-							ISFSObject convert = obj.GetSFSObject("scrapConverted");
+							ISFSObject convert = reward.GetSFSObject("scrapConverted");
 							int chipId = convert.GetInt("chipConverted");
 							int scrapConverted = convert.GetInt("scrapReward");
 							ConfigChipRecord chipRecord = new ConfigChipRecord();
