@@ -239,11 +239,11 @@ public class GarageSceneController : ManualSingletonMono<GarageSceneController>
     /// </summary>
     public void UpdateNumInviteList(bool playAnim = false)
     {
-        int num = dictInvitations.Count;
+        int count = dictInvitations.Count;
 
-        if (num > 0)
+        if (count > 0)
         {
-            lbNumInvitation.text = "" + num;
+            lbNumInvitation.text = "" + count;
             lbNumInvitation.transform.parent.gameObject.SetActive(true);
         }
         else
