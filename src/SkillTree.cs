@@ -128,12 +128,12 @@ public class SkillTree : MonoBehaviour
     {
         var skill = GetSkillByID(id);
         const float colorValue = 175f / 255f;
-        var color2 = new Color(colorValue, colorValue, colorValue, 0.8f);
+        var unlearnedColor = new Color(colorValue, colorValue, colorValue, 0.8f);
 
         var iconGraphic = skill.ImgSkillIcon;
         var iconBorder = skill.ImgBorder;
-        iconGraphic.color = color2;
-        iconBorder.color = color2;
+        iconGraphic.color = unlearnedColor;
+        iconBorder.color = unlearnedColor;
 
 
         if (skill.skillData.SkillLevel > 0)
