@@ -49,7 +49,7 @@ public class HudTextNotifyUI : ManualSingletonMono<HudTextNotifyUI>
     {
         // The wait objects are created once and reused on every loop.
         var delay = new WaitForSeconds(.5f);
-        var delay2 = new WaitForSeconds(4f);
+        var showTime = new WaitForSeconds(4f);
 
         while (true)
         {
@@ -95,7 +95,7 @@ public class HudTextNotifyUI : ManualSingletonMono<HudTextNotifyUI>
                     imgVictim.sprite = icon;
                     imgVictim.gameObject.SetActive(true);
                 }
-                yield return delay2;
+                yield return showTime;
             }
             else
             {
