@@ -228,12 +228,12 @@ public class UIWrapScrollRect : MonoBehaviour
         GUI.skin.label.normal.textColor = Color.red;
 
         RectTransform rtr = scrollRect.transform as RectTransform;
-        RectTransform rtrView = scrollRect.content.transform as RectTransform;
+        RectTransform rtrContent = scrollRect.content.transform as RectTransform;
 
-        Rect hahah = rtr.rect;
-        GUILayout.Label(new GUIContent(hahah.ToString()));
+        Rect viewportRect = rtr.rect;
+        GUILayout.Label(new GUIContent(viewportRect.ToString()));
 
-        GUILayout.Label(new GUIContent(rtrView.rect.ToString()));
+        GUILayout.Label(new GUIContent(rtrContent.rect.ToString()));
 
         GUILayout.Label(new GUIContent("cPos: " + scrollRect.normalizedPosition.ToString()));
         GUILayout.Label(new GUIContent("vPos: " + ScrollNormalizePos.ToString()));
