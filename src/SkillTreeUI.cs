@@ -306,10 +306,10 @@ public class SkillTreeUI : MonoBehaviour
             if (split[i] == string.Empty)
                 continue;
             
-            string[] split2 = split[i].Split(':');
+            string[] keyAndLevel = split[i].Split(':');
 
-            int key = int.Parse(split2[0]);
-            int level = int.Parse(split2[1]);
+            int key = int.Parse(keyAndLevel[0]);
+            int level = int.Parse(keyAndLevel[1]);
             dict.Add(key, level);
         }
 
