@@ -136,7 +136,7 @@ public class ChipUI : MonoBehaviour
 
     public string GetAttributeUpgradeDetail()
     {
-        string notes = string.Empty, suffer = string.Empty;
+        string notes = string.Empty, suffix = string.Empty;
         int level = 0;
         string[] chipAttributes = ChipData.idAttribute.Split(';');
         string[] chipValues = ChipData.GetChipValueByLevel(ChipLevel).Split(';');
@@ -149,7 +149,7 @@ public class ChipUI : MonoBehaviour
         for (int j = 0; j < chipAttributes.Length; j++)
         {
             ConfigChipAttributeRecord attr = GetChipAttributeByID(int.Parse(chipAttributes[j]));            
-            suffer = attr.pros.Contains("%") ? "%" : string.Empty;
+            suffix = attr.pros.Contains("%") ? "%" : string.Empty;
             float value;
             float nextvalue = float.Parse(chipNextValues[j]);
             if (float.TryParse(chipValues[j], out value))
@@ -158,12 +158,12 @@ public class ChipUI : MonoBehaviour
                 {
                     if (value > 0)
                     {
-                        notes += "<color=#00FF01FF>" + string.Format(attr.pros, value) + " =></color><color=#DFE104FF> (" + nextvalue + suffer + ")</color>\n";
+                        notes += "<color=#00FF01FF>" + string.Format(attr.pros, value) + " =></color><color=#DFE104FF> (" + nextvalue + suffix + ")</color>\n";
                     }
                     else
                     {
                         value = Mathf.Abs(value);
-                        notes += "<color=#FF0000FF>" + string.Format(attr.cons, value) + "=></color><color=#DFE104FF> (" + nextvalue + suffer + ")</color>\n";
+                        notes += "<color=#FF0000FF>" + string.Format(attr.cons, value) + "=></color><color=#DFE104FF> (" + nextvalue + suffix + ")</color>\n";
                     }
                 }
                 else
