@@ -220,20 +220,20 @@ public class ChipHandler
     }
     void AddHomingDamage(string value)
     {
-        float reduction = 0;
-        float.TryParse(value, out reduction);
-        if (reduction != 0)
+        float extra = 0;
+        float.TryParse(value, out extra);
+        if (extra != 0)
         {
-            carProps.gunner.extraHomingDamage += reduction / 100f;
+            carProps.gunner.extraHomingDamage += extra / 100f;
         }
     }
     void AddMachineDamage(string value)
     {
-        float reduction = 0;
-        float.TryParse(value, out reduction);
-        if (reduction != 0)
+        float extra = 0;
+        float.TryParse(value, out extra);
+        if (extra != 0)
         {
-            carProps.gunner.extraMachineDamage += reduction / 100f;
+            carProps.gunner.extraMachineDamage += extra / 100f;
 
             for (int i = 0; i < carProps.gunner.mainGuns.Count; i++)
             {
@@ -253,20 +253,20 @@ public class ChipHandler
     }
     void AddGrenadeDamage(string value)
     {
-        float reduction = 0;
-        float.TryParse(value, out reduction);
-        if (reduction != 0)
+        float extra = 0;
+        float.TryParse(value, out extra);
+        if (extra != 0)
         {
-            carProps.gunner.extraGrenadeDamage += reduction / 100f;
+            carProps.gunner.extraGrenadeDamage += extra / 100f;
         }
     }
     void AddPowerMissileSpeed(string value)
     {
-        float reduction = 0;
-        float.TryParse(value, out reduction);
-        if (reduction != 0)
+        float extra = 0;
+        float.TryParse(value, out extra);
+        if (extra != 0)
         {
-            carProps.gunner.extraPowerMissileSpeed += reduction / 100f;
+            carProps.gunner.extraPowerMissileSpeed += extra / 100f;
         }
     }
     bool CheckTypeSpecialSkill(Type t)
