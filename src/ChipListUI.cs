@@ -305,7 +305,7 @@ public class ChipListUI : MonoBehaviour
 		DisableAllButtons();
 	}
 
-	public void OnClickedViewNextCarInfo(int _num)
+	public void OnClickedViewNextCarInfo(int step)
 	{
 		if (ButtonApply.interactable)
 		{
@@ -315,19 +315,19 @@ public class ChipListUI : MonoBehaviour
 				{
 					OnClickedActionButton("Apply");
 				}
-				LoadNextCarInfo(_num);
+				LoadNextCarInfo(step);
 				return true;
 			});
 		}
 		else
 		{
-			LoadNextCarInfo(_num);
+			LoadNextCarInfo(step);
 		}
 	}
 
-	public void LoadNextCarInfo(int _num)
+	public void LoadNextCarInfo(int step)
 	{
-		tempCarID += _num;
+		tempCarID += step;
 		if (tempCarID > 9)
 		{
 			tempCarID = 0;
