@@ -22,21 +22,21 @@ public class CustomSetCameraPosition : MonoBehaviour
     public void OnCharacterSelect(int carID)
     {
         Transform refTrans = ListPositions[carID];
-        Vector3 shootDir = Vector3.zero;
+        Vector3 offset = Vector3.zero;
         string SSR = (1f * Screen.width / Screen.height).ToString(CultureInfo.InvariantCulture);
         if (SSR.Contains("1.3"))
         {
-            shootDir = refTrans.forward * Distance43;
+            offset = refTrans.forward * Distance43;
         }
         if (SSR.Contains("1.5"))
         {
-            shootDir = refTrans.forward * Distance32;
+            offset = refTrans.forward * Distance32;
         }
         if (SSR.Contains("1.6"))
         {
-            shootDir = refTrans.forward * Distance1610;
+            offset = refTrans.forward * Distance1610;
         }
-        Camera.position = refTrans.position - shootDir;
+        Camera.position = refTrans.position - offset;
         Camera.rotation = refTrans.rotation;
     }
 }
