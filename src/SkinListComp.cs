@@ -108,7 +108,7 @@ public class SkinListComp : MonoBehaviour
 
     public void HideSkinItems()
     {
-        Vector3 temp = PositionHideItem.position;
+        Vector3 endValue = PositionHideItem.position;
         for (int i = 0; i < listSkinItem.Count; i++)
         {
             try
@@ -120,13 +120,13 @@ public class SkinListComp : MonoBehaviour
                 Debug.Log(ex.StackTrace);
             }
         }
-        temp.y = content.transform.position.y;
-        iTween.MoveTo(content, iTween.Hash("position", temp, "easetype", iTween.EaseType.linear, "time", 0.25f));
+        endValue.y = content.transform.position.y;
+        iTween.MoveTo(content, iTween.Hash("position", endValue, "easetype", iTween.EaseType.linear, "time", 0.25f));
     }
 
     public void ShowSkinItems()
     {
-        Vector3 temp = PositionShowItem.position;
+        Vector3 endValue = PositionShowItem.position;
         for (int i = 0; i < listSkinItem.Count; i++)
         {
             try
@@ -138,7 +138,7 @@ public class SkinListComp : MonoBehaviour
                 Debug.Log(ex.StackTrace);
             }
         }
-        temp.y = content.transform.position.y;
-        iTween.MoveTo(content, iTween.Hash("position", temp, "easetype", iTween.EaseType.linear, "time", 0.25f));
+        endValue.y = content.transform.position.y;
+        iTween.MoveTo(content, iTween.Hash("position", endValue, "easetype", iTween.EaseType.linear, "time", 0.25f));
     }
 }
