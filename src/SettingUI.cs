@@ -48,8 +48,8 @@ public class SettingUI : MonoBehaviour {
 	}
 
 	public void SetTextButton(Button button, Text text, bool isOff) {
-		string temp = isOff ? "OFF" : "ON";
+		string label = isOff ? "OFF" : "ON";
 		button.image.sprite = isOff ? SpriteOff : SpriteOn ;
-		text.text = temp;
+		text.text = label;
 	}
 }
