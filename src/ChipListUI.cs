@@ -132,18 +132,18 @@ public class ChipListUI : MonoBehaviour
 			return;
 		}
 		InventoryChipModel inventoryChip = Singleton<SGPlayersManager>.Instance.PlayerMe.InventoryChip;
-		foreach (KeyValuePair<int, int> listChip in inventoryChip.listChips)
+		foreach (KeyValuePair<int, int> chip in inventoryChip.listChips)
 		{
-			ChipUI orCreateNewChipItem = GetOrCreateNewChipItem();
-			orCreateNewChipItem.IsConvert = false;
-			orCreateNewChipItem.ChipData = new ConfigChipRecord().GetChipRecordByID(listChip.Key);
-			orCreateNewChipItem.ChipLevel = listChip.Value;
-			orCreateNewChipItem.TextChipName.color = ChipNameRarityColors[orCreateNewChipItem.ChipRarity];
-			orCreateNewChipItem.transform.SetParent(contentChipsParent);
-			orCreateNewChipItem.transform.localScale = Vector3.one;
-			if (!ListChipItem.Contains(orCreateNewChipItem))
+			ChipUI chipItem = GetOrCreateNewChipItem();
+			chipItem.IsConvert = false;
+			chipItem.ChipData = new ConfigChipRecord().GetChipRecordByID(chip.Key);
+			chipItem.ChipLevel = chip.Value;
+			chipItem.TextChipName.color = ChipNameRarityColors[chipItem.ChipRarity];
+			chipItem.transform.SetParent(contentChipsParent);
+			chipItem.transform.localScale = Vector3.one;
+			if (!ListChipItem.Contains(chipItem))
 			{
-				ListChipItem.Add(orCreateNewChipItem);
+				ListChipItem.Add(chipItem);
 			}
 		}
 	}
@@ -202,15 +202,15 @@ public class ChipListUI : MonoBehaviour
 		for (int i = 0; i < ListEquippedChip.Count; i++)
 		{
 			int id = ListEquippedChip[i].ChipData.id;
-			if (ListEquippedChip[i].ChipData.type == 1)
+			if (ListEquippedChip[i].ChipData.type == ChipType.Body)
 			{
 				listArmorChipID.Add(id);
 			}
-			if (ListEquippedChip[i].ChipData.type == 2)
+			if (ListEquippedChip[i].ChipData.type == ChipType.Weapon)
 			{
 				listWeaponChipID.Add(id);
 			}
-			if (ListEquippedChip[i].ChipData.type == 3)
+			if (ListEquippedChip[i].ChipData.type == ChipType.Special)
 			{
 				listSpecialChipID.Add(id);
 			}
@@ -243,8 +243,8 @@ public class ChipListUI : MonoBehaviour
 	public void OnChipSelect(ChipUI chip)
 	{
 		selectedChipUI = chip;
-		bool flag = chip.ChipRequireLevel <= Singleton<SGPlayersManager>.Instance.PlayerMe.Property.Level;
-		ButtonEquip.interactable = flag && EquipSlots[chip.ChipType].hasEmptySlot();
+		bool hasRequiredLevel = chip.ChipRequireLevel <= Singleton<SGPlayersManager>.Instance.PlayerMe.Property.Level;
+		ButtonEquip.interactable = hasRequiredLevel && EquipSlots[chip.ChipType].hasEmptySlot();
 		ButtonUpgrade.interactable = chip.ChipLevel < 3;
 		ButtonRemove.gameObject.SetActive(false);
 		if (EquipSlots[TabType].isChipEquipped(chip))
@@ -263,18 +263,18 @@ public class ChipListUI : MonoBehaviour
 				return ListChipItem[i];
 			}
 		}
-		GameObject gameObject = UnityEngine.Object.Instantiate(prefabObj);
-		gameObject.SetActive(true);
-		return gameObject.GetComponent<ChipUI>();
+		GameObject chipObject = UnityEngine.Object.Instantiate(prefabObj);
+		chipObject.SetActive(true);
+		return chipObject.GetComponent<ChipUI>();
 	}
 
 	public Sprite[] GetIconListByType(int chip_type)
 	{
 		switch (chip_type)
 		{
-		case 2:
+		case ChipType.Weapon:
 			return WeaponChipIcons;
-		case 3:
+		case ChipType.Special:
 			return SpecialChipIcons;
 		default:
 			return BodyChipIcons;
@@ -292,42 +292,42 @@ public class ChipListUI : MonoBehaviour
 		switch (TabName)
 		{
 		case "Body":
-			TabType = 1;
+			TabType = ChipType.Body;
 			break;
 		case "Weapon":
-			TabType = 2;
+			TabType = ChipType.Weapon;
 			break;
 		case "Special":
-			TabType = 3;
+			TabType = ChipType.Special;
 			break;
 		}
 		HideChipsByType();
 		DisableAllButtons();
 	}
 
-	public void OnClickedViewNextCarInfo(int _num)
+	public void OnClickedViewNextCarInfo(int step)
 	{
 		if (ButtonApply.interactable)
 		{
-			UIManager.ShowMessage("Do you want to save ?", "Confirm", MessageBox.Buttons.YesNo, (MessageBox.Callback)delegate(MessageBox.DialogResult call)
+			UIManager.ShowMessage("Do you want to save ?", "Confirm", MessageBox.Buttons.YesNo, delegate(MessageBox.DialogResult call)
 			{
 				if (call == MessageBox.DialogResult.Yes)
 				{
 					OnClickedActionButton("Apply");
 				}
-				LoadNextCarInfo(_num);
+				LoadNextCarInfo(step);
 				return true;
 			});
 		}
 		else
 		{
-			LoadNextCarInfo(_num);
+			LoadNextCarInfo(step);
 		}
 	}
 
-	public void LoadNextCarInfo(int _num)
+	public void LoadNextCarInfo(int step)
 	{
-		tempCarID += _num;
+		tempCarID += step;
 		if (tempCarID > 9)
 		{
 			tempCarID = 0;
@@ -498,45 +498,45 @@ public class ChipListUI : MonoBehaviour
 
 	private string GetAttributeDetail(ChipUI chipUI)
 	{
-		string result = string.Empty;
-		int num = 0;
-		string[] array = chipUI.ChipData.idAttribute.Split(';');
-		string[] array2 = chipUI.ChipData.GetChipValueByLevel(chipUI.ChipLevel).Split(';');
+		string notes = string.Empty;
+		int nextLevel = 0;
+		string[] attributes = chipUI.ChipData.idAttribute.Split(';');
+		string[] values = chipUI.ChipData.GetChipValueByLevel(chipUI.ChipLevel).Split(';');
 		if (chipUI.ChipLevel < 3)
 		{
-			num = chipUI.ChipLevel;
-			num++;
+			nextLevel = chipUI.ChipLevel;
+			nextLevel++;
 		}
-		string[] array3 = chipUI.ChipData.GetChipValueByLevel(num).Split(';');
-		for (int i = 0; i < array.Length; i++)
+		string[] nextValues = chipUI.ChipData.GetChipValueByLevel(nextLevel).Split(';');
+		for (int i = 0; i < attributes.Length; i++)
 		{
-			ConfigChipAttributeRecord chipAttributeByID = GetChipAttributeByID(int.Parse(array[i]));
-			float result2;
-			float num2 = float.Parse(array3[i]);
-			if (float.TryParse(array2[i], out result2))
+			ConfigChipAttributeRecord attribute = GetChipAttributeByID(int.Parse(attributes[i]));
+			float value;
+			float nextValue = float.Parse(nextValues[i]);
+			if (float.TryParse(values[i], out value))
 			{
 				if (chipUI.ChipLevel < 3)
 				{
-					if (result2 > 0f)
+					if (value > 0f)
 					{
-						result = result + "<color=#00FF01FF>" + string.Format(chipAttributeByID.pros, result2) + " =></color><color=#DFE104FF> (" + num2 + ")</color>\n";
+						notes = notes + "<color=#00FF01FF>" + string.Format(attribute.pros, value) + " =></color><color=#DFE104FF> (" + nextValue + ")</color>\n";
 					}
 					else
 					{
-						result = result + "<color=#FF0000FF>" + string.Format(chipAttributeByID.cons, result2) + "=></color><color=#DFE104FF> (" + num2 + ")</color>\n";
+						notes = notes + "<color=#FF0000FF>" + string.Format(attribute.cons, value) + "=></color><color=#DFE104FF> (" + nextValue + ")</color>\n";
 					}
 				}
-				else if (result2 > 0f)
+				else if (value > 0f)
 				{
-					result = result + "<color=#00FF01FF>" + string.Format(chipAttributeByID.pros, result2) + "</color>\n";
+					notes = notes + "<color=#00FF01FF>" + string.Format(attribute.pros, value) + "</color>\n";
 				}
 				else
 				{
-					result = result + "<color=#FF0000FF>" + string.Format(chipAttributeByID.cons, result2) + "</color>\n";
+					notes = notes + "<color=#FF0000FF>" + string.Format(attribute.cons, value) + "</color>\n";
 				}
 			}
 		}
-		return result;
+		return notes;
 	}
 
 	private ConfigChipAttributeRecord GetChipAttributeByID(int id)

@@ -239,11 +239,11 @@ public class GarageSceneController : ManualSingletonMono<GarageSceneController>
     /// </summary>
     public void UpdateNumInviteList(bool playAnim = false)
     {
-        int num = dictInvitations.Count;
+        int count = dictInvitations.Count;
 
-        if (num > 0)
+        if (count > 0)
         {
-            lbNumInvitation.text = "" + num;
+            lbNumInvitation.text = "" + count;
             lbNumInvitation.transform.parent.gameObject.SetActive(true);
         }
         else
@@ -342,12 +342,12 @@ public class GarageSceneController : ManualSingletonMono<GarageSceneController>
                         if (code == 102)
                         {
                             UIManager.ShowMessage("The game has already started!",
-                                "Error", (MessageBox.Callback)((MessageBox.DialogResult call) =>
+                                "Error", (MessageBox.DialogResult call) =>
                                 {
                                     UpdateNumInviteList();
                                     inviteListUI.SetActive(false);
                                     return true;
-                                }));
+                                });
                         }
                         else if (code == 103) // Room required password
                         {
@@ -800,37 +800,37 @@ public class GarageSceneController : ManualSingletonMono<GarageSceneController>
     {
         if (gameModeUI.activeSelf)
         {
-            SetActiveBackButton(3);
+            SetActiveBackButton(BackButton.PlayMode);
             cameraOrbit.enabled = true;
         }
         else if (quickPlayUI.gameObject.activeInHierarchy)
         {
-            SetActiveBackButton(3);
+            SetActiveBackButton(BackButton.PlayMode);
             cameraOrbit.enabled = true;
         }
         // check xem neu dang o trang prepareBattle thi dong di
         else if (prepareBattleUI.gameObject.activeSelf)
         {
-            SetActiveBackButton(7);
+            SetActiveBackButton(BackButton.PrepareBattle);
             characterList.gameObject.SetActive(true);
         }
         else if (listCustomRoomUI.gameObject.activeSelf)
         {
-            SetActiveBackButton(4);
+            SetActiveBackButton(BackButton.LobbyRoom);
         }
         else if (customRoomUI.gameObject.activeSelf)
         {
-            SetActiveBackButton(2);
+            SetActiveBackButton(BackButton.CustomRoom);
         }
         else if (chipMenuUI.gameObject.activeInHierarchy)
         {
-            SetActiveBackButton(9);
+            SetActiveBackButton(BackButton.ChipMenu);
         }
         else if (skillUI.gameObject.activeInHierarchy)
         {
             if (skillUI.ButtonApply.interactable)
             {
-                UIManager.ShowMessage("Do you want to save your changes?", "Skill", MessageBox.Buttons.YesNo, (MessageBox.Callback)((MessageBox.DialogResult callback) =>
+                UIManager.ShowMessage("Do you want to save your changes?", "Skill", MessageBox.Buttons.YesNo, (MessageBox.DialogResult callback) =>
                 {
                     if (callback == MessageBox.DialogResult.Yes)
                     {
@@ -844,20 +844,20 @@ public class GarageSceneController : ManualSingletonMono<GarageSceneController>
                         skillUI.ButtonAdd.interactable = false;
                     }
 
-                    SetActiveBackButton(0);
+                    SetActiveBackButton(BackButton.Menu);
                     SetActiveGarageModel(true);
                     return true;
-                }));
+                });
             }
             else
             {
-                SetActiveBackButton(0);
+                SetActiveBackButton(BackButton.Menu);
                 SetActiveGarageModel(true);
             }
         }
         else
         {
-            SetActiveBackButton(0);
+            SetActiveBackButton(BackButton.Menu);
             SetActiveGarageModel(true);
         }
     }
@@ -866,23 +866,23 @@ public class GarageSceneController : ManualSingletonMono<GarageSceneController>
     {
         if (chipMenuUI.ButtonApply.interactable)
         {
-            UIManager.ShowMessage("Do you want to save your changes?", "Equip Chip", MessageBox.Buttons.YesNo, (MessageBox.Callback)((MessageBox.DialogResult callback) =>
+            UIManager.ShowMessage("Do you want to save your changes?", "Equip Chip", MessageBox.Buttons.YesNo, (MessageBox.DialogResult callback) =>
             {
                 if (callback == MessageBox.DialogResult.Yes)
                 {
                     chipMenuUI.OnClickedActionButton("Apply");
                 }
-                SetActiveBackButton(0);
+                SetActiveBackButton(BackButton.Menu);
                 chipMenuUI.gameObject.SetActive(false);
                 SetActiveGarageModel(true);
 
                 return true;
-            }));
+            });
         }
         else
         {
             chipMenuUI.gameObject.SetActive(false);
-            SetActiveBackButton(0);
+            SetActiveBackButton(BackButton.Menu);
             SetActiveGarageModel(true);
         }
     }
